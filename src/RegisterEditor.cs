@@ -1,0 +1,264 @@
+using Microsoft.Win32;
+using System;
+using System.Windows;
+
+namespace Importer
+{
+  /// <summary>
+  /// Settings live under a per-type, per-module subkey. Reads prefer the user hive and fall back to
+  /// the machine hive. Writes go only to the user hive.
+  /// </summary>
+  internal class RegisterEditor
+  {
+    /// <summary>
+    /// Returns null when the value exists in neither hive. For any type other than IMPORTER or
+    /// EXPORTER, the subkey stays empty and the lookup runs against the hive root.
+    /// </summary>
+    public static string Read(OnimushaType type, OnimushaModule onimushaModule, string name)
+    {
+      string name1 = "";
+      string subkey = "";
+      if (type == OnimushaType.IMPORTER)
+        subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + (object) onimushaModule;
+      else if (type == OnimushaType.EXPORTER)
+        subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + (object) onimushaModule;
+      // The user hive is checked first, so a per-user value overrides the machine-wide one.
+      if (RegisterEditor.IsRegeditExist("hkcu", subkey, name))
+      {
+        RegistryKey currentUser = Registry.CurrentUser;
+        // Opened writable even though it is only read. Exceptions here are not caught and reach
+        // the caller.
+        name1 = currentUser.OpenSubKey(subkey, true).GetValue(name).ToString();
+        return name1;
+      }
+      if (!RegisterEditor.IsRegeditExist("hkml", subkey, name))
+        return (string) null;
+      RegistryKey localMachine = Registry.LocalMachine;
+      // The machine hive is opened read-only, so the read works without administrator rights.
+      name1 = localMachine.OpenSubKey(subkey, false).GetValue(name).ToString();
+      return name1;
+    }
+
+    /// <summary>
+    /// Returns false on any exception, including a missing subkey step that causes a null
+    /// dereference.
+    /// </summary>
+    public static bool Write(OnimushaType type, OnimushaModule onimushaModule, string name, string tovalue)
+    {
+      try
+      {
+        string subkey = "";
+        if (type == OnimushaType.IMPORTER)
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + (object) onimushaModule;
+        else if (type == OnimushaType.EXPORTER)
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + (object) onimushaModule;
+        // The whole subkey path is created first, so every step of the OpenSubKey chain below
+        // resolves. A key with no values and no subkeys counts as missing and is recreated, which
+        // does no harm.
+        if (!RegisterEditor.IsRegeditExist(subkey))
+          RegisterEditor.Create(subkey);
+        RegistryKey currentUser = Registry.CurrentUser;
+        RegistryKey subKey1 = currentUser.OpenSubKey("Software", true);
+        RegistryKey subKey2 = subKey1.OpenSubKey("Sony Corporation", true);
+        RegistryKey subKey3 = subKey2.OpenSubKey("PELVOVAN VP Utilities", true);
+        RegistryKey subKey4 = subKey3.OpenSubKey("1.0", true);
+        // For any other type, nothing is written but the method still returns true.
+        if (type == OnimushaType.IMPORTER)
+        {
+          RegistryKey subKey5 = subKey4.OpenSubKey("Importer", true);
+          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
+          subKey6.SetValue(name, (object) tovalue);
+        }
+        else if (type == OnimushaType.EXPORTER)
+        {
+          RegistryKey subKey5 = subKey4.OpenSubKey("Exporter", true);
+          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
+          subKey6.SetValue(name, (object) tovalue);
+        }
+        return true;
+      }
+      catch
+      {
+        return false;
+      }
+    }
+
+    /// <summary>
+    /// The int overload stores a DWORD value.
+    /// </summary>
+    public static bool Write(OnimushaType type, OnimushaModule onimushaModule, string name, int tovalue)
+    {
+      try
+      {
+        string subkey = "";
+        if (type == OnimushaType.IMPORTER)
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + (object) onimushaModule;
+        else if (type == OnimushaType.EXPORTER)
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + (object) onimushaModule;
+        if (!RegisterEditor.IsRegeditExist(subkey))
+          RegisterEditor.Create(subkey);
+        RegistryKey currentUser = Registry.CurrentUser;
+        RegistryKey subKey1 = currentUser.OpenSubKey("Software", true);
+        RegistryKey subKey2 = subKey1.OpenSubKey("Sony Corporation", true);
+        RegistryKey subKey3 = subKey2.OpenSubKey("PELVOVAN VP Utilities", true);
+        RegistryKey subKey4 = subKey3.OpenSubKey("1.0", true);
+        if (type == OnimushaType.IMPORTER)
+        {
+          RegistryKey subKey5 = subKey4.OpenSubKey("Importer", true);
+          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
+          subKey6.SetValue(name, (object) tovalue);
+        }
+        else if (type == OnimushaType.EXPORTER)
+        {
+          RegistryKey subKey5 = subKey4.OpenSubKey("Exporter", true);
+          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
+          subKey6.SetValue(name, (object) tovalue);
+        }
+        return true;
+      }
+      catch
+      {
+        return false;
+      }
+    }
+
+    /// <summary>
+    /// The double overload has no native registry type, so SetValue stores its string form.
+    /// </summary>
+    public static bool Write(OnimushaType type, OnimushaModule onimushaModule, string name, double tovalue)
+    {
+      try
+      {
+        string subkey = "";
+        if (type == OnimushaType.IMPORTER)
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + (object) onimushaModule;
+        else if (type == OnimushaType.EXPORTER)
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + (object) onimushaModule;
+        if (!RegisterEditor.IsRegeditExist(subkey))
+          RegisterEditor.Create(subkey);
+        RegistryKey currentUser = Registry.CurrentUser;
+        RegistryKey subKey1 = currentUser.OpenSubKey("Software", true);
+        RegistryKey subKey2 = subKey1.OpenSubKey("Sony Corporation", true);
+        RegistryKey subKey3 = subKey2.OpenSubKey("PELVOVAN VP Utilities", true);
+        RegistryKey subKey4 = subKey3.OpenSubKey("1.0", true);
+        if (type == OnimushaType.IMPORTER)
+        {
+          RegistryKey subKey5 = subKey4.OpenSubKey("Importer", true);
+          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
+          subKey6.SetValue(name, (object) tovalue);
+        }
+        else if (type == OnimushaType.EXPORTER)
+        {
+          RegistryKey subKey5 = subKey4.OpenSubKey("Exporter", true);
+          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
+          subKey6.SetValue(name, (object) tovalue);
+        }
+        return true;
+      }
+      catch
+      {
+        return false;
+      }
+    }
+
+    /// <summary>
+    /// CreateSubKey builds every missing step of the path and opens existing ones unchanged.
+    /// </summary>
+    public static bool Create(string subkey)
+    {
+      try
+      {
+        RegistryKey currentUser = Registry.CurrentUser;
+        currentUser.CreateSubKey(subkey);
+        return true;
+      }
+      catch
+      {
+        return false;
+      }
+    }
+
+    /// <summary>
+    /// root "hkml" selects the machine hive, and any other non-empty string selects the user hive.
+    /// Value names are compared case-insensitively via ToUpper. A null strName is caught and
+    /// reported as false.
+    /// </summary>
+    public static bool IsRegeditExist(string root, string strPath, string strName)
+    {
+      bool flag = false;
+      try
+      {
+        string[] subKeyNames;
+        string[] valueNames;
+        RegistryKey openSubKey1;
+        if (!string.IsNullOrEmpty(root))
+        {
+          if (root.Equals("hkml"))
+            openSubKey1 = Registry.LocalMachine;
+          else
+            openSubKey1 = Registry.CurrentUser;
+        }
+        else
+          return false;
+        RegistryKey openSubKey2 = openSubKey1.OpenSubKey(strPath, false);
+        if (openSubKey2 != null)
+        {
+          subKeyNames = openSubKey2.GetSubKeyNames();
+          valueNames = openSubKey2.GetValueNames();
+        }
+        else
+          return false;
+        if (subKeyNames != null)
+        {
+          if (valueNames != null)
+          {
+            if (subKeyNames.Length > 0 || valueNames.Length > 0)
+            {
+              foreach (string str in valueNames)
+              {
+                if (str.ToUpper().Equals(strName.ToUpper()))
+                {
+                  flag = true;
+                  return flag;
+                }
+              }
+            }
+          }
+        }
+      }
+      catch
+      {
+        return flag;
+      }
+      return flag;
+    }
+
+    /// <summary>
+    /// True only when the user-hive key exists and has at least one subkey or value. Opening it
+    /// writable can fail on access rights, which also gives false.
+    /// </summary>
+    public static bool IsRegeditExist(string strPath)
+    {
+      bool flag = false;
+      try
+      {
+        string[] subKeyNames = (string[]) null;
+        string[] valueNames = (string[]) null;
+        RegistryKey currentUser = Registry.CurrentUser;
+        RegistryKey subKey = currentUser.OpenSubKey(strPath, true);
+        if (subKey != null)
+        {
+          subKeyNames = subKey.GetSubKeyNames();
+          valueNames = subKey.GetValueNames();
+          if (subKeyNames != null && valueNames != null && (subKeyNames.Length > 0 || valueNames.Length > 0))
+            flag = true;
+        }
+      }
+      catch
+      {
+        flag = false;
+      }
+      return flag;
+    }
+  }
+}
