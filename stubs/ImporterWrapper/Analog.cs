@@ -47,7 +47,7 @@ namespace ImporterWrapper
     /// </summary>
     public class CAnalogDeviceImporterWrapper
     {
-        public const string SourceVariable = "IMPORTER_ANALOG_SOURCE";
+        private const string SourceVariable = "IMPORTER_ANALOG_SOURCE";
 
         private static readonly string[] InputNames = { "VIDEO INPUT", "S VIDEO INPUT" };
         private static readonly uint[] BitRates = { 8000000, 6000000, 4000000 };
@@ -192,8 +192,8 @@ namespace ImporterWrapper
         }
 
         /// <summary>
-        /// The worker: at each whole second it writes the bytes due for the time elapsed at the bit rate (the signal
-        /// repeats from its start) and reports the elapsed milliseconds.
+        /// The worker: at each whole second it writes the bytes due for the time elapsed at the bit rate
+        /// (the signal repeats from its start) and reports the elapsed milliseconds.
         /// </summary>
         private void Capture(FileStream signal, FileStream output, ManualResetEvent stop, long length, uint rate)
         {
