@@ -228,7 +228,8 @@ namespace ImporterWrapper
                     }
                 }
             }
-            catch (IOException e) when ((e.HResult & 0xFFFF) == ERROR_DISK_FULL || (e.HResult & 0xFFFF) == ERROR_HANDLE_DISK_FULL)
+            catch (IOException e) when ((e.HResult & 0xFFFF) == ERROR_DISK_FULL
+                || (e.HResult & 0xFFFF) == ERROR_HANDLE_DISK_FULL)
             {
                 failure = c => c.NotifyAnalogCapturingDiskIsFull();
             }
