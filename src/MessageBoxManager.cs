@@ -1,8 +1,5 @@
 using System.Text;
 using System.Windows.Controls;
-using VideoOasis.StringLib;
-using Vs = VideoOasis.StringLib.LogicalStringLoader;
-using Vm = VideoOasis.StringLib.MessageLoader;
 
 namespace Importer
 {

@@ -13,17 +13,12 @@ using System.Windows.Interop;
 
 using Microsoft.VisualBasic.ApplicationServices;
 
-using FileOperator;
-using CommonUtil;
-using Importer.XmlMake;
 
 using ImporterWrapper;
 using CommonWrapper;
 
 using UICommon;
 
-using OnimushaModule = UICommon.Util.ExportFormat;
-using OnimushaUICommon = UICommon;
 
 namespace Importer
 {
@@ -346,7 +341,7 @@ namespace Importer
 					CSonyCheckWrapper sonycheck = new CSonyCheckWrapper();
 					if (!sonycheck.Check())
 					{
-						OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_NOT_PELVOVAN, MessageBoxManager.MES_TITLE, System.Windows.MessageBoxButton.OK, MessageBoxImage.Hand);
+						OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_NOT_VAIO, MessageBoxManager.MES_TITLE, System.Windows.MessageBoxButton.OK, MessageBoxImage.Hand);
 						App.Current.Shutdown(0);
 						return false;
 					}
