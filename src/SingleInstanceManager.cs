@@ -18,7 +18,7 @@ using ImporterWrapper;
 using CommonWrapper;
 
 using UICommon;
-
+using OnimushaUICommon;
 
 namespace Importer
 {
