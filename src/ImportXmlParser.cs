@@ -664,10 +664,7 @@ namespace Importer
                         writer.WriteAttributeString(XML_ATTR_TYPE, XML_ATTR_TYPE_MOVIDE);
                         titleIndex++;
                         writer.WriteAttributeString(XML_ATTR_NAME, "");
-                        // This loop runs over OtherItemList again, not the filtered list, so it
-                        // does not recheck File.Exists, and missing non-image paths are written
-                        // here too.
-                        foreach (string path in OtherItemList)
+                        foreach (string path in list)
                         {
                             if (!IsImgFileType(path))
                             {
