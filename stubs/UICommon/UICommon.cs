@@ -24,13 +24,14 @@ namespace OnimushaUICommon
 
         public static MessageBoxResult Show(string text, string caption, MessageBoxButton button, MessageBoxImage image)
         {
+            // The owner is used only while it is shown and on this thread.
             Window owner = null;
             if (Win32Window != null)
             {
                 HwndSource source = HwndSource.FromHwnd(Win32Window.Handle);
                 owner = source == null ? null : source.RootVisual as Window;
             }
-            if (owner != null && owner.IsVisible)
+            if (owner != null && owner.CheckAccess() && owner.IsVisible)
             {
                 return System.Windows.MessageBox.Show(owner, text, caption, button, image);
             }
