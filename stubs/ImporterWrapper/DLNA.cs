@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 
@@ -203,7 +204,14 @@ namespace ImporterWrapper
             Start(() =>
             {
                 string root = Path.Combine(serverID, type == folderType.Video ? "video" : "picture");
-                string[] folders = serverID == serverFolder && Directory.Exists(root) ? Directory.GetDirectories(root) : new string[0];
+                string[] folders = new string[0];
+                try
+                {
+                    folders = serverID == serverFolder ? Directory.GetDirectories(root) : folders;
+                }
+                catch (Exception)
+                {
+                }
                 Array.Sort(folders, StringComparer.OrdinalIgnoreCase);
                 string[,] list = new string[folders.Length, 2];
                 for (int i = 0; i < folders.Length; i++)
@@ -223,10 +231,6 @@ namespace ImporterWrapper
         public bool onGetFileByFolderID(string folderID, folderType type)
         {
             int mine = Interlocked.Increment(ref request);
-            if (!Directory.Exists(folderID))
-            {
-                return false;
-            }
             Start(() =>
             {
                 ArrayList list = new ArrayList();
@@ -254,11 +258,11 @@ namespace ImporterWrapper
                         item.fileName = file.FullName;
                         item.Format = format.ToString();
                         item.size = file.Length.ToString();
-                        item.referenceDateTime = file.LastWriteTime.ToString("yyyy-MM-ddTHH:mm:ss");
+                        item.referenceDateTime = file.LastWriteTime.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
                         list.Add(item);
                     }
                 }
-                catch (IOException)
+                catch (Exception)
                 {
                     list.Clear();
                 }
@@ -267,7 +271,7 @@ namespace ImporterWrapper
                     sink?.OnContentChange(list.Count > 0 ? UPDATEINFOTYPE.ALLCONTENTLOADED : UPDATEINFOTYPE.NOCONTENTLOADED, list);
                 }
             });
-            return true;
+            return Directory.Exists(folderID);
         }
 
         public void LoadThumbnailFromPhoto(ArrayList files)
