@@ -1,8 +1,5 @@
 using System.Threading;
 
-// The tests (tests/Importer.Tests) check the internal readers and status reporting.
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Importer.Tests")]
-
 namespace Importer
 {
     /// <summary>

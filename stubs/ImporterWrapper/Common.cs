@@ -42,6 +42,7 @@ namespace ImporterWrapper
     /// <summary>A file an engine has copied: where it went and its times.</summary>
     public class CopyFileInfo
     {
+        public string filePath;
         public string destPath;
         public DateTime? fileCreateTime;
         public DateTime? lastModifyTime;
