@@ -3006,6 +3006,7 @@ dontImportTwice = "0";
                 return;
 
             string header = headerClicked.Tag.ToString();
+            Sort(header, direction);
             if (direction == ListSortDirection.Ascending)
                 headerClicked.ContentTemplate = this.Resources["HeaderTemplateArrowUp"] as DataTemplate;
             else
