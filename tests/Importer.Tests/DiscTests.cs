@@ -19,13 +19,6 @@ namespace Importer.Tests
 
         public void Dispose() { Directory.Delete(root, true); }
 
-        // DiskInfoGetter is internal to the program.
-        private static double DiskInfo(string method, object arg)
-        {
-            Type type = typeof(SourceDrive).Assembly.GetType("Importer.DiskInfoGetter");
-            return (double)type.GetMethod(method, BindingFlags.Public | BindingFlags.Static).Invoke(null, new[] { arg });
-        }
-
         [Theory]
         [InlineData(102400d, 100d)]                 // 100 KB stays in KB
         [InlineData(154317d, 150d)]                 // over 100 of a unit: whole units
@@ -35,16 +28,16 @@ namespace Importer.Tests
         [InlineData(2000d * 1073741824d, 2000d)]    // no unit above GB
         public void SizeIsGivenInTheUnitTheThresholdsPick(double bytes, double expected)
         {
-            Assert.Equal(expected, DiskInfo("MDiskSpaceFormatConvert", bytes));
+            Assert.Equal(expected, DiskInfoGetter.MDiskSpaceFormatConvert(bytes));
         }
 
         [Fact]
         public void FreeSpaceIsTheDrivesAndAnUnknownDriveHasNone()
         {
-            double total = DiskInfo("GetDiskTotalByte", root), free = DiskInfo("GetDiskAvailableFreeByte", root);
+            double total = DiskInfoGetter.GetDiskTotalByte(root), free = DiskInfoGetter.GetDiskAvailableFreeByte(root);
             Assert.True(total > 0 && free > 0 && free <= total);
-            Assert.Equal(0d, DiskInfo("GetDiskTotalByte", null));
-            Assert.Equal(0d, DiskInfo("GetDiskAvailableFreeByte", null));
+            Assert.Equal(0d, DiskInfoGetter.GetDiskTotalByte(null));
+            Assert.Equal(0d, DiskInfoGetter.GetDiskAvailableFreeByte(null));
         }
 
         // A parser of its own, not the shared ImportXmlParser.Parser, so no other test sees its entries.
