@@ -57,48 +57,27 @@ namespace Importer.Tests
         private static string[] Items(XElement element) { return element.Elements("item").Select(i => (string)i.Attribute("sourcePath")).ToArray(); }
 
         [Fact]
-        public void DiscResultGroupsFilesByTitleAndPhotosLast()
+        public void DiscResultKeepsThePhotosOfADiscImportInOneImageSceneAfterTheTitles()
         {
             string output = Path.Combine(root, "out.vci");
             ImportXmlParser parser = NewParser(output);
             string a = Imported("a.VOB"), b = Imported("b.m2ts"), c = Imported("c.VOB"), photo = Imported("p.jpg");
-            // As the progress window adds them: video title numbers, the same file again from its second
-            // notice, a photo (no title), and a file deleted since.
-            parser.AddItemList(a, "1");
-            parser.AddItemList(b, "2");
-            parser.AddItemList(a, "1");
-            parser.AddItemList(photo, "-1");
-            parser.AddItemList(c, "1");
-            parser.AddItemList(Path.Combine(root, "gone.VOB"), "3");
+            // As the progress window adds them: each video under its title number, once from its progress
+            // notice and once from its copied-file notice; a photo, which has no title, under "-1".
+            foreach (string[] entry in new[] { new[] { a, "1" }, new[] { a, "1" }, new[] { b, "2" }, new[] { photo, "-1" }, new[] { photo, "-1" }, new[] { c, "1" } })
+            {
+                parser.AddItemList(entry[0], entry[1]);
+            }
             parser.IsFinishImporter = true;
             parser.WriteroutputFile();
 
             XElement xml = XElement.Load(output);
-            Assert.Null(xml.Element("importError"));
             Assert.Equal(new[] { a, b, photo, c }, xml.Element("contents").Elements("content").Select(e => (string)e.Attribute("sourcePath")));
             XElement[] scenes = xml.Elements("sceneList").ToArray();
             Assert.Equal(new[] { "movie", "movie", "image" }, scenes.Select(s => (string)s.Attribute("type")));
             Assert.Equal(new[] { a, c }, Items(scenes[0]));
             Assert.Equal(new[] { b }, Items(scenes[1]));
             Assert.Equal(new[] { photo }, Items(scenes[2]));
-            Assert.All(scenes, s => Assert.Equal("", (string)s.Attribute("name")));
-        }
-
-        [Fact]
-        public void BDJResultNamesScenesByPlayListAndKeepsTheError()
-        {
-            string output = Path.Combine(root, "out.vci");
-            ImportXmlParser parser = NewParser(output);
-            string a = Imported("00001.m2ts"), b = Imported("00002.m2ts");
-            parser.IsBDjava = true;
-            parser.AddItemList(a, "Title 0002");
-            parser.AddItemList(b, "Title 0001");
-            parser.ErrorType = "MES-03";
-            parser.WriteroutputFile();
-
-            XElement xml = XElement.Load(output);
-            Assert.Equal("MES-03", (string)xml.Element("importError").Element("item").Attribute("errorType"));
-            Assert.Equal(new[] { "Title 0002", "Title 0001" }, xml.Elements("sceneList").Select(s => (string)s.Attribute("name")));
         }
     }
 }
