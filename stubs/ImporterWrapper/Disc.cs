@@ -119,10 +119,16 @@ namespace ImporterWrapper
             }
         }
 
-        /// <summary>"Label (E:)", or the drive type in place of a missing label.</summary>
-        public static string DisplayName(DriveInfo info)
+        /// <summary>"Label (E:)", or the drive type in place of a missing or unreadable label.</summary>
+        internal static string DisplayName(DriveInfo info)
         {
-            string label = info.IsReady ? info.VolumeLabel : null;
+            string label = null;
+            try
+            {
+                label = info.IsReady ? info.VolumeLabel : null;
+            }
+            catch (IOException) { }
+            catch (UnauthorizedAccessException) { }
             return (string.IsNullOrEmpty(label) ? info.DriveType.ToString() : label) + " (" + info.Name.TrimEnd('\\') + ")";
         }
 
@@ -175,7 +181,7 @@ namespace ImporterWrapper
         }
 
         /// <summary>The video files in the drive's video folders, in the order the contents are numbered.</summary>
-        public static List<string> FindVideos(string driveName)
+        internal static List<string> FindVideos(string driveName)
         {
             List<string> files = new List<string>();
             foreach (string folder in VideoFolders)
@@ -349,7 +355,7 @@ namespace ImporterWrapper
 
         private void ImportThread(List<string> videos, List<string> photoList, int videoCount, string destPath)
         {
-            long totalBytes = videos.Concat(photoList).Sum(f => new FileInfo(f).Length), doneBytes = 0;
+            long totalBytes = videos.Concat(photoList).Where(File.Exists).Sum(f => new FileInfo(f).Length), doneBytes = 0;
             int total = videoCount + photoList.Count;
             DateTime start = DateTime.Now;
             byte[] buffer = new byte[1 << 20];
@@ -629,7 +635,19 @@ namespace ImporterWrapper
             }
         }
 
-        public void DetachObserver(IDeviceObserverRef observer) { lock (observers) observers.Remove(observer); }
+        /// <summary>With no observer left, the drives are no longer watched.</summary>
+        public void DetachObserver(IDeviceObserverRef observer)
+        {
+            lock (observers)
+            {
+                observers.Remove(observer);
+                if (observers.Count == 0 && timer != null)
+                {
+                    timer.Dispose();
+                    timer = null;
+                }
+            }
+        }
 
         private static Dictionary<string, bool> Snapshot()
         {
@@ -638,6 +656,8 @@ namespace ImporterWrapper
 
         private void Poll(object state)
         {
+            Timer current = timer;
+            if (current == null) return;
             Dictionary<string, bool> now = Snapshot();
             foreach (KeyValuePair<string, bool> pair in now)
             {
@@ -657,7 +677,10 @@ namespace ImporterWrapper
                 if (pair.Value && !now.ContainsKey(pair.Key)) Raise(deviceEvent.DEVICE_DELETED, pair.Key, pair.Key);
             }
             drives = now;
-            timer.Change(1000, Timeout.Infinite);
+            lock (observers)
+            {
+                if (timer == current) current.Change(1000, Timeout.Infinite);
+            }
         }
 
         private void Raise(deviceEvent code, string drive, string label)
