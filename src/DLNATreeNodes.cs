@@ -4,15 +4,6 @@ using System.Windows.Media.Imaging;
 namespace Importer
 {
     /// <summary>
-    /// Whether a row of the DLNA list shows a duration (video) or not (photo).
-    /// </summary>
-    public enum DurationVisibility
-    {
-        Visible,
-        Collapsed
-    }
-
-    /// <summary>
     /// The servers shown in the DLNA tree.
     /// </summary>
     public class VideoCollections : ObservableCollection<FrameCollectoin>
