@@ -332,7 +332,7 @@ namespace ImporterWrapper
             }
             output = null;
             CopyFileInfo info = new CopyFileInfo();
-            info.destPath = path;
+            info.filePath = path;
             info.fileCreateTime = File.GetLastWriteTime(tape.Name);
             reports.Enqueue(info);
             if (captureStopsTape && state != STATE_STOP)
