@@ -16,6 +16,7 @@ namespace Importer
         EXISTED,                          ///<既に対象の目的のものが存在しています
         UNAUTHORIZEDACCESS,               ///<対象に対しアクセスする権限がありません
         UNKNOW,                           ///<異常が発生しました
+        SUCCESS = OK,
 
     }
 }
