@@ -665,8 +665,8 @@ namespace ImporterWrapper
 
     /// <summary>
     /// The same copy for a plain hard disk (DiskImporterUI): the movies InitInfo.fileList names, each by
-    /// its index in DCFFiles.Find(root, DCFFiles.IsMovie) or by its path, and all the disk's photos when
-    /// importpicture is set.
+    /// its index in DCFFiles.Find(root, DCFFiles.IsMovie) or by its path, and the photos of the disk's DCIM
+    /// folder when importpicture is set.
     /// </summary>
     public class CIUnKnownImporterWrapper : CIDCFImporterWrapper
     {
@@ -684,7 +684,7 @@ namespace ImporterWrapper
             }
             if (initInfo.importpicture)
             {
-                files.AddRange(DCFFiles.Find(root, DCFFiles.IsPhoto));
+                files.AddRange(DCFFiles.Find(Path.Combine(root, "DCIM"), DCFFiles.IsPhoto));
             }
             return initInfo.notduplicates ? DCFFiles.NotImported(root, files) : files;
         }
