@@ -528,6 +528,7 @@ namespace ImporterWrapper
                         copied.Add(new string[] { source.FullName, dest });
                     }
                     CopyFileInfo copy = new CopyFileInfo();
+                    copy.filePath = source.FullName;
                     copy.destPath = dest;
                     copy.fileCreateTime = source.LastWriteTimeUtc;
                     copy.lastModifyTime = source.LastWriteTimeUtc;

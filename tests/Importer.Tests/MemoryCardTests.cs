@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Xunit;
 
 namespace Importer.Tests
@@ -16,23 +15,15 @@ namespace Importer.Tests
 
         public void Dispose() { Directory.Delete(root, true); }
 
-        // FolderCreator is internal to the program.
-        private static object Call(string method, params object[] args)
-        {
-            Type type = typeof(SourceDrive).Assembly.GetType("Importer.FolderCreator");
-            Type[] types = Array.ConvertAll(args, a => typeof(string));
-            return type.GetMethod(method, BindingFlags.Public | BindingFlags.Static, null, types, null).Invoke(null, args);
-        }
-
         [Fact]
         public void DatedFolderNameTakesTheNextFreeSuffix()
         {
             string today = DateTime.Now.ToString("yyyy-MM-dd");
             foreach (string expected in new[] { today, today + "(1)", today + "(2)" })
             {
-                string name = (string)Call("BuildFolderName", temp);
+                string name = FolderCreator.BuildFolderName(temp);
                 Assert.Equal(expected, name);
-                Assert.Equal(ResultInfo.SUCCESS, Call("CreateFolder", temp, name));
+                Assert.Equal(ResultInfo.SUCCESS, FolderCreator.CreateFolder(temp, name));
             }
         }
 
@@ -40,9 +31,9 @@ namespace Importer.Tests
         public void CreateFolderMakesTheWholeChainOnce()
         {
             string path = Path.Combine(temp, "a", "b", "c");
-            Assert.Equal(ResultInfo.SUCCESS, Call("CreateFolder", path));
+            Assert.Equal(ResultInfo.SUCCESS, FolderCreator.CreateFolder(path));
             Assert.True(Directory.Exists(path));
-            Assert.Equal(ResultInfo.EXISTED, Call("CreateFolder", path));
+            Assert.Equal(ResultInfo.EXISTED, FolderCreator.CreateFolder(path));
         }
 
         [Theory]
@@ -51,17 +42,17 @@ namespace Importer.Tests
         [InlineData("/sys/dcf-tests-forbidden", ResultInfo.UNAUTHORIZEDACCESS)]
         public void CreateFolderReportsWhyItFailed(string path, ResultInfo expected)
         {
-            Assert.Equal(expected, Call("CreateFolder", path));
+            Assert.Equal(expected, FolderCreator.CreateFolder(path));
         }
 
         [Fact]
         public void CreateFolderUnderAParentNeedsTheParent()
         {
             string missing = Path.Combine(temp, "missing");
-            Assert.Equal(ResultInfo.UNKNOW, Call("CreateFolder", missing, "new"));
+            Assert.Equal(ResultInfo.UNKNOW, FolderCreator.CreateFolder(missing, "new"));
             Assert.False(Directory.Exists(missing));
-            Assert.Equal(ResultInfo.OK, Call("CreateFolder", temp, " new "));
-            Assert.Equal(ResultInfo.EXISTED, Call("CreateFolder", temp, "new"));
+            Assert.Equal(ResultInfo.OK, FolderCreator.CreateFolder(temp, " new "));
+            Assert.Equal(ResultInfo.EXISTED, FolderCreator.CreateFolder(temp, "new"));
         }
     }
 }
