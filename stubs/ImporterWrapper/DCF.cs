@@ -665,22 +665,21 @@ namespace ImporterWrapper
     }
 
     /// <summary>
-    /// The same copy for a plain hard disk (DiskImporterUI): the movies InitInfo.fileList names, each by
-    /// its index in DCFFiles.Find(root, DCFFiles.IsMovie) or by its path, and the photos of the disk's DCIM
-    /// folder when importpicture is set.
+    /// The same copy for a plain hard disk (DiskImporterUI): the movies InitInfo.fileList names by their
+    /// index in the disc engine's list of the disk's contents, and the photos of the disk's DCIM folder when
+    /// importpicture is set.
     /// </summary>
     public class CIUnKnownImporterWrapper : CIDCFImporterWrapper
     {
         protected override List<string> SourceFiles(string root)
         {
-            List<string> movies = DCFFiles.Find(root, DCFFiles.IsMovie);
+            List<string> movies = IDiscImporterWrapper.FindVideos(root);
             List<string> files = new List<string>();
-            foreach (object item in initInfo.fileList ?? new ArrayList())
+            foreach (int index in initInfo.fileList ?? new ArrayList())
             {
-                string path = item as string ?? (Convert.ToInt32(item) < movies.Count ? movies[Convert.ToInt32(item)] : null);
-                if (path != null)
+                if (index < movies.Count)
                 {
-                    files.Add(path);
+                    files.Add(movies[index]);
                 }
             }
             if (initInfo.importpicture)
