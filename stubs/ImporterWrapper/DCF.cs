@@ -667,7 +667,7 @@ namespace ImporterWrapper
     /// <summary>
     /// The same copy for a plain hard disk (DiskImporterUI): the movies InitInfo.fileList names by their
     /// index in the disc engine's list of the disk's contents, and the photos of the disk's DCIM folder when
-    /// importpicture is set.
+    /// importpicture is set (without those imported before when notduplicates is set).
     /// </summary>
     public class CIUnKnownImporterWrapper : CIDCFImporterWrapper
     {
@@ -684,9 +684,10 @@ namespace ImporterWrapper
             }
             if (initInfo.importpicture)
             {
-                files.AddRange(DCFFiles.Find(Path.Combine(root, "DCIM"), DCFFiles.IsPhoto));
+                List<string> photos = DCFFiles.Find(Path.Combine(root, "DCIM"), DCFFiles.IsPhoto);
+                files.AddRange(initInfo.notduplicates ? DCFFiles.NotImported(root, photos) : photos);
             }
-            return initInfo.notduplicates ? DCFFiles.NotImported(root, files) : files;
+            return files;
         }
     }
 }
