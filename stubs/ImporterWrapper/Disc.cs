@@ -1,8 +1,8 @@
 // Stand-in for the maker's ImporterWrapper assembly: the disc and HDD camcorder engine. Reading disc
 // formats is not rebuilt: the stand-in works on the drive's files with System.IO. A content is one video
-// file in the drive's known video folders, photos are the JPEG files under DCIM, the preview keeps only a
+// file in the drive's known video folders, photos are the photo files under DCIM, the preview keeps only a
 // play position that moves with time (nothing is drawn), and an import copies files on a worker thread.
-// The photos it has imported are listed in %LOCALAPPDATA%\ImporterWrapper\ImportedPhotos.txt.
+// The photos it has imported are kept in the memory-card engine's record on the drive (DCFFiles).
 // See README, "Stubs".
 using System;
 using System.Collections;
@@ -55,8 +55,6 @@ namespace ImporterWrapper
         private static readonly string[] VideoFolders =
             { "VIDEO_TS", "DVD_RTAV", "BDAV", "AVCHD", "BDMV", @"PRIVATE\AVCHD", "MP_ROOT" };
         private static readonly string[] VideoExtensions = { ".vob", ".vro", ".m2ts", ".mts", ".mp4", ".mpg" };
-        private static readonly string HistoryFile = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ImporterWrapper", "ImportedPhotos.txt");
 
         private class DiscContent
         {
@@ -172,10 +170,7 @@ namespace ImporterWrapper
                 string cover = new[] { ".THM", ".JPG" }.Select(ext => Path.ChangeExtension(file, ext)).FirstOrDefault(File.Exists);
                 found.Add(new DiscContent { Path = file, Cover = cover ?? "", Title = title, Chapter = chapter });
             }
-            string dcim = Path.Combine(driveName, "DCIM");
-            photos = Directory.Exists(dcim)
-                ? Directory.GetFiles(dcim, "*", SearchOption.AllDirectories).Where(f => IsPhoto(f)).OrderBy(f => f).ToList()
-                : new List<string>();
+            photos = DCFFiles.Find(Path.Combine(driveName, "DCIM"), DCFFiles.IsPhoto);
             contents = found;
             drive = driveName;
         }
@@ -194,12 +189,6 @@ namespace ImporterWrapper
                     .OrderBy(f => f, StringComparer.OrdinalIgnoreCase));
             }
             return files;
-        }
-
-        private static bool IsPhoto(string file)
-        {
-            string ext = Path.GetExtension(file).ToLowerInvariant();
-            return ext == ".jpg" || ext == ".jpeg";
         }
 
         /// <summary>Stops the preview before another drive is chosen.</summary>
@@ -252,7 +241,8 @@ namespace ImporterWrapper
         /// <summary>Photo count and size on the drive, and the size of those imported before.</summary>
         public void GetPhotoInfo(ref int count, ref long totalSize, ref long importedSize)
         {
-            HashSet<string> history = ReadHistory();
+            string root = DCFFiles.Root(drive);
+            HashSet<string> record = DCFFiles.ReadRecord(root);
             count = photos.Count;
             totalSize = 0;
             importedSize = 0;
@@ -260,19 +250,8 @@ namespace ImporterWrapper
             {
                 long length = new FileInfo(photo).Length;
                 totalSize += length;
-                if (history.Contains(PhotoKey(photo))) importedSize += length;
+                if (record.Contains(photo.Substring(root.Length))) importedSize += length;
             }
-        }
-
-        private static string PhotoKey(string photo)
-        {
-            FileInfo file = new FileInfo(photo);
-            return file.Name + "|" + file.Length + "|" + file.LastWriteTimeUtc.Ticks;
-        }
-
-        private static HashSet<string> ReadHistory()
-        {
-            return new HashSet<string>(File.Exists(HistoryFile) ? File.ReadAllLines(HistoryFile) : new string[0]);
         }
 
         #region preview: a play position in milliseconds that moves while playing
@@ -329,10 +308,9 @@ namespace ImporterWrapper
         public bool ImportDiscContents(ArrayList importList, string destPath, bool importAllPictures, bool dontImportTwice)
         {
             List<DiscContent> list = contents;
-            HashSet<string> history = ReadHistory();
             List<string> sources = importList.Cast<int>().Select(index => list[index].Path).ToList();
             List<string> photoList = importAllPictures
-                ? photos.Where(photo => !dontImportTwice || !history.Contains(PhotoKey(photo))).ToList()
+                ? (dontImportTwice ? DCFFiles.NotImported(DCFFiles.Root(drive), photos) : photos)
                 : new List<string>();
             copiedFiles.Clear();
             cancel = false;
@@ -424,12 +402,7 @@ namespace ImporterWrapper
             }
             if (cancel && deleteOnCancel) DeleteImportedFile(true);
             // Photos still in the destination count as imported.
-            List<string> kept = copiedPhotos.Where(pair => File.Exists(pair.Value)).Select(pair => PhotoKey(pair.Key)).ToList();
-            if (kept.Count > 0)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(HistoryFile));
-                File.AppendAllLines(HistoryFile, kept);
-            }
+            DCFFiles.AddToRecord(DCFFiles.Root(drive), copiedPhotos.Where(pair => File.Exists(pair.Value)).Select(pair => pair.Key));
             bool complete = !cancel;
             importing = false;
             if (complete) Notify(discEventCode.DISC_NTY_COPY_COMP);
