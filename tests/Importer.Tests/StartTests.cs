@@ -5,6 +5,9 @@ using System.Xml.Linq;
 using Microsoft.Win32;
 using Xunit;
 
+// Several test classes set the one shared ImportXmlParser.Parser: run them one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Importer.Tests
 {
     /// <summary>
