@@ -322,9 +322,13 @@ namespace OnimushaUICommon
             return !string.IsNullOrEmpty(path) && (path.StartsWith(@"\\") || path.StartsWith("//"));
         }
 
-        /// <summary>True when a file cannot be created in the folder.</summary>
+        /// <summary>True when a file cannot be created in the folder; a folder not there yet is not read-only.</summary>
         public static bool IsNASReadOnly(string path)
         {
+            if (!Directory.Exists(path))
+            {
+                return false;
+            }
             string probe = Path.Combine(path, Guid.NewGuid().ToString("N") + ".tmp");
             try
             {
