@@ -97,6 +97,8 @@ namespace ImporterWrapper
         private const string SERVER_SETTING = "IMPORTER_DLNA_SERVER";
         private const string VIDEO_CONTAINER = "303", PHOTO_CONTAINER = "203";
         private const int THUMBNAIL_WIDTH = 160;
+        /// <summary>Least time between two progress reports of one item, as a network download gives.</summary>
+        private const int REPORT_INTERVAL = 250;
 
         /// <summary>Item format codes by extension; codes below 768 are photos.</summary>
         private static readonly Dictionary<string, int> formats = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase)
@@ -169,6 +171,12 @@ namespace ImporterWrapper
             Interlocked.Increment(ref request);
             Start(() =>
             {
+                // The reply goes to the window attached next, as a search on the network outlasts
+                // the moment the window re-attaches after a lost server.
+                while (sink == null && !stopThreads)
+                {
+                    Thread.Sleep(50);
+                }
                 bool found;
                 lock (serverLock)
                 {
@@ -452,13 +460,19 @@ namespace ImporterWrapper
                         }
                         long copied = 0;
                         int read = -1;
+                        DateTime reported = DateTime.MinValue;
                         while (read != 0)
                         {
-                            uint percent = source.Length > 0 ? (uint)(copied * 100 / source.Length) : 0;
-                            double seconds = (DateTime.Now - start).TotalSeconds;
-                            uint remain = done > 0 && total > done ? (uint)(seconds * (total - done) / done) : 0;
-                            int totalPercent = total > 0 ? (int)(Math.Min(done, total) * 100 / total) : (int)(i * 100 / items.Count);
-                            sink?.OnContentChange(UPDATEINFOTYPE.PASS_UPDATE_INFO, num, percent, remain, totalPercent);
+                            // The window redraws the item on every report; reports are spaced out.
+                            if ((DateTime.Now - reported).TotalMilliseconds >= REPORT_INTERVAL)
+                            {
+                                reported = DateTime.Now;
+                                uint percent = source.Length > 0 ? (uint)(copied * 100 / source.Length) : 0;
+                                double seconds = (DateTime.Now - start).TotalSeconds;
+                                uint remain = done > 0 && total > done ? (uint)(seconds * (total - done) / done) : 0;
+                                int totalPercent = total > 0 ? (int)(Math.Min(done, total) * 100 / total) : (int)(i * 100 / items.Count);
+                                sink?.OnContentChange(UPDATEINFOTYPE.PASS_UPDATE_INFO, num, percent, remain, totalPercent);
+                            }
                             running.WaitOne();
                             if (cancel || stopThreads)
                             {
