@@ -194,9 +194,15 @@ namespace OnimushaUICommon
         }
     }
 
+    /// <summary>
+    /// Who started the importer. The program names two launches twice: a launch on its own is set as
+    /// IMPORTER and tested as Stand_Alone; the browser (PMB) launch is set as PMB and tested as
+    /// ParseXml, ImporterPlusExporter and ByExpExe. Each pair is one value.
+    /// </summary>
     public enum ImporterStarupOperator
     {
-        Stand_Alone, IMPORTER, TEMUJIN, POOLBAR, OMAKASE, PMB, ParseXml, ImporterPlusExporter, ByExpExe
+        Stand_Alone, IMPORTER = Stand_Alone, TEMUJIN, POOLBAR, OMAKASE, PMB,
+        ParseXml = PMB, ImporterPlusExporter = PMB, ByExpExe = PMB
     }
 
     /// <summary>Who started the importer, shared by all windows.</summary>
