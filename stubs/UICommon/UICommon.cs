@@ -90,6 +90,18 @@ namespace OnimushaUICommon
         [DllImport("user32.dll")]
         private static extern bool IsIconic(IntPtr hWnd);
 
+        [DllImport("user32.dll")]
+        private static extern IntPtr GetForegroundWindow();
+
+        [DllImport("user32.dll")]
+        private static extern uint GetWindowThreadProcessId(IntPtr hWnd, IntPtr lpdwProcessId);
+
+        [DllImport("user32.dll")]
+        private static extern bool AttachThreadInput(uint idAttach, uint idAttachTo, bool fAttach);
+
+        [DllImport("kernel32.dll")]
+        private static extern uint GetCurrentThreadId();
+
         public void ActiveFrontWindow(IntPtr hWnd)
         {
             if (hWnd == IntPtr.Zero)
@@ -100,7 +112,16 @@ namespace OnimushaUICommon
             {
                 WindowManager.ShowWindow(hWnd, SW_RESTORE);
             }
+            // A process that is not in the foreground (as when a second launch asks this one to come
+            // forward) may take the foreground only while its input is attached to the foreground thread.
+            uint foreThread = GetWindowThreadProcessId(GetForegroundWindow(), IntPtr.Zero);
+            uint thisThread = GetCurrentThreadId();
+            bool attached = foreThread != 0 && foreThread != thisThread && AttachThreadInput(thisThread, foreThread, true);
             WindowManager.SetForegroundWindow(hWnd);
+            if (attached)
+            {
+                AttachThreadInput(thisThread, foreThread, false);
+            }
         }
     }
 
