@@ -128,8 +128,14 @@ namespace OnimushaUICommon
     /// <summary>The system's DPI and the primary screen's size in pixels.</summary>
     public static class SystemInfo
     {
+        [DllImport("user32.dll")]
+        private static extern bool SetProcessDPIAware();
+
         public static int GetSystemDPI()
         {
+            // A process reads the real DPI and screen size only once it is DPI aware. The program asks
+            // before its first window, that is before WPF makes the process DPI aware.
+            SetProcessDPIAware();
             using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
             {
                 return (int)g.DpiX;
