@@ -180,10 +180,11 @@ namespace Importer
 							WindowManager.COPYDATASTRUCT cds;
 							cds = new WindowManager.COPYDATASTRUCT();
 							// The arguments are joined with ';', and cbData is the byte count for
-							// UTF-16 at two bytes per char. No terminating null is counted.
+							// UTF-16 at two bytes per char, with the terminating null, which the
+							// receiver reads the string up to.
 							cds.lpData = EncrypCommandLine(args);
 
-							cds.cbData = (cds.lpData.Length) * 2; // For Unicode 
+							cds.cbData = (cds.lpData.Length + 1) * 2; // For Unicode 
 
 							// The COPYDATASTRUCT is copied to unmanaged memory and freed right
 							// after SendMessage, which is safe because SendMessage blocks until
