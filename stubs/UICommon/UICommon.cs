@@ -90,6 +90,18 @@ namespace OnimushaUICommon
         [DllImport("user32.dll")]
         private static extern bool IsIconic(IntPtr hWnd);
 
+        [DllImport("user32.dll")]
+        private static extern IntPtr GetForegroundWindow();
+
+        [DllImport("user32.dll")]
+        private static extern uint GetWindowThreadProcessId(IntPtr hWnd, IntPtr lpdwProcessId);
+
+        [DllImport("user32.dll")]
+        private static extern bool AttachThreadInput(uint idAttach, uint idAttachTo, bool fAttach);
+
+        [DllImport("kernel32.dll")]
+        private static extern uint GetCurrentThreadId();
+
         public void ActiveFrontWindow(IntPtr hWnd)
         {
             if (hWnd == IntPtr.Zero)
@@ -100,15 +112,30 @@ namespace OnimushaUICommon
             {
                 WindowManager.ShowWindow(hWnd, SW_RESTORE);
             }
+            // A process that is not in the foreground (as when a second launch asks this one to come
+            // forward) may take the foreground only while its input is attached to the foreground thread.
+            uint foreThread = GetWindowThreadProcessId(GetForegroundWindow(), IntPtr.Zero);
+            uint thisThread = GetCurrentThreadId();
+            bool attached = foreThread != 0 && foreThread != thisThread && AttachThreadInput(thisThread, foreThread, true);
             WindowManager.SetForegroundWindow(hWnd);
+            if (attached)
+            {
+                AttachThreadInput(thisThread, foreThread, false);
+            }
         }
     }
 
     /// <summary>The system's DPI and the primary screen's size in pixels.</summary>
     public static class SystemInfo
     {
+        [DllImport("user32.dll")]
+        private static extern bool SetProcessDPIAware();
+
         public static int GetSystemDPI()
         {
+            // A process reads the real DPI and screen size only once it is DPI aware. The program asks
+            // before its first window, that is before WPF makes the process DPI aware.
+            SetProcessDPIAware();
             using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
             {
                 return (int)g.DpiX;
@@ -194,9 +221,15 @@ namespace OnimushaUICommon
         }
     }
 
+    /// <summary>
+    /// Who started the importer. The program names two launches twice: a launch on its own is set as
+    /// IMPORTER and tested as Stand_Alone; the browser (PMB) launch is set as PMB and tested as
+    /// ParseXml, ImporterPlusExporter and ByExpExe. Each pair is one value.
+    /// </summary>
     public enum ImporterStarupOperator
     {
-        Stand_Alone, IMPORTER, TEMUJIN, POOLBAR, OMAKASE, PMB, ParseXml, ImporterPlusExporter, ByExpExe
+        Stand_Alone, IMPORTER = Stand_Alone, TEMUJIN, POOLBAR, OMAKASE, PMB,
+        ParseXml = PMB, ImporterPlusExporter = PMB, ByExpExe = PMB
     }
 
     /// <summary>Who started the importer, shared by all windows.</summary>
