@@ -712,7 +712,7 @@ namespace Importer
 						}
 
 						//「インポート後連携動作」によりMEX出力前処理(Temporary output of Exporter)
-						if (ImporterStartupor.ImporterOperator == ImporterStarupOperator.PMB)
+						if (ImporterStartupor.ImporterOperator == ImporterStarupOperator.ImporterPlusExporter)
 						{
 							ImportFileInfo fileInfo = new ImportFileInfo();
 							if (copyFileInfo != null && !String.IsNullOrEmpty(copyFileInfo.destPath))

@@ -1001,7 +1001,7 @@ namespace Importer
                     }
                 }
 
-                if (ImporterStartupor.ImporterOperator == ImporterStarupOperator.PMB)
+                if (ImporterStartupor.ImporterOperator == ImporterStarupOperator.ByExpExe)
                 {
                     CMaterialAccessorWrapper materialHelper = new CMaterialAccessorWrapper();
                     string strTime = "";
@@ -1593,7 +1593,7 @@ namespace Importer
                 }
 
                 if (discType == OnimushaModule.Disc
-                    && ImporterStartupor.ImporterOperator == ImporterStarupOperator.PMB)
+                    && ImporterStartupor.ImporterOperator == ImporterStarupOperator.ByExpExe)
                 {
                     CMaterialAccessorWrapper materialHelper = new CMaterialAccessorWrapper();
                     string strTime = "";
