@@ -243,14 +243,17 @@ namespace ImporterWrapper
         {
             string root = DCFFiles.Root(drive);
             HashSet<string> record = DCFFiles.ReadRecord(root);
-            count = photos.Count;
+            count = 0;
             totalSize = 0;
             importedSize = 0;
             foreach (string photo in photos)
             {
-                long length = new FileInfo(photo).Length;
-                totalSize += length;
-                if (record.Contains(photo.Substring(root.Length))) importedSize += length;
+                // A photo on a drive taken out since it was read is no longer there to count.
+                FileInfo file = new FileInfo(photo);
+                if (!file.Exists) continue;
+                count++;
+                totalSize += file.Length;
+                if (record.Contains(photo.Substring(root.Length))) importedSize += file.Length;
             }
         }
 
@@ -317,7 +320,8 @@ namespace ImporterWrapper
             cancelled.Reset();
             resume.Set();
             importing = true;
-            Thread thread = new Thread(() => ImportThread(sources, photoList, importList.Count, destPath));
+            bool disc = new DriveInfo(drive).DriveType == DriveType.CDRom;
+            Thread thread = new Thread(() => ImportThread(sources, photoList, importList.Count, destPath, disc));
             thread.IsBackground = true;
             thread.Start();
             return true;
@@ -331,7 +335,7 @@ namespace ImporterWrapper
             return content != null;
         }
 
-        private void ImportThread(List<string> videos, List<string> photoList, int videoCount, string destPath)
+        private void ImportThread(List<string> videos, List<string> photoList, int videoCount, string destPath, bool disc)
         {
             long totalBytes = videos.Concat(photoList).Where(File.Exists).Sum(f => new FileInfo(f).Length), doneBytes = 0;
             int total = videoCount + photoList.Count;
@@ -382,7 +386,7 @@ namespace ImporterWrapper
                 }
                 catch (Exception ex)
                 {
-                    if (!cancel) Notify(ErrorCode(ex));
+                    if (!cancel) Notify(ErrorCode(ex, disc));
                     cancelled.WaitOne();
                 }
                 if (cancel)
@@ -408,14 +412,19 @@ namespace ImporterWrapper
             if (complete) Notify(discEventCode.DISC_NTY_COPY_COMP);
         }
 
-        /// <summary>The notice the window handles for an error met while copying.</summary>
-        private static discEventCode ErrorCode(Exception ex)
+        /// <summary>
+        /// The notice the window handles for an error met while copying. The progress window of an HDD
+        /// camcorder (a source that is not a disc) handles no read-only notice and no lost network
+        /// destination, so from there those come as read/write errors.
+        /// </summary>
+        private static discEventCode ErrorCode(Exception ex, bool disc)
         {
             int code = ex.HResult & 0xFFFF;
             if (ex is PathTooLongException) return discEventCode.DISC_NTY_DEST_SIZE_ZERO;
+            if (code == 112 || code == 39) return discEventCode.DISC_NTY_DISKSPACE_FULL;
+            if (!disc) return discEventCode.DISC_NTY_READ_WRITE_ERROR;
             if (ex is UnauthorizedAccessException) return discEventCode.DISC_NTY_NAS_READ_ONLY;
             if (ex is DirectoryNotFoundException || ex is DriveNotFoundException) return discEventCode.DISC_NTY_DESTINATION_LOST;
-            if (code == 112 || code == 39) return discEventCode.DISC_NTY_DISKSPACE_FULL;
             return discEventCode.DISC_NTY_READ_WRITE_ERROR;
         }
 
