@@ -1001,7 +1001,7 @@ namespace Importer
                     }
                 }
 
-                if (ImporterStartupor.ImporterOperator == ImporterStarupOperator.ByExpExe)
+                if (ImporterStartupor.ImporterOperator == ImporterStarupOperator.PMB)
                 {
                     CMaterialAccessorWrapper materialHelper = new CMaterialAccessorWrapper();
                     string strTime = "";
@@ -1593,7 +1593,7 @@ namespace Importer
                 }
 
                 if (discType == OnimushaModule.Disc
-                    && ImporterStartupor.ImporterOperator == ImporterStarupOperator.ByExpExe)
+                    && ImporterStartupor.ImporterOperator == ImporterStarupOperator.PMB)
                 {
                     CMaterialAccessorWrapper materialHelper = new CMaterialAccessorWrapper();
                     string strTime = "";
