@@ -1,5 +1,5 @@
 // Stand-in for the maker's ExporterWrapper assembly. See README, "Stubs".
-// A media file's recorded date (the EXIF date of a photo) and a drive's display name (its volume label).
+// A media file's recorded date (the EXIF date of a photo) and a drive's display name ("Label (E:)").
 using System;
 using System.Drawing;
 using System.IO;
@@ -42,7 +42,7 @@ namespace ExporterWrapper
     /// <summary>Disc drive information.</summary>
     public class CIDiscExporterWrapper
     {
-        /// <summary>The drive's volume label for display.</summary>
+        /// <summary>The drive's name for display: "Label (E:)", the drive type where it has no label.</summary>
         public bool GetDirveDisplayName(sbyte driveLetter, ref string label)
         {
             DriveInfo drive = new DriveInfo(((char)driveLetter).ToString());
@@ -50,7 +50,8 @@ namespace ExporterWrapper
             {
                 return false;
             }
-            label = drive.VolumeLabel;
+            string volume = drive.VolumeLabel;
+            label = (string.IsNullOrEmpty(volume) ? drive.DriveType.ToString() : volume) + " (" + drive.Name.TrimEnd('\\') + ")";
             return true;
         }
     }
