@@ -50,7 +50,13 @@ namespace ExporterWrapper
             {
                 return false;
             }
-            string volume = drive.VolumeLabel;
+            string volume = null;
+            try
+            {
+                volume = drive.VolumeLabel;
+            }
+            catch (IOException) { }
+            catch (UnauthorizedAccessException) { }
             label = (string.IsNullOrEmpty(volume) ? drive.DriveType.ToString() : volume) + " (" + drive.Name.TrimEnd('\\') + ")";
             return true;
         }

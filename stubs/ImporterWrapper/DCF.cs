@@ -76,7 +76,7 @@ namespace ImporterWrapper
     public static class DCFFiles
     {
         public const string RecordName = "IMPORTED.TXT";
-        private static readonly string[] photos = { ".jpg", ".jpeg", ".jpe", ".mpo", ".png", ".bmp", ".gif", ".tif", ".tiff", ".arw", ".srf", ".sr2", ".dng" };
+        private static readonly string[] photos = { ".bmp", ".jpg", ".jpeg", ".png", ".tif", ".tiff", ".gif" };
         private static readonly string[] movies = { ".mp4", ".m4v", ".mov", ".avi", ".mts", ".m2ts", ".mpg", ".mpeg", ".mod", ".tod", ".wmv", ".3gp" };
 
         public static bool IsPhoto(string path) { return photos.Contains(Path.GetExtension(path).ToLowerInvariant()); }
@@ -136,9 +136,14 @@ namespace ImporterWrapper
         /// <summary>Adds files (full paths under root) to the record; a card that cannot be written keeps none.</summary>
         public static void AddToRecord(string root, IEnumerable<string> files)
         {
+            List<string> lines = files.Select(f => f.Substring(root.Length)).ToList();
+            if (lines.Count == 0)
+            {
+                return;
+            }
             try
             {
-                File.AppendAllLines(Path.Combine(root, RecordName), files.Select(f => f.Substring(root.Length)));
+                File.AppendAllLines(Path.Combine(root, RecordName), lines);
             }
             catch (Exception)
             {
@@ -401,7 +406,7 @@ namespace ImporterWrapper
             lock (sync)
             {
                 string root = initInfo == null ? null : DCFFiles.Root(initInfo.sourceDrive);
-                if (root != null && copied.Count > 0)
+                if (root != null)
                 {
                     DCFFiles.AddToRecord(root, copied.Select(c => c[0]));
                 }
