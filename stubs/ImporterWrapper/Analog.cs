@@ -228,8 +228,7 @@ namespace ImporterWrapper
                     }
                 }
             }
-            catch (IOException e) when ((e.HResult & 0xFFFF) == ERROR_DISK_FULL
-                || (e.HResult & 0xFFFF) == ERROR_HANDLE_DISK_FULL)
+            catch (IOException e) when (WriteErrors.IsDiskFull(e))
             {
                 failure = c => c.NotifyAnalogCapturingDiskIsFull();
             }
@@ -260,8 +259,6 @@ namespace ImporterWrapper
                 call(target);
             }
         }
-
-        private const int ERROR_HANDLE_DISK_FULL = 39, ERROR_DISK_FULL = 112;
 
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         private static extern bool GetDiskFreeSpaceEx(string directory, out ulong freeBytesAvailable,

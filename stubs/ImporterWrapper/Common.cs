@@ -39,6 +39,19 @@ namespace ImporterWrapper
         BACKUP_SOFTWARE_TRUBLE
     }
 
+    /// <summary>Errors the engines meet while writing.</summary>
+    internal static class WriteErrors
+    {
+        private const int ERROR_HANDLE_DISK_FULL = 39, ERROR_DISK_FULL = 112;
+
+        /// <summary>True when the destination disk is full.</summary>
+        public static bool IsDiskFull(Exception e)
+        {
+            int code = e.HResult & 0xFFFF;
+            return e is System.IO.IOException && (code == ERROR_DISK_FULL || code == ERROR_HANDLE_DISK_FULL);
+        }
+    }
+
     /// <summary>A file an engine has copied: where it went and its times.</summary>
     public class CopyFileInfo
     {

@@ -581,7 +581,6 @@ namespace ImporterWrapper
         /// <summary>The error the window is told for what stopped the copy.</summary>
         private static ERRORTYPE ErrorOf(Exception e, string root, List<string> files)
         {
-            int code = e.HResult & 0xFFFF;
             if (!Directory.Exists(root))
             {
                 return ERRORTYPE.HARDWARE_TROUBLE;
@@ -590,7 +589,7 @@ namespace ImporterWrapper
             {
                 return ERRORTYPE.ERROR_LONGFILENAME;
             }
-            if (e is IOException && (code == 112 || code == 39))
+            if (WriteErrors.IsDiskFull(e))
             {
                 return ERRORTYPE.ERROR_NOSPACE;
             }

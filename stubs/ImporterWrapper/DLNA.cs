@@ -502,7 +502,7 @@ namespace ImporterWrapper
                     Report(UPDATEINFOTYPE.PASS_NAS_READ_ONLY, num);
                     return;
                 }
-                catch (IOException e) when ((e.HResult & 0xFFFF) == 112 || (e.HResult & 0xFFFF) == 39)
+                catch (IOException e) when (WriteErrors.IsDiskFull(e))
                 {
                     Report(UPDATEINFOTYPE.PASS_DOWNLOAD_DISKFULL, num);
                     return;

@@ -419,9 +419,8 @@ namespace ImporterWrapper
         /// </summary>
         private static discEventCode ErrorCode(Exception ex, bool disc)
         {
-            int code = ex.HResult & 0xFFFF;
             if (ex is PathTooLongException) return discEventCode.DISC_NTY_DEST_SIZE_ZERO;
-            if (code == 112 || code == 39) return discEventCode.DISC_NTY_DISKSPACE_FULL;
+            if (WriteErrors.IsDiskFull(ex)) return discEventCode.DISC_NTY_DISKSPACE_FULL;
             if (!disc) return discEventCode.DISC_NTY_READ_WRITE_ERROR;
             if (ex is UnauthorizedAccessException) return discEventCode.DISC_NTY_NAS_READ_ONLY;
             if (ex is DirectoryNotFoundException || ex is DriveNotFoundException) return discEventCode.DISC_NTY_DESTINATION_LOST;

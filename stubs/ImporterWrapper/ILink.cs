@@ -352,8 +352,7 @@ namespace ImporterWrapper
             {
                 return ERROR_DESTINATION_LOST;
             }
-            int win32Error = e.HResult & 0xFFFF;
-            return win32Error == 112 || win32Error == 39 ? ERROR_DISK_FULL : ERROR_UNKNOWN;
+            return WriteErrors.IsDiskFull(e) ? ERROR_DISK_FULL : ERROR_UNKNOWN;
         }
 
         /// <summary>
