@@ -605,7 +605,7 @@ namespace ImporterWrapper
         }
 
         /// <summary>name in folder, or name(1), name(2)... when that file exists.</summary>
-        private static string FreeName(string folder, string name)
+        internal static string FreeName(string folder, string name)
         {
             string path = Path.Combine(folder, name);
             for (int n = 1; File.Exists(path); n++)

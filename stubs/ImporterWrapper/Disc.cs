@@ -358,11 +358,7 @@ namespace ImporterWrapper
                     }
                 }
                 string name = Path.GetFileName(source), thumb = i < videoCount ? "" : source;
-                string dest = Path.Combine(destPath, name);
-                for (int n = 1; File.Exists(dest); n++)
-                {
-                    dest = Path.Combine(destPath, Path.GetFileNameWithoutExtension(name) + "(" + n + ")" + Path.GetExtension(name));
-                }
+                string dest = CIDCFImporterWrapper.FreeName(destPath, name);
                 try
                 {
                     using (FileStream input = new FileStream(source, FileMode.Open, FileAccess.Read, FileShare.Read))
