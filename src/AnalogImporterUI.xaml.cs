@@ -2187,6 +2187,7 @@ namespace Importer
             Activate();
             // Exception Output
             Util.WriteExceptionInfo("MES-19");
+            isCapturingComplete = false;
             OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_FULLDISK_IMPORTING, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             StopCaptureState();
             isCanStartCapture = true;

@@ -1,8 +1,9 @@
 // Stand-in for the maker's ImporterWrapper assembly: the memory-card engine. See README, "Stubs".
 // A card is a drive of this PC that holds a DCIM folder. Its photos and movies are copied with System.IO
 // on a worker thread, and the windows are told through IDCFCallback. The files imported before are listed,
-// one path a line relative to the card's root, in IMPORTED.TXT at the card's root. A camera given by a
-// device id (WIA) has no stand-in device: it is reported as no drive.
+// one path a line relative to the card's root, in IMPORTED.TXT at the card's root (an optical drive's
+// record is kept on this PC, see RecordPath). A camera given by a device id (WIA) has no stand-in
+// device: it is reported as no drive.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -116,12 +117,35 @@ namespace ImporterWrapper
             return drive != null && Regex.IsMatch(drive, "^[a-zA-Z]:\\\\*$") ? drive.Substring(0, 1).ToUpperInvariant() + ":\\" : null;
         }
 
+        /// <summary>
+        /// Where a drive's record is kept: at its root, or, for an optical drive, which cannot be written, in
+        /// this PC's local application data under Importer\Records, one file per volume named by its label and
+        /// total size.
+        /// </summary>
+        private static string RecordPath(string root)
+        {
+            try
+            {
+                DriveInfo volume = new DriveInfo(root);
+                if (volume.DriveType == DriveType.CDRom)
+                {
+                    string name = volume.VolumeLabel + "_" + volume.TotalSize + ".txt";
+                    name = string.Concat(name.Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c));
+                    return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Importer", "Records", name);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return Path.Combine(root, RecordName);
+        }
+
         public static HashSet<string> ReadRecord(string root)
         {
             HashSet<string> record = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             try
             {
-                string path = Path.Combine(root, RecordName);
+                string path = RecordPath(root);
                 if (File.Exists(path))
                 {
                     record.UnionWith(File.ReadAllLines(path));
@@ -143,7 +167,9 @@ namespace ImporterWrapper
             }
             try
             {
-                File.AppendAllLines(Path.Combine(root, RecordName), lines);
+                string path = RecordPath(root);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.AppendAllLines(path, lines);
             }
             catch (Exception)
             {

@@ -2,7 +2,8 @@
 // formats is not rebuilt: the stand-in works on the drive's files with System.IO. A content is one video
 // file in the drive's known video folders, photos are the photo files under DCIM, the preview keeps only a
 // play position that moves with time (nothing is drawn), and an import copies files on a worker thread.
-// The photos it has imported are kept in the memory-card engine's record on the drive (DCFFiles).
+// The photos it has imported are kept in the memory-card engine's record (DCFFiles): on the drive, or on
+// this PC for an optical drive.
 // See README, "Stubs".
 using System;
 using System.Collections;
@@ -221,20 +222,29 @@ namespace ImporterWrapper
             value = "";
             if (index < 0 || index >= list.Count) return;
             DiscContent content = list[index];
-            FileInfo file = new FileInfo(content.Path);
-            switch (flag)
+            // A content on a medium taken out since it was listed can no longer be read: it is answered empty.
+            try
             {
-                case SubTitle: value = file.Name; break;
-                case DvdVideoTitle: value = content.Title.ToString(); break;
-                case DvdVideoChapter: value = content.Chapter.ToString(); break;
-                case Size: value = file.Length.ToString(); break;
-                case Duration:
-                    if (content.Duration == -2) content.Duration = ReadDuration(content.Path);
-                    value = content.Duration.ToString();
-                    break;
-                case CreatedDateTime: value = file.LastWriteTime.ToString("yyyy/MM/dd HH:mm:ss"); break;
-                case ContentInTimes: value = "0"; break;
-                case CoverArt: value = content.Cover; break;
+                FileInfo file = new FileInfo(content.Path);
+                if (!file.Exists) return;
+                switch (flag)
+                {
+                    case SubTitle: value = file.Name; break;
+                    case DvdVideoTitle: value = content.Title.ToString(); break;
+                    case DvdVideoChapter: value = content.Chapter.ToString(); break;
+                    case Size: value = file.Length.ToString(); break;
+                    case Duration:
+                        if (content.Duration == -2) content.Duration = ReadDuration(content.Path);
+                        value = content.Duration.ToString();
+                        break;
+                    case CreatedDateTime: value = file.LastWriteTime.ToString("yyyy/MM/dd HH:mm:ss"); break;
+                    case ContentInTimes: value = "0"; break;
+                    case CoverArt: value = content.Cover; break;
+                }
+            }
+            catch (Exception)
+            {
+                value = "";
             }
         }
 
@@ -521,16 +531,12 @@ namespace ImporterWrapper
         /// <summary>The first or last 90 kHz clock in the data: a pack SCR (program stream) or a PCR base (transport stream).</summary>
         private static long Clock(byte[] b, bool ts, bool first)
         {
+            if (ts) return PcrClock(b, first);
             long found = -1;
             for (int i = 0; i + 11 < b.Length; i++)
             {
                 long clock = -1;
-                if (ts && b[i] == 0x47 && (i + 188 >= b.Length || b[i + 188] == 0x47 || i + 192 < b.Length && b[i + 192] == 0x47)
-                    && (b[i + 3] & 0x20) != 0 && b[i + 4] >= 7 && (b[i + 5] & 0x10) != 0)
-                {
-                    clock = ((long)b[i + 6] << 25) | ((long)b[i + 7] << 17) | ((long)b[i + 8] << 9) | ((long)b[i + 9] << 1) | ((long)b[i + 10] >> 7);
-                }
-                else if (!ts && b[i] == 0 && b[i + 1] == 0 && b[i + 2] == 1 && b[i + 3] == 0xBA && (b[i + 4] & 0xC0) == 0x40)
+                if (b[i] == 0 && b[i + 1] == 0 && b[i + 2] == 1 && b[i + 3] == 0xBA && (b[i + 4] & 0xC0) == 0x40)
                 {
                     clock = ((long)(b[i + 4] & 0x38) << 27) | ((long)(b[i + 4] & 0x03) << 28) | ((long)b[i + 5] << 20)
                         | ((long)(b[i + 6] & 0xF8) << 12) | ((long)(b[i + 6] & 0x03) << 13) | ((long)b[i + 7] << 5) | ((long)b[i + 8] >> 3);
@@ -542,6 +548,32 @@ namespace ImporterWrapper
                 }
             }
             return found;
+        }
+
+        /// <summary>
+        /// The first or last PCR base of a transport stream. The packets are 188 bytes, or 192 with a 4-byte
+        /// header before the sync byte: the stride and offset are those where 0x47 repeats. A PCR is read
+        /// only from a packet whose adaptation field says that one is there.
+        /// </summary>
+        private static long PcrClock(byte[] b, bool first)
+        {
+            foreach (int stride in new[] { 188, 192 })
+            {
+                for (int start = 0; start < stride && start < b.Length; start++)
+                {
+                    int packets = Math.Min(8, (b.Length - start - 1) / stride + 1);
+                    if (Enumerable.Range(0, packets).Any(k => b[start + k * stride] != 0x47)) continue;
+                    long found = -1;
+                    for (int p = start; p + 11 < b.Length; p += stride)
+                    {
+                        if (b[p] != 0x47 || (b[p + 3] & 0x20) == 0 || b[p + 4] < 7 || (b[p + 5] & 0x10) == 0) continue;
+                        found = ((long)b[p + 6] << 25) | ((long)b[p + 7] << 17) | ((long)b[p + 8] << 9) | ((long)b[p + 9] << 1) | ((long)b[p + 10] >> 7);
+                        if (first) break;
+                    }
+                    return found;
+                }
+            }
+            return -1;
         }
 
         private static long Mp4Duration(FileStream stream)

@@ -236,7 +236,18 @@ namespace OnimushaUICommon
     public static class ImporterStartupor
     {
         public static ImporterStarupOperator ImporterOperator { get; set; }
-        public static bool IsImporting { get; set; }
+
+        /// <summary>True while the named event "VCImporter" is set: the program sets it when copying
+        /// starts (Util.WriteStartImportInfo) and resets it when the progress window ends.</summary>
+        public static bool IsImporting
+        {
+            get
+            {
+                if (!System.Threading.EventWaitHandle.TryOpenExisting("VCImporter", out var importing))
+                    return false;
+                using (importing) return importing.WaitOne(0);
+            }
+        }
     }
 
     /// <summary>One imported file, for the hand-off to the browser.</summary>
