@@ -809,7 +809,6 @@ namespace Importer
         {
             // A WinForms text box serves as the owner control that ShowHelp requires.
             System.Windows.Forms.TextBox textBoxFoucs = new System.Windows.Forms.TextBox();
-            btnHelp.Content = textBoxFoucs;
 
             try
             {
@@ -1351,11 +1350,21 @@ namespace Importer
 
                 Point p = borderPlayerWindow.TranslatePoint(new Point(0, 0), (UIElement)this.Parent);
 
-                // A fresh preview host replaces the previous one for each capture.
+                // A fresh preview host replaces the previous one for each capture. The previous
+                // one is disposed, and the new one takes the volume callback and the current
+                // volume and mute.
                 CPreviewHwndHost previewHost = new CPreviewHwndHost((int)p.X, (int)p.Y, ww, hh);
                 borderPlayerWindow.Child = previewHost;
                 previewHost.SetManagedClass(analogDeviceImporter);
                 previewHost.SetWindowToHandler();
+                previewHost.SetVolumnCallback(this);
+                previewHost.pVolumeControl.SetVolume((int)sliderVolumeSize.Value);
+                previewHost.pVolumeControl.SetMute(m_Muting == 1);
+                if (host != null)
+                {
+                    host.Dispose();
+                }
+                host = previewHost;
 
                 // The device is acquired before the input, quality and file path are set.
                 analogDeviceImporter.SetFlags(powerStatus.powerStatus_Acquire);
@@ -1834,12 +1843,12 @@ namespace Importer
                 return;
             }
             int capturingTime = 0;
-            // A non-numeric text leaves capturingTime at 0, which also falls below the minimum of
-            // 1 and triggers the reset.
+            // A non-numeric text, or one too long for an int, leaves capturingTime at 0, which
+            // also falls below the minimum of 1 and triggers the reset.
             bool IsNumberic = IsNumeric(txtSetCapturingTime.Text);
             if (IsNumberic)
             {
-                capturingTime = int.Parse(txtSetCapturingTime.Text);
+                int.TryParse(txtSetCapturingTime.Text, out capturingTime);
             }
             
             if (capturingTime > MAX_CAPTURE_TIME || capturingTime < MIN_CAPTURE_TIME || !IsNumberic)
@@ -1864,11 +1873,9 @@ namespace Importer
             {
                 for (int i = 0; i < number.Length; i++)
                 {
-                    // char.IsNumber also accepts digits from other scripts. The code-point bound
-                    // of 225 rejects those, so int.Parse only sees characters at or below it.
-                    if (!char.IsNumber(number, i)
-                        || number[i] > 225
-                        )
+                    // Only the plain digits '0' to '9' pass, so int.Parse never sees a
+                    // superscript, fraction or other-script digit.
+                    if (number[i] < '0' || number[i] > '9')
                     {
                         return false;
                     }
@@ -2414,11 +2421,10 @@ namespace Importer
         private void btnHelpGetFocusOnCommand(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.TextBox textBoxFoucs = new System.Windows.Forms.TextBox();
-            btnHelp.Content = textBoxFoucs;
 
             string helpPath = System.AppDomain.CurrentDomain.BaseDirectory;
 
-            if (!File.Exists(helpPath + HELP_NAME))
+            if (!File.Exists(helpPath + HELP_NAME + ".htm"))
             {
                 return;
             }
@@ -2427,7 +2433,7 @@ namespace Importer
             {
                 System.Windows.Forms.HelpNavigator helpNavigator = System.Windows.Forms.HelpNavigator.TopicId;
 
-                System.Windows.Forms.Help.ShowHelp(textBoxFoucs, helpPath + HELP_NAME, helpNavigator, AnalogImporterUI.HELP_ID);
+                System.Windows.Forms.Help.ShowHelp(textBoxFoucs, helpPath + HELP_NAME + ".htm", helpNavigator, AnalogImporterUI.HELP_ID);
 
             }
             catch
@@ -2498,12 +2504,14 @@ namespace Importer
         /// <returns></returns>
         private int GetCharWidth(string text)
         {
-            System.Windows.Forms.Control control = new System.Windows.Forms.Control();
-            System.Drawing.Graphics graphics = control.CreateGraphics();
+            using (System.Windows.Forms.Control control = new System.Windows.Forms.Control())
+            using (System.Drawing.Graphics graphics = control.CreateGraphics())
             // The font size is cut to a whole number, so measured widths can differ slightly from
             // what the combo box renders.
-            System.Drawing.Font f = new System.Drawing.Font(cboDestinationFolder.FontFamily.Source, (float)(int)cboDestinationFolder.FontSize);
-            return (int)graphics.MeasureString(text, f).Width;
+            using (System.Drawing.Font f = new System.Drawing.Font(cboDestinationFolder.FontFamily.Source, (float)(int)cboDestinationFolder.FontSize))
+            {
+                return (int)graphics.MeasureString(text, f).Width;
+            }
         }
         #endregion Character number within the scope of width
 

@@ -308,11 +308,12 @@ namespace Importer
         /// </summary>
         private int GetCharWidth(string text)
         {
-            System.Windows.Forms.Control w_Control = new System.Windows.Forms.Control();
-            System.Drawing.Graphics w_Graphics = w_Control.CreateGraphics();
-            System.Drawing.Font w_Font = new System.Drawing.Font(this.cboDestinationFolder.FontFamily.Source, (float)(int)this.cboDestinationFolder.FontSize);
-
-            return (int)w_Graphics.MeasureString(text, w_Font).Width;
+            using (System.Windows.Forms.Control w_Control = new System.Windows.Forms.Control())
+            using (System.Drawing.Graphics w_Graphics = w_Control.CreateGraphics())
+            using (System.Drawing.Font w_Font = new System.Drawing.Font(this.cboDestinationFolder.FontFamily.Source, (float)(int)this.cboDestinationFolder.FontSize))
+            {
+                return (int)w_Graphics.MeasureString(text, w_Font).Width;
+            }
         }
         #region public function
         public IlinkImporterUI()
@@ -875,13 +876,12 @@ namespace Importer
 
         #region btnFunction garrison function
         /// <summary>
-        /// A WinForms TextBox is placed in the button, so Help.ShowHelp has a Control to own the
-        /// help window. Errors are ignored.
+        /// A WinForms TextBox gives Help.ShowHelp a Control to own the help window. Errors are
+        /// ignored.
         /// </summary>
         private void btnHelp_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.TextBox textBox = new System.Windows.Forms.TextBox();
-            this.btnHelp.Content = textBox;
             
             try
             {
@@ -1418,8 +1418,8 @@ namespace Importer
         }
 
         /// <summary>
-        /// char.IsNumber also accepts other digit forms, such as full-width digits. Codes above 225
-        /// are rejected so that only plain digits reach int.Parse.
+        /// Only the plain digits '0' to '9' are accepted, so a superscript, fraction or other
+        /// digit form never reaches int.Parse.
         /// </summary>
         private bool IsNumeric(string number)
         {
@@ -1427,7 +1427,7 @@ namespace Importer
             {
                 for (int i = 0; i < number.Length; i++)
                 {
-                    if (!char.IsNumber(number, i) || number[i] > 225)
+                    if (number[i] < '0' || number[i] > '9')
                     {
                         return false;
                     }
@@ -1791,8 +1791,9 @@ namespace Importer
                 newFolderName2=newFolderName2.Trim();
 
                 //if this path is not exiting
-                DriveInfo driveInfo = new DriveInfo(destFolder);
-                if (false == driveInfo.IsReady)
+                // A UNC path has no drive for DriveInfo, so there only its existence is checked.
+                bool isReady = DiskInfoManager.IsUNCPath(destFolder) ? DiskInfoManager.PathExists(destFolder) : new DriveInfo(destFolder).IsReady;
+                if (false == isReady)
                 {
                     this.Activate();
                     OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_CREATE_FOLDER, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -2135,17 +2136,16 @@ namespace Importer
         private void btnHelpGetFocusOnCommand(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.TextBox textBox = new System.Windows.Forms.TextBox();
-            this.btnHelp.Content = textBox;
 
             string appPath = AppDomain.CurrentDomain.BaseDirectory;
-            if (!File.Exists(appPath + HELP_NAME))
+            if (!File.Exists(appPath + HELP_NAME + ".htm"))
             {
                 return;
             }
             try
             {
                 System.Windows.Forms.HelpNavigator navigator = System.Windows.Forms.HelpNavigator.TopicId;
-                System.Windows.Forms.Help.ShowHelp(textBox, appPath + HELP_NAME, navigator, HELP_ID);
+                System.Windows.Forms.Help.ShowHelp(textBox, appPath + HELP_NAME + ".htm", navigator, HELP_ID);
             }
             catch
             {
@@ -2372,10 +2372,10 @@ namespace Importer
                     this.isDeviceStateOn = false;
                     NotifyDeviceStateChanged(state);
                     break;
-                // Power-program closes the window through its own dispatcher path. That path saves
-                // settings before closing.
+                // Power-program goes to the UI case, which stops a running capture before closing,
+                // since OnClosing refuses to close during a capture. OnClosing saves the settings.
                 case POWER_PROGRAM:
-                    this.IlinkUpdatePowerProgram();                    
+                    NotifyDeviceStateChanged(state);
                     break;
                                         
                 case STREAM_START:   //for creating dit
