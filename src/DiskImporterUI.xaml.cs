@@ -1174,8 +1174,8 @@ dontImportTwice = "0";
                     break;
                 case dvdDiscType.BDMV_DISC:
                     // A BDMV disc is treated as BDJ only when a BDJ description is found on it. If
-                    // the parser cannot start, handling falls back to normal, but the BDJ playback
-                    // handler is still created.
+                    // the parser cannot start, handling falls back to normal, with the normal
+                    // playback handler.
                     if (BDJDataCollection.BDJXmlParser.IsExist(m_StrSelectComboItem))                    	
                     {
                         bdType = DiscType.BDJava;
@@ -1202,7 +1202,7 @@ dontImportTwice = "0";
                     bdjparser.SetInnerImageList(imageItems);
                     bdjparser.UpdatePlayUnits();
                 }
-                playDispatcher = new BDJPlayDispatcher(this);
+                playDispatcher = (bdType == DiscType.BDJava) ? (IPlayDispatcher)new BDJPlayDispatcher(this) : new NormalPlayDispatcher(this);
             }
             else
             {
@@ -1332,8 +1332,9 @@ dontImportTwice = "0";
                 m_ComboBoxCurrentIndex = cboDestinationFolder.SelectedIndex;
             }
 
-            // Whatever the selection, the free-space bar and the default new folder name are
-            // refreshed for the chosen path.
+            // Whatever the selection, the free-space bar and the new folder name are refreshed for
+            // the chosen path; the name is the import XML's folder name when it gives one, else the
+            // default.
             String destinationDrivePath = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Path;
             //Automatic　送り先空き容量取得
             String freeDiskSizeText = DiskInfoGetter.GetDiskAvailableFreeSpaceEx(destinationDrivePath);
@@ -1346,7 +1347,8 @@ dontImportTwice = "0";
             pbarDiskSpace.Minimum = 0;
             pbarDiskSpace.Value = driveAllSize - freeSize;
             this.txtDiskSpace.Text = string.Format(stringLoader.GetString(DISK_FREE_SPACE), freeDiskSizeText);
-            txtNewFolderName.Text = FolderCreator.BuildFolderName(destinationDrivePath);
+            txtNewFolderName.Text = (ImportXmlParser.Parser != null && !string.IsNullOrEmpty(ImportXmlParser.Parser.FolderName))
+                ? ImportXmlParser.Parser.FolderName : FolderCreator.BuildFolderName(destinationDrivePath);
 
             // When started from PMB, destinations shallower than PMB_FOLDER_MIN_LEBEL (3) must get
             // a new subfolder, so the check box is forced on.
@@ -1950,6 +1952,7 @@ dontImportTwice = "0";
                 }
                 else  //取り込みが完了しなかった場合です。
                 {
+                    dcf.UnInitDCFFinder();
 
                     deviceDetectTimer.Start();
                     discImporter.AttacheObserver(this);
@@ -3376,7 +3379,10 @@ if (ImportXmlParser.Parser == null)
                 }
                 else
                 {
-                    m_FileNameList.Clear();
+                    lock (m_FileNameList)
+                    {
+                        m_FileNameList.Clear();
+                    }
                     UpdateGetListComplete();
                     SelectImageListIndex();
                 }
@@ -3550,9 +3556,8 @@ if (ImportXmlParser.Parser == null)
             image.Size = longValue;
             image.Duration = m_strDuration;
             image.Date = m_strCreateDate;
-            // inTimesStr is only filled on the BDJ branch, so here it is always null and the
-            // item's InTimes stays empty.
-            image.InTimes = inTimesStr;
+            // The in-time offset is the one the worker fetched into m_strTimes for this item.
+            image.InTimes = m_strTimes;
 
             BitmapImage bmp = new BitmapImage();
             if (string.IsNullOrEmpty(m_strImagePath) || m_strImagePath == "")
@@ -3604,8 +3609,8 @@ if (ImportXmlParser.Parser == null)
         Dispatcher.BeginInvoke(DispatcherPriority.Send, new UpdateImage(cllUpdateVideoImage), iProgress);
     }
     /// <summary>
-    /// This replaces the cover image of the item at iProgress. That number is used directly as a
-    /// list position, so it assumes items were added in device order without gaps.
+    /// This replaces the cover image of the item whose device index is iProgress. Merged or
+    /// skipped items leave gaps, so the number is not used as a list position.
     /// </summary>
     private void cllUpdateVideoImage(int iProgress)
     {
@@ -3624,7 +3629,11 @@ if (ImportXmlParser.Parser == null)
 
             }
             images.EndInit();
-            imageItems1[iProgress].Images = images;
+            foreach (BDJDataCollection.ImageItem item in imageItems1)
+            {
+                if (item.CurrentIndex == iProgress)
+                    item.Images = images;
+            }
         }
         catch (System.Exception) { }
     }

@@ -187,7 +187,7 @@ namespace Importer
                                 bitmap.BeginInit();
                                 imgCurrentThumbnailImage.Visibility = Visibility.Visible;
                                 imgFailedThumbnailImage.Visibility = Visibility.Collapsed;
-                                bitmap.UriSource = new System.Uri("pack://application:,,/icons/icon-thumb-failed-m.png");
+                                bitmap.UriSource = new System.Uri("pack://application:,,,/icons/icon-thumb-failed-m.png");
                                 bitmap.EndInit();
                                 imgCurrentThumbnailImage.Source = bitmap;
                             }
@@ -386,8 +386,8 @@ namespace Importer
 
         private int GetCharWidth(string text)
         {
-            // A new Control and Graphics are created for every measurement, and GetMovieName may
-            // call this once per character.
+            // A new Control and Graphics are created, and released, for every measurement, and
+            // GetMovieName may call this once per character.
             System.Windows.Forms.Control cControl = new WForm.Control();
             System.Drawing.Graphics g = cControl.CreateGraphics();
 
@@ -396,6 +396,9 @@ namespace Importer
             System.Drawing.Font fFont = new System.Drawing.Font(txtImportingProgressDescription.FontFamily.Source, (float)(int)txtImportingProgressDescription.FontSize);
 
             int charWidth = (int)(g.MeasureString(text, fFont).Width);
+            fFont.Dispose();
+            g.Dispose();
+            cControl.Dispose();
 
             return charWidth;
         }
@@ -448,6 +451,16 @@ namespace Importer
                     break;
 
                 case OnimushaModule.HDD:
+                    // The drive poll and the remaining-time throttle end with the window, so no
+                    // tick starts a check or calls back into it once it is closed.
+                    if (bTimer != null)
+                    {
+                        bTimer.Close();
+                    }
+                    if (DeviceDetectTimer != null)
+                    {
+                        DeviceDetectTimer.Close();
+                    }
                     break;
 
                 case OnimushaModule.iLINK:
@@ -1502,7 +1515,7 @@ namespace Importer
                         bitmap.BeginInit();
                         imgCurrentThumbnailImage.Visibility = Visibility.Visible;
                         imgFailedThumbnailImage.Visibility = Visibility.Collapsed;
-                        bitmap.UriSource = new System.Uri("pack://application:,,/icons/icon-thumb-failed-m.png");
+                        bitmap.UriSource = new System.Uri("pack://application:,,,/icons/icon-thumb-failed-m.png");
                         bitmap.EndInit();
                         imgCurrentThumbnailImage.Source = bitmap;
                         #endregion
@@ -2052,7 +2065,7 @@ namespace Importer
                     bitmap.BeginInit();
                     imgCurrentThumbnailImage.Visibility = Visibility.Visible;
                     imgFailedThumbnailImage.Visibility = Visibility.Collapsed;
-                    bitmap.UriSource = new System.Uri("pack://application:,,/icons/icon-thumb-failed-m.png");
+                    bitmap.UriSource = new System.Uri("pack://application:,,,/icons/icon-thumb-failed-m.png");
                     bitmap.EndInit();
                     imgCurrentThumbnailImage.Source = bitmap;
 
@@ -2156,7 +2169,7 @@ namespace Importer
                     bitmap.BeginInit();
                     imgCurrentThumbnailImage.Visibility = Visibility.Visible;
                     imgFailedThumbnailImage.Visibility = Visibility.Collapsed;
-                    bitmap.UriSource = new System.Uri("pack://application:,,/icons/icon-thumb-failed-m.png");
+                    bitmap.UriSource = new System.Uri("pack://application:,,,/icons/icon-thumb-failed-m.png");
                     bitmap.EndInit();
                     imgCurrentThumbnailImage.Source = bitmap;
                 }

@@ -100,7 +100,7 @@ namespace Importer
             // sample data
             BitmapImage imageUri = new BitmapImage();
             imageUri.BeginInit();
-            imageUri.UriSource = new Uri("pack://application:,,/icons/dragon.jpg");
+            imageUri.UriSource = new Uri("pack://application:,,,/icons/dragon.jpg");
             // EndInit loads the image; an invalid pack URI fails at this point.
             imageUri.EndInit(); 
             Add(new LoadDiskImportingInfo(6, "555", "66", "88", imageUri));
@@ -196,6 +196,7 @@ namespace Importer
             {
                 _CurrentImageNum = value;
                 NotifyPropertyChanged("CurrentImageNum");
+                NotifyPropertyChanged("FrameNum");
             }
         }
         /// <summary>
@@ -208,6 +209,7 @@ namespace Importer
             {
                 _TotalImageNum = value;
                 NotifyPropertyChanged("TotalImageNum");
+                NotifyPropertyChanged("FrameNum");
             }
         }
         /// <summary>
@@ -215,8 +217,8 @@ namespace Importer
         /// </summary>
         public String FrameNum
         {
-            // Computed only and never raises a change notification, so a binding does not refresh
-            // when CurrentImageNum or TotalImageNum changes. Values "3" and "10" give "3/10".
+            // Computed only; the CurrentImageNum and TotalImageNum setters raise its change
+            // notification. Values "3" and "10" give "3/10".
             get { return _CurrentImageNum + "/" + _TotalImageNum; }
         }
         #endregion
