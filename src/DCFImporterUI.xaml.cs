@@ -217,7 +217,7 @@ namespace Importer
                          this.ShowDialog();
                          return;
                      }
-                     if (CheckRightsTOFolder(strDestinationFolder) == false)//access denied
+                     if (DiskInfoManager.PathExists(strDestinationFolder) && CheckRightsTOFolder(strDestinationFolder) == false)//access denied
                      {
                          OnimushaUICommon.MessageBox.Show(stringLoader.GetString("IMP_MES_CANNOT_WRITE"), stringLoader.GetString("IMP-ENT-02_RES_3_1"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                          return;
@@ -248,10 +248,7 @@ namespace Importer
                     {
                         if (MessageBoxResult.Yes == OnimushaUICommon.MessageBox.Show(stringLoader.GetString("IMP_MES_NOT_EXIST_FOLDER"), stringLoader.GetString("IMP-ENT-02_RES_3_1"), MessageBoxButton.YesNo, MessageBoxImage.Exclamation))
                         {
-                            // strNewFolderPath is only set by btnStartCopyContents_Click, so on
-                            // this autoplay path it may hold an earlier value or null, and any
-                            // error ends in the outer catch.
-                            string needCreatedParentPath = strNewFolderPath;
+                            string needCreatedParentPath = strDestinationFolder;
                             try
                             {
                                 // Walks up from the missing path until the parent exists, leaving
@@ -271,7 +268,7 @@ namespace Importer
                             catch (Exception e)
                             {
                             }
-                            resInfo = FolderCreator.CreateFolder(strNewFolderPath);
+                            resInfo = FolderCreator.CreateFolder(strDestinationFolder);
 
                             if (resInfo != ResultInfo.SUCCESS && resInfo != ResultInfo.EXISTED)
                             {
@@ -421,6 +418,7 @@ namespace Importer
                  }
                 catch (Exception e)
                 {
+                    OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_UNKNOWN_ERROR, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
             }
         }
@@ -1306,6 +1304,7 @@ namespace Importer
             }
             catch
             {
+                OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_UNKNOWN_ERROR, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -1817,12 +1816,14 @@ namespace Importer
 
 		private int GetCharWidth(string text)
 		{
-			System.Windows.Forms.Control con = new System.Windows.Forms.Control();
-			System.Drawing.Graphics gr = con.CreateGraphics();
+			using (System.Windows.Forms.Control con = new System.Windows.Forms.Control())
+			using (System.Drawing.Graphics gr = con.CreateGraphics())
 			// The font size is cast to int, so fractional WPF sizes are rounded down and widths
 			// come out a little smaller.
-			System.Drawing.Font fon = new System.Drawing.Font(this.cboDestinationFolder.FontFamily.Source, (int)this.cboDestinationFolder.FontSize);
-			return (int)gr.MeasureString(text, fon).Width;
+			using (System.Drawing.Font fon = new System.Drawing.Font(this.cboDestinationFolder.FontFamily.Source, (int)this.cboDestinationFolder.FontSize))
+			{
+				return (int)gr.MeasureString(text, fon).Width;
+			}
 		}
 		#endregion
 

@@ -160,9 +160,8 @@ namespace Importer
 					if (DCFImportingProgressUI.writeLock != null)
 					{
 						// Reader lock pairs with the writer lock in ReleaseResource, so the
-						// thumbnail cannot be read while the importer is being uninitialised. An
-						// exception before the release below leaves the lock held, because the
-						// catch does not release it.
+						// thumbnail cannot be read while the importer is being uninitialised. If an
+						// exception comes before the release below, the catch releases the lock.
 						DCFImportingProgressUI.writeLock.AcquireReaderLock(-1);
 					}
 
@@ -215,7 +214,7 @@ namespace Importer
 							this.imgBorder.BorderBrush = (Brush)converter.ConvertFromString("#FFBFBFBF");
 							this.imgBorder.Background = (Brush)converter.ConvertFromString("#FFBFBFBF");
 							bmpImage.BeginInit();
-							bmpImage.UriSource = new Uri("pack://application:,,/icons/icon-thumb-failed-m.png");
+							bmpImage.UriSource = new Uri("pack://application:,,,/icons/icon-thumb-failed-m.png");
 							bmpImage.EndInit();
 
 							this.importingInfo.CurrentThumbnailImage = bmpImage;
@@ -235,6 +234,10 @@ namespace Importer
 			}
 			catch
 			{
+				if (DCFImportingProgressUI.writeLock != null && DCFImportingProgressUI.writeLock.IsReaderLockHeld)
+				{
+					DCFImportingProgressUI.writeLock.ReleaseReaderLock();
+				}
 			}
 		}
 
@@ -304,12 +307,14 @@ namespace Importer
 		/// <returns>System.Int32</returns>
 		private int GetCharWidth(string text)
 		{
-			System.Windows.Forms.Control control = new System.Windows.Forms.Control();
-			System.Drawing.Graphics graphics = control.CreateGraphics();
+			using (System.Windows.Forms.Control control = new System.Windows.Forms.Control())
+			using (System.Drawing.Graphics graphics = control.CreateGraphics())
 			// The WPF font size is truncated to a whole number before use, so the width measured
 			// here can differ a little from the width drawn.
-			System.Drawing.Font font = new System.Drawing.Font(this.txtImportingProgressPresentation.FontFamily.Source, (float)(int)this.txtImportingProgressPresentation.FontSize);
-			return (int)graphics.MeasureString(text, font).Width;
+			using (System.Drawing.Font font = new System.Drawing.Font(this.txtImportingProgressPresentation.FontFamily.Source, (float)(int)this.txtImportingProgressPresentation.FontSize))
+			{
+				return (int)graphics.MeasureString(text, font).Width;
+			}
 		}
 		#endregion
 
@@ -595,6 +600,12 @@ namespace Importer
 						// Clears the exit latch so that later exit requests are handled again.
 						outHandle.Reset();
 						this.importer.PauseCopyContents(false);
+						// A finish that arrived while paused runs now, as in the branch below.
+						if (this.copeFinishedNotify)
+						{
+							this.defaultFlag = OutFlag.COPYFINISH;
+							DialogReturn();
+						}
 						ret = false;
 					}
 				}
@@ -726,7 +737,7 @@ namespace Importer
 								fileInfo.ImportDirPath = fLink.DirectoryName;
 								fileInfo.Tittle = "";
 								fileInfo.DateTimeCreated = fLink.CreationTime;
-								fileInfo.DateTimeModified = fLink.CreationTime;
+								fileInfo.DateTimeModified = fLink.LastWriteTime;
 								if (copyFileInfo.fileCreateTime != null)
 								{
 									// A source timestamp is taken to be UTC and converted to local

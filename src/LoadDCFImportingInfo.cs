@@ -108,7 +108,7 @@ namespace Importer
             // BeginInit/EndInit bracket the UriSource assignment; the image loads from the pack
             // URI when EndInit runs, and throws there if the resource is not found.
             bitmap.BeginInit();
-            bitmap.UriSource = new Uri("pack://application:,,/icons/dragon.jpg");
+            bitmap.UriSource = new Uri("pack://application:,,,/icons/dragon.jpg");
             bitmap.EndInit();
 
             this.Add(new LoadDCFImportingInfo("555", "66", "88", bitmap));

@@ -87,6 +87,7 @@ namespace Importer
 					= System.Drawing.SystemIcons.Warning.ToBitmap();
 				System.Windows.Media.Imaging.BitmapImage warningSystemIconsImage
 					= FolderSelector.ExtractIcons.GetBitmap(warningSystemIcons);
+				warningSystemIcons.Dispose();
 
 				imgWarining.Source = warningSystemIconsImage;
 
