@@ -62,22 +62,20 @@ namespace Importer
                 string strFile = strPath + VerFile;
                 if (File.Exists(strFile) == true)
                 {
-                    System.IO.FileStream stm = new System.IO.FileStream(strFile, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                    StreamReader sr = new StreamReader(stm, System.Text.Encoding.Default);
-
-                    string record = null;
-                    while ((record = sr.ReadLine()) != null)
+                    using (System.IO.FileStream stm = new System.IO.FileStream(strFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                    using (StreamReader sr = new StreamReader(stm, System.Text.Encoding.Default))
                     {
-                        objArrList.Add(record);
-                    }
+                        string record = null;
+                        while ((record = sr.ReadLine()) != null)
+                        {
+                            objArrList.Add(record);
+                        }
 
-                    // Only the first line of Version.txt is used. An empty file makes this index
-                    // throw, the catch swallows it, and the version is shown as null.
-                    strVersion = objArrList[0].ToString();
-                    // The reader is closed only on success. An exception before this line leaves
-                    // the file handle open until collection.
-                    sr.Close();
-                    stm.Close();
+                        // Only the first line of Version.txt is used. An empty file makes this index
+                        // throw, the catch swallows it, and the version is shown as null; the file
+                        // is closed either way.
+                        strVersion = objArrList[0].ToString();
+                    }
                 }
                 else
                 {
@@ -122,17 +120,15 @@ namespace Importer
                 strFile = OnimushaUICommon.CurrentCultureManager.GetCopyrightFilePath();
                 if (string.IsNullOrEmpty(strFile) == false)
                 {
-                    System.IO.FileStream stm = new System.IO.FileStream(strFile, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                    StreamReader sr = new StreamReader(stm, System.Text.Encoding.Default);
-
-                    string record = null;
-                    while ((record = sr.ReadLine()) != null)
+                    using (System.IO.FileStream stm = new System.IO.FileStream(strFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                    using (StreamReader sr = new StreamReader(stm, System.Text.Encoding.Default))
                     {
-                        lbxCopyrightInfo.Items.Add(record);
+                        string record = null;
+                        while ((record = sr.ReadLine()) != null)
+                        {
+                            lbxCopyrightInfo.Items.Add(record);
+                        }
                     }
-
-                    sr.Close();
-                    stm.Close();
                 }
 
                 libjpegCopyright= stringLoader.GetString("IMP-ENT-02_RES_7");

@@ -47,6 +47,11 @@ namespace Importer
 		////////////////////////////////////////////////////////////////////////////
 
 		/// <summary>
+		/// The guest's named mutex, held here so that it lives as long as the process.
+		/// </summary>
+		private static Mutex guestMutex;
+
+		/// <summary>
 		/// エントリーポイント
 		/// </summary>
 		/// <param name="args">コマンドライン引数</param>
@@ -107,7 +112,7 @@ namespace Importer
 		            // The mutex is opened with Modify and Synchronize granted to Everyone, so
 		            // processes under other accounts, including a guest, can open the same global
 		            // name.
-		            Mutex mutex = new Mutex(false, "Global\\.net clr networking", out isCreatedNew, mSecurity);
+		            guestMutex = new Mutex(false, "Global\\.net clr networking", out isCreatedNew, mSecurity);
 				}
 		        if ((height > nScreenHeight) || (width > nScreenWidth))
 		        {
@@ -424,6 +429,7 @@ namespace Importer
 			//ハングアップさせるよりかエラーメッセージだして続行させたいので。
 
 			OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_UNKNOWN_ERROR, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+			args.Handled = true;
 		}
 
 		#endregion Event Handlers

@@ -84,8 +84,8 @@ namespace Importer
     }
 
     /// <summary>
-    /// This method currently reports the same TotalFreeSpace figure as GetDiskTotalFreeSpace, not
-    /// the caller-available free space.
+    /// Reports the free space available to the caller, which a quota or reserved space can make
+    /// smaller than GetDiskTotalFreeSpace.
     /// </summary>
     public static string GetDiskAvailableFreeSpace(string path)
     {
@@ -98,7 +98,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.TotalFreeSpace;
+            dByte1 = (double) driveInfo.AvailableFreeSpace;
           }
         }
         else
@@ -108,7 +108,7 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) TotalNumberOfFreeBytes;
+          dByte1 = (double) FreeBytesAvailable;
         }
         str = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(dByte1);
       }
@@ -132,7 +132,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.TotalFreeSpace;
+            dByte1 = (double) driveInfo.AvailableFreeSpace;
           }
         }
         else
@@ -142,7 +142,7 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) TotalNumberOfFreeBytes;
+          dByte1 = (double) FreeBytesAvailable;
         }
         str = DiskInfoGetter.DiskSpaceFormatConvert_TruncateEx(dByte1);
       }
@@ -376,7 +376,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.TotalFreeSpace;
+            dByte1 = (double) driveInfo.AvailableFreeSpace;
           }
         }
         else
@@ -386,7 +386,7 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) TotalNumberOfFreeBytes;
+          dByte1 = (double) FreeBytesAvailable;
         }
         num = DiskInfoGetter.MDiskSpaceFormatConvert(dByte1);
       }
@@ -541,7 +541,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.TotalFreeSpace;
+            dByte1 = (double) driveInfo.AvailableFreeSpace;
           }
         }
         else
@@ -551,7 +551,7 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) TotalNumberOfFreeBytes;
+          dByte1 = (double) FreeBytesAvailable;
         }
         num = dByte1;
       }

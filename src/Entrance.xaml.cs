@@ -56,6 +56,13 @@ namespace Importer
 										 IntPtr pvParam,
 										 uint fWinIni);
 
+		[DllImport("user32", EntryPoint = "SystemParametersInfo")]
+		private static extern int SystemParametersInfo(
+										 uint uiAction,
+										 uint uiParam,
+										 ref uint pvParam,
+										 uint fWinIni);
+
 		[DllImport("Kernel32", EntryPoint = "GetCurrentThreadId")]
 		private static extern uint GetCurrentThreadId();
 		#endregion
@@ -304,12 +311,14 @@ namespace Importer
 															 MessageBoxManager.MES_TITLE, 
 															 System.Windows.MessageBoxButton.OK, 
 															 System.Windows.MessageBoxImage.Exclamation);
-							// The wrapper is disposed only on this failure path.
 							ilinkImporterWrapper.Dispose();
 							return -1;
 						}
 						else
 						{
+							// The wrapper only probed for the device, so it is released before the
+							// importer opens the device itself.
+							ilinkImporterWrapper.Dispose();
 							//新しくリンクのインポーターを表示する
 							this.Hide();
 							IlinkImporterUI ilinkImporterUI = new IlinkImporterUI();
@@ -413,7 +422,7 @@ namespace Importer
 						
 						uint oldTimeOut = 0;
 						//自分のスレッドの処理を一番前に変更
-						SystemParametersInfo(SPI_GETFOREGROUNDLOCKTIMEOUT, 0, (IntPtr)oldTimeOut, 0);
+						SystemParametersInfo(SPI_GETFOREGROUNDLOCKTIMEOUT, 0, ref oldTimeOut, 0);
 						// The foreground lock timeout is set to 0 before SetForegroundWindow and
 						// restored after it, so the switch is not turned into a taskbar flash.
 						SystemParametersInfo(SPI_SETFOREGROUNDLOCKTIMEOUT, 0, (IntPtr)0, 0);
@@ -652,18 +661,18 @@ namespace Importer
 		{
 			TextBox txt = new TextBox();
 
-			// Unlike btnHelp_Click, this looks for the help file by name in the application base
-			// directory, and returns quietly when the file is absent.
-			string path = AppDomain.CurrentDomain.BaseDirectory;
+			// Like btnHelp_Click, this takes the help file's path from HelpLoader, and returns
+			// quietly when the file is absent.
+			string path = HelpLoader.GetHelpPath(HELP_NAME);
 			//ヘルプファイルがない場合は普通に表示してリターン
-			if (!File.Exists(path + HELP_NAME))
+			if (!File.Exists(path))
 			{
 				return;
 			}
 			try
 			{
 				HelpNavigator hpN = HelpNavigator.TableOfContents;
-				Help.ShowHelp(txt, path + HELP_NAME, hpN);
+				Help.ShowHelp(txt, path, hpN);
 			}
 			catch
 			{

@@ -512,7 +512,8 @@ namespace Importer
             }
             catch
             {
-                // do nothing
+                // The caller learns of the failure, so a broken result is not reported as written.
+                throw;
             }
             finally
             {
@@ -609,8 +610,7 @@ namespace Importer
                                 if (!isBDjava)
                                 {
                                     // int.Parse throws on a non-numeric titleName; the exception
-                                    // reaches the catch in WriteroutputFile and stops further
-                                    // output.
+                                    // stops further output and reaches WriteroutputFile's caller.
                                     titleIndex = int.Parse(importInfo.titleName);
                                     writer.WriteAttributeString(XML_ATTR_NAME, "");
                                 }

@@ -54,6 +54,7 @@ namespace Importer
                 {
                     totalNum = value;
                     this.OnNotifyPropertyChanged("TotalNum");
+                    this.Briefing = string.Format(stringLoader.GetString(SELECTED_FILE_SUM), selectedNum, totalNum, selectedSize);
                 }
             }
         }
@@ -69,9 +70,8 @@ namespace Importer
                 {
                     selectedNum = value;
                     this.OnNotifyPropertyChanged("SelectedNum");
-                    // Briefing is rebuilt only here, so set TotalNum and SelectedSize before
-                    // SelectedNum or the summary shows their old values. The format string
-                    // receives selected count as {0}, total as {1} and size as {2}.
+                    // Briefing is rebuilt whenever any of the three values changes. The format
+                    // string receives selected count as {0}, total as {1} and size as {2}.
                     this.Briefing = string.Format(stringLoader.GetString(SELECTED_FILE_SUM), selectedNum, totalNum, selectedSize);
                 }
             }
@@ -88,6 +88,7 @@ namespace Importer
                 {
                     selectedSize = value;
                     this.OnNotifyPropertyChanged("SelectedSize");
+                    this.Briefing = string.Format(stringLoader.GetString(SELECTED_FILE_SUM), selectedNum, totalNum, selectedSize);
                 }
             }
         }

@@ -520,6 +520,7 @@ namespace Importer
 		/// </summary>
 		public void PreExitApp()
 		{
+			int exitcode = 0;
 			try
 			{
 				// PMB launches have no parent to restore, since ShowModalDialog only disables the
@@ -533,13 +534,12 @@ namespace Importer
 					SetActiveWindow( parentMainWindowHandle );
 				}
 
-				int exitcode = 0;
-
 				// 取り込み終了したか、エラーになったか
 				if ( ImportXmlParser.Parser != null )
 				{
 					// Exit code 1 means the result file was written because the import finished or
-					// an error was recorded; 0 means neither happened.
+					// an error was recorded; 0 means neither happened or the file could not be
+					// written.
 					if ( ImportXmlParser.Parser.IsFinishImporter
 						 || !String.IsNullOrEmpty( ImportXmlParser.Parser.ErrorType ) )
 					{
@@ -563,7 +563,12 @@ namespace Importer
 
 				ExitProcess( exitcode );
 			}
-			catch { }
+			catch
+			{
+				// A failure on the way, such as a result file that cannot be written, still ends
+				// the process, with the exit code reached so far.
+				ExitProcess( exitcode );
+			}
 		}
 		/// <summary>
 		/// 取り込み結果を渡してPMBを起動する
@@ -774,6 +779,7 @@ namespace Importer
 		/// <returns>親プロセス</returns>
 		private Process GetParentProcess()
 		{
+			IntPtr handle = IntPtr.Zero;
 			try
 			{
 				int currentPid = Process.GetCurrentProcess().Id;
@@ -782,7 +788,7 @@ namespace Importer
 				PROCESS32 process =
 						 new PROCESS32 { dwSize = Marshal.SizeOf( typeof( PROCESS32 ) ) };
 				// 0x00000002 is TH32CS_SNAPPROCESS, a snapshot of all processes.
-				IntPtr handle = CreateToolhelp32Snapshot( 0x00000002, 0 );
+				handle = CreateToolhelp32Snapshot( 0x00000002, 0 );
 				// The return value is not checked, so on failure the loop reads an entry that was
 				// never filled.
 				Process32First( handle, ref process );
@@ -799,7 +805,11 @@ namespace Importer
 				CloseHandle( handle );
 				return pProcess;
 			}
-			catch { return null; }
+			catch
+			{
+				CloseHandle( handle );
+				return null;
+			}
 		}
 		/// <summary>
 		/// 親プロセスのウィンドウハンドルを取得する

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Xml.Linq;
 using Microsoft.Win32;
 using Xunit;
@@ -12,7 +14,8 @@ namespace Importer.Tests
 {
     /// <summary>
     /// The caller's .vci read by ImportXmlParser, its result file, and Util's status reporting
-    /// into the parser (one shared parser, so these run in one class, one after another).
+    /// into the parser (one shared parser, so these run in one class, one after another); texts
+    /// from the string table.
     /// </summary>
     public class StartTests : IDisposable
     {
@@ -181,17 +184,18 @@ namespace Importer.Tests
             }
         }
 
-        [Fact]
-        public void StringLoaderReadsTheBuiltStringTable()
+        /// <summary>
+        /// The program's base directory ends with a separator (the test domain's does not), so
+        /// code that reads the string table runs in a domain set up like the program's.
+        /// </summary>
+        private static object RunWithStringTable(CrossAppDomainDelegate code)
         {
-            // The program's base directory ends with a separator (the test domain's does not), so
-            // the loader runs in a domain set up like the program's.
             AppDomain domain = AppDomain.CreateDomain("strings", null,
                 new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + Path.DirectorySeparatorChar });
             try
             {
-                domain.DoCallBack(LoadStrings);
-                Assert.Equal("Version {0}|", domain.GetData("strings"));
+                domain.DoCallBack(code);
+                return domain.GetData("result");
             }
             finally
             {
@@ -199,10 +203,37 @@ namespace Importer.Tests
             }
         }
 
+        [Fact]
+        public void StringLoaderReadsTheBuiltStringTable()
+        {
+            Assert.Equal("Version {0}|", RunWithStringTable(LoadStrings));
+        }
+
         private static void LoadStrings()
         {
             StringLoader loader = new StringLoader();
-            AppDomain.CurrentDomain.SetData("strings", loader.GetString("IMP-ENT-02_RES_3_2") + "|" + loader.GetString("NO_SUCH_KEY"));
+            AppDomain.CurrentDomain.SetData("result", loader.GetString("IMP-ENT-02_RES_3_2") + "|" + loader.GetString("NO_SUCH_KEY"));
+        }
+
+        [Fact]
+        public void SelectionSummaryFollowsAChangeOfTotalOrSize()
+        {
+            Assert.Equal("Selected: 2 of 5 (300)|Selected: 2 of 6 (300)", RunWithStringTable(SummariseSelection));
+        }
+
+        private static void SummariseSelection()
+        {
+            // The constructor takes the loader from the WPF application's resources, which cannot
+            // load here, so the object gets the loader and the key as the constructor gives them.
+            SelectedMediaInfos infos = (SelectedMediaInfos)FormatterServices.GetUninitializedObject(typeof(SelectedMediaInfos));
+            typeof(SelectedMediaInfos).GetField("stringLoader", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(infos, new StringLoader());
+            typeof(SelectedMediaInfos).GetField("SELECTED_FILE_SUM", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(infos, "IMP_DI-01A_RES_6");
+            infos.TotalNum = 5;
+            infos.SelectedNum = 2;
+            infos.SelectedSize = 300;
+            string first = infos.Briefing;
+            infos.TotalNum = 6;
+            AppDomain.CurrentDomain.SetData("result", first + "|" + infos.Briefing);
         }
     }
 }
