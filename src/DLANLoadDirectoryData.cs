@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace Importer
@@ -83,8 +84,8 @@ namespace Importer
         {
             get
             {
-                // Only drives are walked; selections under UserFile entries never appear here.
-                foreach (var sd in _drives)
+                // Drives first, then the UserFile entries.
+                foreach (var sd in _drives.Concat(_userfile))
                 {
                     if (sd.IsSelected)
                     {
@@ -105,9 +106,10 @@ namespace Importer
         {
             if (e.PropertyName == "SelectedDirectories")
             {
-                // Throws NullReferenceException when no handler is attached, because the event is
-                // invoked without a null check.
-                this.PropertyChanged(this, new PropertyChangedEventArgs("SelectedDirectories"));
+                if (this.PropertyChanged != null)
+                {
+                    this.PropertyChanged(this, new PropertyChangedEventArgs("SelectedDirectories"));
+                }
             }
         }
 

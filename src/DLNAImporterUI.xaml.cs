@@ -311,8 +311,7 @@ namespace Importer
 
                 this.CheckPath();
                 // A folder name from the XML settings overrides the default text box content.
-                // CheckPath runs on another thread, and the combo box change it triggers can later
-                // replace this text again.
+                // The combo box change that CheckPath later triggers keeps this name.
                 if ((ImportXmlParser.Parser != null) && (!string.IsNullOrEmpty(ImportXmlParser.Parser.FolderName)))
                 {
                     this.txtNewFolderName.Text = ImportXmlParser.Parser.FolderName;
@@ -331,6 +330,12 @@ namespace Importer
         /// <returns>true:Success false:fail</returns>
         private bool ContinueLoaded()
         {
+            // ContentRendered and the destination loader both call this; whichever runs first
+            // creates the importer, once.
+            if (this.dLNAImporter != null)
+            {
+                return true;
+            }
             this.dLNAImporter = new CDLNAImporterWrapper();
 
             // The result decides whether the rest of the window talks to the importer at all.
@@ -387,6 +392,9 @@ namespace Importer
             try
             {
                 this.LoadInitInfo();
+                // The destination loader waits for the path probe, which can outlast the first
+                // render (a slow network destination), so the importer may not exist yet.
+                this.ContinueLoaded();
                 // Notifications and the server scan only start when the importer initialized.
                 // Without it, the tree stays empty and the buttons stay disabled.
                 if (this.isInitSuccessed)
@@ -604,8 +612,7 @@ namespace Importer
             finally
             {
                 // This runs in finally, so the importer is created and initialized even if
-                // building the destination list threw. ContentRendered relies on isInitSuccessed,
-                // which is set there.
+                // building the destination list threw, unless ContentRendered already did so.
                 this.ContinueLoaded();
             }
         }
@@ -709,8 +716,10 @@ namespace Importer
                 this.txtDiskSpace.Text = string.Format(this.stringLoader.GetString(DISK_FREE_SPACE), freeSpaceString);
 
                 // The suggested subfolder name is rebuilt on every destination change, which
-                // replaces whatever the user had typed.
-                this.txtNewFolderName.Text = FolderCreator.BuildFolderName(path2);
+                // replaces whatever the user had typed. A folder name from the XML settings is
+                // the suggestion in place of the built one.
+                this.txtNewFolderName.Text = ((ImportXmlParser.Parser != null) && (!string.IsNullOrEmpty(ImportXmlParser.Parser.FolderName)))
+                    ? ImportXmlParser.Parser.FolderName : FolderCreator.BuildFolderName(path2);
             }
             catch
             {
@@ -1141,6 +1150,11 @@ namespace Importer
                 }
                 else
                 {
+                    // The detach followed by an attach leaves exactly one registration of this
+                    // window, so the server list requested below comes back to it.
+                    this.dLNAImporter.DetachNotify();
+                    this.dLNAImporter.AttachNotify(this);
+
                     // The progress dialog can flag that a server disappeared. In that case the
                     // server tree is rebuilt from scratch. The count of "Other" servers is reset
                     // with it, because insertion positions depend on that count.
@@ -1150,18 +1164,14 @@ namespace Importer
                         this.VdCollection.Clear();
                         this.dLNAImporter.GetServer();
                         this.UpdateSelectItemsInfo();
-                        // If no servers came back, the list, the tree and the counters are emptied
-                        // and all actions are disabled.
+                        // The servers come back later through the dispatcher, so the tree is still
+                        // empty here: the list and the counters are emptied with it, as the server
+                        // reply would do, and all actions are disabled.
                         if (this.VdCollection.Count == 0)
                         {
                             this.OccurServerLosted();
                         }
                     }
-
-                    // The detach followed by an attach leaves exactly one registration of this
-                    // window before it is shown again.
-                    this.dLNAImporter.DetachNotify();
-                    this.dLNAImporter.AttachNotify(this);
 
                     this.dLNAImporter.SetFlags(ImporterWrapper.powerStatus.noImport);
 
@@ -1823,14 +1833,14 @@ namespace Importer
             btnHelp.Content = txt;
             // This path is only used by the F1 handler. It looks for the help file next to the
             // executable and quietly does nothing if the file is missing.
-            if (!File.Exists(strCurrentPath + HELP_NAME))
+            if (!File.Exists(strCurrentPath + HELP_NAME + ".htm"))
             {
                 return;
             }
             try
             {
                 System.Windows.Forms.HelpNavigator n = System.Windows.Forms.HelpNavigator.TopicId;
-                System.Windows.Forms.Help.ShowHelp(txt, strCurrentPath + HELP_NAME, n, HELP_ID);
+                System.Windows.Forms.Help.ShowHelp(txt, strCurrentPath + HELP_NAME + ".htm", n, HELP_ID);
             }
             catch
             {

@@ -59,6 +59,8 @@ namespace Importer
 					{
 						// ignore directories for which we don't have permissions
 					}
+					// The listed subfolders now count, so the cached counts here and above are reset.
+					OnChildSelectionChanged();
 				}
 				if (_roCache == null)
 				{
@@ -74,8 +76,8 @@ namespace Importer
 				case SelectedDirectoriesPropertyName:
 				case IsSelectedPropertyName:
 					// A child raises SelectedDirectories whenever its own selection or any
-					// descendant's changes, so this passes the change up one level at a time to
-					// the root.
+					// descendant's changes, or its subfolders are listed, so this passes the change
+					// up one level at a time to the root.
 					OnChildSelectionChanged();
 					break;
 				default:
