@@ -713,9 +713,8 @@ namespace Importer
         private void btnHelp_Click(object sender, RoutedEventArgs e)
         {
             // WinForms Help.ShowHelp needs a WinForms control as parent, so a temporary TextBox is
-            // made and set as the button content.
+            // made for it.
             System.Windows.Forms.TextBox txtFake = new System.Windows.Forms.TextBox();
-            this.btnHelp.Content = txtFake;
             try
             {
                 string helpPath = HelpLoader.GetHelpPath(HELP_NAME);

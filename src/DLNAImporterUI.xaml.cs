@@ -920,9 +920,8 @@ namespace Importer
         private void btnHelp_Click(object sender, RoutedEventArgs e)
         {
             // Windows Forms help needs a Windows Forms control as its parent. A throwaway TextBox
-            // is created and placed in the button for that purpose.
+            // is created for that purpose.
             System.Windows.Forms.TextBox txt = new System.Windows.Forms.TextBox();
-            this.btnHelp.Content = txt;
 
             try
             {
@@ -1830,7 +1829,6 @@ namespace Importer
         {
             string strCurrentPath = AppDomain.CurrentDomain.BaseDirectory;
             System.Windows.Forms.TextBox txt = new System.Windows.Forms.TextBox();
-            btnHelp.Content = txt;
             // This path is only used by the F1 handler. It looks for the help file next to the
             // executable and quietly does nothing if the file is missing.
             if (!File.Exists(strCurrentPath + HELP_NAME + ".htm"))
@@ -2540,13 +2538,13 @@ namespace Importer
                                 // VAiS servers go to the top, VMiS servers go before the block of
                                 // "Other" servers, and "Other" servers are appended. The tree
                                 // therefore stays grouped in that order.
-                                fc = new FrameCollectoin("pack://application:,,/icons/VAiS.png", errorcode.svrName, errorcode.subRootID, ServerType.VAiS, true);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VAiS.png", errorcode.svrName, errorcode.subRootID, ServerType.VAiS, true);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 this.VdCollection.Insert(0, fc);
                                 break;
                             case SERVER_VMIS:
-                                fc = new FrameCollectoin("pack://application:,,/icons/VMiS.png", errorcode.svrName, errorcode.subRootID, ServerType.VMiS, true);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VMiS.png", errorcode.svrName, errorcode.subRootID, ServerType.VMiS, true);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 // Count minus the number of "Other" servers is the start of the
@@ -2556,7 +2554,7 @@ namespace Importer
                                 this.VdCollection.Insert(order1, fc);
                                 break;
                             case SERVER_OTHER:
-                                fc = new FrameCollectoin("pack://application:,,/icons/Other.png", errorcode.svrName, errorcode.subRootID, ServerType.Other, true);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/Other.png", errorcode.svrName, errorcode.subRootID, ServerType.Other, true);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 int count = this.VdCollection.Count;
@@ -2665,20 +2663,20 @@ namespace Importer
                         switch (Source.mediaServerStatus)
                         {
                             case SERVER_VAIS:
-                                fc = new FrameCollectoin("pack://application:,,/icons/VAiS.png", Source.serverName, Source.serverID, ServerType.VAiS, ServerActiveStatus);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VAiS.png", Source.serverName, Source.serverID, ServerType.VAiS, ServerActiveStatus);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 this.VdCollection.Insert(0, fc);
                                 break;
                             case SERVER_VMIS:
-                                fc = new FrameCollectoin("pack://application:,,/icons/VMiS.png", Source.serverName, Source.serverID, ServerType.VMiS, ServerActiveStatus);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VMiS.png", Source.serverName, Source.serverID, ServerType.VMiS, ServerActiveStatus);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 int order1 = this.VdCollection.Count - this.iServerOtherSum;
                                 this.VdCollection.Insert(order1, fc);
                                 break;
                             case SERVER_OTHER:
-                                fc = new FrameCollectoin("pack://application:,,/icons/Other.png", Source.serverName, Source.serverID, ServerType.Other, ServerActiveStatus);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/Other.png", Source.serverName, Source.serverID, ServerType.Other, ServerActiveStatus);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 int count = this.VdCollection.Count;
@@ -2878,12 +2876,14 @@ namespace Importer
         /// <returns>返回文字的宽度</returns>
         private int GetCharWidth(string text)
         {
-            System.Windows.Forms.Control c = new System.Windows.Forms.Control();
-            Graphics gs = c.CreateGraphics();
+            using (System.Windows.Forms.Control c = new System.Windows.Forms.Control())
+            using (Graphics gs = c.CreateGraphics())
             // The Windows Forms font is built from the combo box font, with the size cut to a
             // whole number, so the measured widths follow what the combo box shows.
-            Font font = new Font(this.cboDestinationFolder.FontFamily.Source, (float)(int)this.cboDestinationFolder.FontSize);
-            return (int)gs.MeasureString(text, font).Width;
+            using (Font font = new Font(this.cboDestinationFolder.FontFamily.Source, (float)(int)this.cboDestinationFolder.FontSize))
+            {
+                return (int)gs.MeasureString(text, font).Width;
+            }
         }
         #endregion
 

@@ -1391,7 +1391,6 @@ dontImportTwice = "0";
     private void btnHelp_Click(object sender, RoutedEventArgs e)
     {
         System.Windows.Forms.TextBox wndTextBox = new System.Windows.Forms.TextBox();
-        btnHelp.Content = wndTextBox;
         try
         {
             //リソースのパス名を取ってくる
@@ -4048,7 +4047,6 @@ if (ImportXmlParser.Parser == null)
     private void btnHelpGetFocusOnCommand(object sender, RoutedEventArgs e)
     {
         System.Windows.Forms.TextBox wndTextBox = new System.Windows.Forms.TextBox();
-        btnHelp.Content = wndTextBox;
         try
         {
             //リソースのパス名を取ってくる
@@ -4117,10 +4115,12 @@ if (ImportXmlParser.Parser == null)
     /// </summary>
     private int GetCharWidth(string text)
     {
-        System.Windows.Forms.Control ctl = new System.Windows.Forms.Control();
-        System.Drawing.Graphics gfx = ctl.CreateGraphics();
-        System.Drawing.Font font = new System.Drawing.Font(cboDestinationFolder.FontFamily.Source, (float)(int)cboDestinationFolder.FontSize);
-        return (int)gfx.MeasureString(text, font).Width;
+        using (System.Windows.Forms.Control ctl = new System.Windows.Forms.Control())
+        using (System.Drawing.Graphics gfx = ctl.CreateGraphics())
+        using (System.Drawing.Font font = new System.Drawing.Font(cboDestinationFolder.FontFamily.Source, (float)(int)cboDestinationFolder.FontSize))
+        {
+            return (int)gfx.MeasureString(text, font).Width;
+        }
     }
 
     public void OnNotifyVolumeStatus(bool IsMute)
