@@ -889,7 +889,8 @@ namespace Importer
                 string strAvailableSpace = DiskInfoGetter.GetDiskAvailableFreeSpaceEx(path);
                 this.txtDiskSpace.Text = string.Format((stringLoader.GetString(DISK_FREE_SPACE)), strAvailableSpace);
 
-                this.txtNewFolderName.Text = FolderCreator.BuildFolderName(path);
+                this.txtNewFolderName.Text = (ImportXmlParser.Parser != null && !string.IsNullOrEmpty(ImportXmlParser.Parser.FolderName))
+                    ? ImportXmlParser.Parser.FolderName : FolderCreator.BuildFolderName(path);
 
                 // When started from XML, a destination with fewer than PMB_FOLDER_MIN_LEBEL levels
                 // forces a new subfolder, and the flag is kept for LoadInitInfo.
@@ -1304,6 +1305,11 @@ namespace Importer
             catch
             {
                 OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_UNKNOWN_ERROR, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                // A failure after the dialog was hidden shows it again, as a cancelled import does.
+                if (!this.IsVisible)
+                {
+                    this.ShowDialog();
+                }
             }
         }
 

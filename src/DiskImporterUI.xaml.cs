@@ -1067,7 +1067,10 @@ dontImportTwice = "0";
                     seekBarPlay.Value = 0.0;
                     btnStop.IsEnabled = false;
                     btnPlay.ToolTip = string.Format(stringLoader.GetString(BUTTON_PAUSE_TOOLTIP));
-                    m_FileNameList.Clear();
+                    lock (m_FileNameList)
+                    {
+                        m_FileNameList.Clear();
+                    }
                     m_TotalItemsSize = 0;
                     imageItems.Clear();
                     UpdateSelectItemsInfo();
