@@ -388,19 +388,14 @@ namespace Importer
         {
             // A new Control and Graphics are created, and released, for every measurement, and
             // GetMovieName may call this once per character.
-            System.Windows.Forms.Control cControl = new WForm.Control();
-            System.Drawing.Graphics g = cControl.CreateGraphics();
-
+            using (System.Windows.Forms.Control cControl = new WForm.Control())
+            using (System.Drawing.Graphics g = cControl.CreateGraphics())
             // The font size is truncated to a whole number before measuring, so widths are
             // approximate compared with the WPF text.
-            System.Drawing.Font fFont = new System.Drawing.Font(txtImportingProgressDescription.FontFamily.Source, (float)(int)txtImportingProgressDescription.FontSize);
-
-            int charWidth = (int)(g.MeasureString(text, fFont).Width);
-            fFont.Dispose();
-            g.Dispose();
-            cControl.Dispose();
-
-            return charWidth;
+            using (System.Drawing.Font fFont = new System.Drawing.Font(txtImportingProgressDescription.FontFamily.Source, (float)(int)txtImportingProgressDescription.FontSize))
+            {
+                return (int)(g.MeasureString(text, fFont).Width);
+            }
         }
 
         private void Get_LeaveContentsWhenCancel_Value()
