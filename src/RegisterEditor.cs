@@ -16,27 +16,27 @@ namespace Importer
     /// </summary>
     public static string Read(OnimushaType type, OnimushaModule onimushaModule, string name)
     {
-      string name1 = "";
+      string value = "";
       string subkey = "";
       if (type == OnimushaType.IMPORTER)
-        subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + (object) onimushaModule;
+        subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + onimushaModule;
       else if (type == OnimushaType.EXPORTER)
-        subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + (object) onimushaModule;
+        subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + onimushaModule;
       // The user hive is checked first, so a per-user value overrides the machine-wide one.
       if (RegisterEditor.IsRegeditExist("hkcu", subkey, name))
       {
         RegistryKey currentUser = Registry.CurrentUser;
         // Opened writable even though it is only read. Exceptions here are not caught and reach
         // the caller.
-        name1 = currentUser.OpenSubKey(subkey, true).GetValue(name).ToString();
-        return name1;
+        value = currentUser.OpenSubKey(subkey, true).GetValue(name).ToString();
+        return value;
       }
       if (!RegisterEditor.IsRegeditExist("hkml", subkey, name))
-        return (string) null;
+        return null;
       RegistryKey localMachine = Registry.LocalMachine;
       // The machine hive is opened read-only, so the read works without administrator rights.
-      name1 = localMachine.OpenSubKey(subkey, false).GetValue(name).ToString();
-      return name1;
+      value = localMachine.OpenSubKey(subkey, false).GetValue(name).ToString();
+      return value;
     }
 
     /// <summary>
@@ -49,9 +49,9 @@ namespace Importer
       {
         string subkey = "";
         if (type == OnimushaType.IMPORTER)
-          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + (object) onimushaModule;
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + onimushaModule;
         else if (type == OnimushaType.EXPORTER)
-          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + (object) onimushaModule;
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + onimushaModule;
         // The whole subkey path is created first, so every step of the OpenSubKey chain below
         // resolves. A key with no values and no subkeys counts as missing and is recreated, which
         // does no harm.
@@ -66,14 +66,14 @@ namespace Importer
         if (type == OnimushaType.IMPORTER)
         {
           RegistryKey subKey5 = subKey4.OpenSubKey("Importer", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
-          subKey6.SetValue(name, (object) tovalue);
+          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
+          subKey6.SetValue(name, tovalue);
         }
         else if (type == OnimushaType.EXPORTER)
         {
           RegistryKey subKey5 = subKey4.OpenSubKey("Exporter", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
-          subKey6.SetValue(name, (object) tovalue);
+          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
+          subKey6.SetValue(name, tovalue);
         }
         return true;
       }
@@ -92,9 +92,9 @@ namespace Importer
       {
         string subkey = "";
         if (type == OnimushaType.IMPORTER)
-          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + (object) onimushaModule;
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + onimushaModule;
         else if (type == OnimushaType.EXPORTER)
-          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + (object) onimushaModule;
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + onimushaModule;
         if (!RegisterEditor.IsRegeditExist(subkey))
           RegisterEditor.Create(subkey);
         RegistryKey currentUser = Registry.CurrentUser;
@@ -105,14 +105,14 @@ namespace Importer
         if (type == OnimushaType.IMPORTER)
         {
           RegistryKey subKey5 = subKey4.OpenSubKey("Importer", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
-          subKey6.SetValue(name, (object) tovalue);
+          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
+          subKey6.SetValue(name, tovalue);
         }
         else if (type == OnimushaType.EXPORTER)
         {
           RegistryKey subKey5 = subKey4.OpenSubKey("Exporter", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
-          subKey6.SetValue(name, (object) tovalue);
+          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
+          subKey6.SetValue(name, tovalue);
         }
         return true;
       }
@@ -131,9 +131,9 @@ namespace Importer
       {
         string subkey = "";
         if (type == OnimushaType.IMPORTER)
-          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + (object) onimushaModule;
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Importer\\" + onimushaModule;
         else if (type == OnimushaType.EXPORTER)
-          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + (object) onimushaModule;
+          subkey = "Software\\Sony Corporation\\PELVOVAN VP Utilities\\1.0\\Exporter\\" + onimushaModule;
         if (!RegisterEditor.IsRegeditExist(subkey))
           RegisterEditor.Create(subkey);
         RegistryKey currentUser = Registry.CurrentUser;
@@ -144,14 +144,14 @@ namespace Importer
         if (type == OnimushaType.IMPORTER)
         {
           RegistryKey subKey5 = subKey4.OpenSubKey("Importer", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
-          subKey6.SetValue(name, (object) tovalue);
+          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
+          subKey6.SetValue(name, tovalue);
         }
         else if (type == OnimushaType.EXPORTER)
         {
           RegistryKey subKey5 = subKey4.OpenSubKey("Exporter", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(((object) onimushaModule).ToString(), true);
-          subKey6.SetValue(name, (object) tovalue);
+          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
+          subKey6.SetValue(name, tovalue);
         }
         return true;
       }
@@ -185,26 +185,26 @@ namespace Importer
     /// </summary>
     public static bool IsRegeditExist(string root, string strPath, string strName)
     {
-      bool flag = false;
+      bool found = false;
       try
       {
         string[] subKeyNames;
         string[] valueNames;
-        RegistryKey openSubKey1;
+        RegistryKey hive;
         if (!string.IsNullOrEmpty(root))
         {
           if (root.Equals("hkml"))
-            openSubKey1 = Registry.LocalMachine;
+            hive = Registry.LocalMachine;
           else
-            openSubKey1 = Registry.CurrentUser;
+            hive = Registry.CurrentUser;
         }
         else
           return false;
-        RegistryKey openSubKey2 = openSubKey1.OpenSubKey(strPath, false);
-        if (openSubKey2 != null)
+        RegistryKey key = hive.OpenSubKey(strPath, false);
+        if (key != null)
         {
-          subKeyNames = openSubKey2.GetSubKeyNames();
-          valueNames = openSubKey2.GetValueNames();
+          subKeyNames = key.GetSubKeyNames();
+          valueNames = key.GetValueNames();
         }
         else
           return false;
@@ -214,12 +214,12 @@ namespace Importer
           {
             if (subKeyNames.Length > 0 || valueNames.Length > 0)
             {
-              foreach (string str in valueNames)
+              foreach (string valueName in valueNames)
               {
-                if (str.ToUpper().Equals(strName.ToUpper()))
+                if (valueName.ToUpper().Equals(strName.ToUpper()))
                 {
-                  flag = true;
-                  return flag;
+                  found = true;
+                  return found;
                 }
               }
             }
@@ -228,9 +228,9 @@ namespace Importer
       }
       catch
       {
-        return flag;
+        return found;
       }
-      return flag;
+      return found;
     }
 
     /// <summary>
@@ -239,11 +239,11 @@ namespace Importer
     /// </summary>
     public static bool IsRegeditExist(string strPath)
     {
-      bool flag = false;
+      bool exists = false;
       try
       {
-        string[] subKeyNames = (string[]) null;
-        string[] valueNames = (string[]) null;
+        string[] subKeyNames = null;
+        string[] valueNames = null;
         RegistryKey currentUser = Registry.CurrentUser;
         RegistryKey subKey = currentUser.OpenSubKey(strPath, true);
         if (subKey != null)
@@ -251,14 +251,14 @@ namespace Importer
           subKeyNames = subKey.GetSubKeyNames();
           valueNames = subKey.GetValueNames();
           if (subKeyNames != null && valueNames != null && (subKeyNames.Length > 0 || valueNames.Length > 0))
-            flag = true;
+            exists = true;
         }
       }
       catch
       {
-        flag = false;
+        exists = false;
       }
-      return flag;
+      return exists;
     }
   }
 }
