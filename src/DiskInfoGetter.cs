@@ -13,12 +13,12 @@ namespace Importer
     /// Needs a running WPF application with a "StringLoaderKey" ObjectDataProvider resource.
     /// Creating an instance without one throws.
     /// </summary>
-    private StringLoader stringLoader = (StringLoader) (System.Windows.Application.Current.Resources[(object) "StringLoaderKey"] as System.Windows.Data.ObjectDataProvider).Data;
+    private StringLoader stringLoader = (StringLoader) (System.Windows.Application.Current.Resources["StringLoaderKey"] as System.Windows.Data.ObjectDataProvider).Data;
 
     public static string GetDiskTotalSize(string path)
     {
       double dByte1 = 0.0;
-      string str = (string) null;
+      string sizeText = null;
       try
       {
         // Local drives go through DriveInfo. UNC shares take the other branch because DriveInfo
@@ -44,18 +44,18 @@ namespace Importer
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
           dByte1 = (double) TotalNumberOfBytes;
         }
-        str = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(dByte1);
+        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(dByte1);
       }
       catch
       {
       }
-      return str;
+      return sizeText;
     }
 
     public static string GetDiskTotalFreeSpace(string path)
     {
       double dByte1 = 0.0;
-      string str = (string) null;
+      string sizeText = null;
       try
       {
         if (!OnimushaUICommon.DiskInfoManager.IsUNCPath(path))
@@ -75,12 +75,12 @@ namespace Importer
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
           dByte1 = (double) TotalNumberOfFreeBytes;
         }
-        str = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(dByte1);
+        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(dByte1);
       }
       catch
       {
       }
-      return str;
+      return sizeText;
     }
 
     /// <summary>
@@ -90,7 +90,7 @@ namespace Importer
     public static string GetDiskAvailableFreeSpace(string path)
     {
       double dByte1 = 0.0;
-      string str = (string) null;
+      string sizeText = null;
       try
       {
         if (!OnimushaUICommon.DiskInfoManager.IsUNCPath(path))
@@ -110,12 +110,12 @@ namespace Importer
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
           dByte1 = (double) FreeBytesAvailable;
         }
-        str = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(dByte1);
+        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(dByte1);
       }
       catch
       {
       }
-      return str;
+      return sizeText;
     }
 
     /// <summary>
@@ -124,7 +124,7 @@ namespace Importer
     public static string GetDiskAvailableFreeSpaceEx(string path)
     {
       double dByte1 = 0.0;
-      string str = (string) null;
+      string sizeText = null;
       try
       {
         if (!OnimushaUICommon.DiskInfoManager.IsUNCPath(path))
@@ -144,61 +144,60 @@ namespace Importer
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
           dByte1 = (double) FreeBytesAvailable;
         }
-        str = DiskInfoGetter.DiskSpaceFormatConvert_TruncateEx(dByte1);
+        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_TruncateEx(dByte1);
       }
       catch
       {
       }
-      return str;
+      return sizeText;
     }
 
     public static string DiskSpaceFormatConvert_Truncate(double dByte)
     {
-      string str = (string) null;
-      double num2 = dByte;
+      string sizeText = null;
       // The unit is chosen by comparing truncated quotients with 1000, so a unit is used only up
       // to 1000 of it. For example, 1,048,576,000 bytes is 1,024,000 KB and 1000 MB, so it shows
       // as 1000 MB. 1,073,741,824 bytes is 1024 MB, so it shows as 1 GB.
-      if (Math.Truncate(num2 / 1024.0) > 1000.0)
+      if (Math.Truncate(dByte / 1024.0) > 1000.0)
       {
-        if (Math.Truncate(num2 / 1048576.0) > 1000.0)
+        if (Math.Truncate(dByte / 1048576.0) > 1000.0)
         {
-          if (Math.Truncate(num2 / 1073741824.0) > 1000.0)
+          if (Math.Truncate(dByte / 1073741824.0) > 1000.0)
           {
             // Beyond 1000 GB there is no larger unit, so terabyte-sized values stay in GB as whole
             // numbers.
-            str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, (object) Math.Truncate(num2 / 1073741824.0));
+            sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, Math.Truncate(dByte / 1073741824.0));
           }
-          else if (Math.Round(num2 / 1073741824.0, 1) > 100.0)
+          else if (Math.Round(dByte / 1073741824.0, 1) > 100.0)
           {
-            str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, (object) Math.Truncate(num2 / 1073741824.0));
+            sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, Math.Truncate(dByte / 1073741824.0));
           }
           else
           {
-            double num3 = Math.Truncate(num2 / 1073741824.0 * 10.0) / 10.0;
-            str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, (object) num3);
+            double truncated = Math.Truncate(dByte / 1073741824.0 * 10.0) / 10.0;
+            sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, truncated);
           }
         }
-        else if (Math.Round(num2 / 1048576.0, 1) > 100.0)
+        else if (Math.Round(dByte / 1048576.0, 1) > 100.0)
         {
-          str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, (object) Math.Truncate(num2 / 1048576.0));
+          sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, Math.Truncate(dByte / 1048576.0));
         }
         else
         {
-          double num3 = Math.Truncate(num2 / 1048576.0 * 10.0) / 10.0;
-          str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, (object) num3);
+          double truncated = Math.Truncate(dByte / 1048576.0 * 10.0) / 10.0;
+          sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, truncated);
         }
       }
-      else if (Math.Round(num2 / 1024.0, 1) > 100.0)
+      else if (Math.Round(dByte / 1024.0, 1) > 100.0)
       {
-        str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, (object) Math.Truncate(num2 / 1024.0));
+        sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, Math.Truncate(dByte / 1024.0));
       }
       else
       {
-        double num3 = Math.Truncate(num2 / 1024.0 * 10.0) / 10.0;
-        str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, (object) num3);
+        double truncated = Math.Truncate(dByte / 1024.0 * 10.0) / 10.0;
+        sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, truncated);
       }
-      return str;
+      return sizeText;
     }
 
     /// <summary>
@@ -207,61 +206,60 @@ namespace Importer
     /// </summary>
     public static string DiskSpaceFormatConvert_TruncateEx(double dByte)
     {
-      string str = (string) null;
-      double num2 = dByte;
-      if (Math.Truncate(num2 / 1024.0) > 1000.0)
+      string sizeText = null;
+      if (Math.Truncate(dByte / 1024.0) > 1000.0)
       {
-        if (Math.Truncate(num2 / 1048576.0) > 1000.0)
+        if (Math.Truncate(dByte / 1048576.0) > 1000.0)
         {
-          if (Math.Truncate(num2 / 1073741824.0) > 1000.0)
+          if (Math.Truncate(dByte / 1073741824.0) > 1000.0)
           {
-            str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, (object) Math.Truncate(num2 / 1073741824.0));
+            sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, Math.Truncate(dByte / 1073741824.0));
           }
-          else if (Math.Round(num2 / 1073741824.0, 1) > 100.0)
+          else if (Math.Round(dByte / 1073741824.0, 1) > 100.0)
           {
-            str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, (object) Math.Truncate(num2 / 1073741824.0));
+            sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, Math.Truncate(dByte / 1073741824.0));
           }
-          else if (Math.Round(num2 / 1073741824.0, 1) > 10.0)
+          else if (Math.Round(dByte / 1073741824.0, 1) > 10.0)
           {
-            double num3 = Math.Truncate(num2 / 1073741824.0 * 10.0) / 10.0;
-            str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, (object) num3.ToString("00.0"));
+            double truncated = Math.Truncate(dByte / 1073741824.0 * 10.0) / 10.0;
+            sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, truncated.ToString("00.0"));
           }
           else
           {
-            double num3 = Math.Truncate(num2 / 1073741824.0 * 10.0) / 10.0;
-            str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, (object) num3.ToString("0.0"));
+            double truncated = Math.Truncate(dByte / 1073741824.0 * 10.0) / 10.0;
+            sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, truncated.ToString("0.0"));
           }
         }
-        else if (Math.Round(num2 / 1048576.0, 1) > 100.0)
+        else if (Math.Round(dByte / 1048576.0, 1) > 100.0)
         {
-          str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, (object) Math.Truncate(num2 / 1048576.0));
+          sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, Math.Truncate(dByte / 1048576.0));
         }
-        else if (Math.Round(num2 / 1048576.0, 1) > 10.0)
+        else if (Math.Round(dByte / 1048576.0, 1) > 10.0)
         {
-          double num3 = Math.Truncate(num2 / 1048576.0 * 10.0) / 10.0;
-          str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, (object) num3.ToString("00.0"));
+          double truncated = Math.Truncate(dByte / 1048576.0 * 10.0) / 10.0;
+          sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, truncated.ToString("00.0"));
         }
         else
         {
-          double num3 = Math.Truncate(num2 / 1048576.0 * 10.0) / 10.0;
-          str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, (object) num3.ToString("0.0"));
+          double truncated = Math.Truncate(dByte / 1048576.0 * 10.0) / 10.0;
+          sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, truncated.ToString("0.0"));
         }
       }
-      else if (Math.Round(num2 / 1024.0, 1) > 100.0)
+      else if (Math.Round(dByte / 1024.0, 1) > 100.0)
       {
-        str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, (object) Math.Truncate(num2 / 1024.0));
+        sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, Math.Truncate(dByte / 1024.0));
       }
-      else if (Math.Round(num2 / 1024.0, 1) > 10.0)
+      else if (Math.Round(dByte / 1024.0, 1) > 10.0)
       {
-        double num3 = Math.Truncate(num2 / 1024.0 * 10.0) / 10.0;
-        str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, (object) num3.ToString("00.0"));
+        double truncated = Math.Truncate(dByte / 1024.0 * 10.0) / 10.0;
+        sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, truncated.ToString("00.0"));
       }
       else
       {
-        double num3 = Math.Truncate(num2 / 1024.0 * 10.0) / 10.0;
-        str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, (object) num3.ToString("0.0"));
+        double truncated = Math.Truncate(dByte / 1024.0 * 10.0) / 10.0;
+        sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, truncated.ToString("0.0"));
       }
-      return str;
+      return sizeText;
     }
 
     /// <summary>
@@ -270,33 +268,32 @@ namespace Importer
     /// </summary>
     public static string DiskSpaceFormatConvert_Round(double dByte)
     {
-      string str = (string) null;
-      double num2 = dByte;
-      if (Math.Truncate(num2 / 1024.0) > 1000.0)
+      string sizeText = null;
+      if (Math.Truncate(dByte / 1024.0) > 1000.0)
       {
-        if (Math.Truncate(num2 / 1048576.0) > 1000.0)
+        if (Math.Truncate(dByte / 1048576.0) > 1000.0)
         {
-          if (Math.Truncate(num2 / 1073741824.0) > 1000.0)
+          if (Math.Truncate(dByte / 1073741824.0) > 1000.0)
           {
-            str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, (object) Math.Truncate(num2 / 1073741824.0));
+            sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, Math.Truncate(dByte / 1073741824.0));
           }
-          else if (Math.Round(num2 / 1073741824.0, 1) > 100.0)
+          else if (Math.Round(dByte / 1073741824.0, 1) > 100.0)
           {
-            str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, (object) Math.Round(num2 / 1073741824.0, 0));
+            sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, Math.Round(dByte / 1073741824.0, 0));
           }
           else
-            str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, (object) Math.Round(num2 / 1073741824.0, 1));
+            sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_GB, Math.Round(dByte / 1073741824.0, 1));
         }
-        else if (Math.Round(num2 / 1048576.0, 1) > 100.0)
-          str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, (object) Math.Round(num2 / 1048576.0, 0));
+        else if (Math.Round(dByte / 1048576.0, 1) > 100.0)
+          sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, Math.Round(dByte / 1048576.0, 0));
         else
-          str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, (object) Math.Round(num2 / 1048576.0, 1));
+          sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_MB, Math.Round(dByte / 1048576.0, 1));
       }
-      else if (Math.Round(num2 / 1024.0, 1) > 100.0)
-        str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, (object) Math.Round(num2 / 1024.0, 0));
+      else if (Math.Round(dByte / 1024.0, 1) > 100.0)
+        sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, Math.Round(dByte / 1024.0, 0));
       else
-        str = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, (object) Math.Round(num2 / 1024.0, 1));
-      return str;
+        sizeText = string.Format(MessageBoxManager.EXP_GENERAL_FILE_SIZE_KB, Math.Round(dByte / 1024.0, 1));
+      return sizeText;
     }
 
     /// <summary>
@@ -401,33 +398,32 @@ namespace Importer
     /// </summary>
     public static double MDiskSpaceFormatConvert_Round(double dByte)
     {
-      double num2 = 0.0;
-      double num3 = dByte;
-      if (Math.Truncate(num3 / 1024.0) > 1000.0)
+      double size = 0.0;
+      if (Math.Truncate(dByte / 1024.0) > 1000.0)
       {
-        if (Math.Truncate(num3 / 1048576.0) > 1000.0)
+        if (Math.Truncate(dByte / 1048576.0) > 1000.0)
         {
-          if (Math.Truncate(num3 / 1073741824.0) > 1000.0)
+          if (Math.Truncate(dByte / 1073741824.0) > 1000.0)
           {
-            num2 = Math.Truncate(num3 / 1073741824.0);
+            size = Math.Truncate(dByte / 1073741824.0);
           }
-          else if (Math.Round(num3 / 1073741824.0, 1) > 100.0)
+          else if (Math.Round(dByte / 1073741824.0, 1) > 100.0)
           {
-            num2 = Math.Round(num3 / 1073741824.0, 0);
+            size = Math.Round(dByte / 1073741824.0, 0);
           }
           else
-            num2 = Math.Round(num3 / 1073741824.0, 1);
+            size = Math.Round(dByte / 1073741824.0, 1);
         }
-        else if (Math.Round(num3 / 1048576.0, 1) > 100.0)
-          num2 = Math.Round(num3 / 1048576.0, 0);
+        else if (Math.Round(dByte / 1048576.0, 1) > 100.0)
+          size = Math.Round(dByte / 1048576.0, 0);
         else
-          num2 = Math.Round(num3 / 1048576.0, 1);
+          size = Math.Round(dByte / 1048576.0, 1);
       }
-      else if (Math.Round(num3 / 1024.0, 1) > 100.0)
-        num2 = Math.Round(num3 / 1024.0, 0);
+      else if (Math.Round(dByte / 1024.0, 1) > 100.0)
+        size = Math.Round(dByte / 1024.0, 0);
       else
-        num2 = Math.Round(num3 / 1024.0, 1);
-      return num2;
+        size = Math.Round(dByte / 1024.0, 1);
+      return size;
     }
 
     /// <summary>
@@ -435,33 +431,32 @@ namespace Importer
     /// </summary>
     public static double MDiskSpaceFormatConvert(double dByte)
     {
-      double num2 = 0.0;
-      double num3 = dByte;
-      if (Math.Truncate(num3 / 1024.0) > 1000.0)
+      double size = 0.0;
+      if (Math.Truncate(dByte / 1024.0) > 1000.0)
       {
-        if (Math.Truncate(num3 / 1048576.0) > 1000.0)
+        if (Math.Truncate(dByte / 1048576.0) > 1000.0)
         {
-          if (Math.Truncate(num3 / 1073741824.0) > 1000.0)
+          if (Math.Truncate(dByte / 1073741824.0) > 1000.0)
           {
-            num2 = Math.Truncate(num3 / 1073741824.0);
+            size = Math.Truncate(dByte / 1073741824.0);
           }
-          else if (Math.Round(num3 / 1073741824.0, 1) > 100.0)
+          else if (Math.Round(dByte / 1073741824.0, 1) > 100.0)
           {
-            num2 = Math.Truncate(num3 / 1073741824.0);
+            size = Math.Truncate(dByte / 1073741824.0);
           }
           else
-            num2 = Math.Truncate(num3 / 1073741824.0 * 10.0) / 10.0;
+            size = Math.Truncate(dByte / 1073741824.0 * 10.0) / 10.0;
         }
-        else if (Math.Round(num3 / 1048576.0, 1) > 100.0)
-          num2 = Math.Truncate(num3 / 1048576.0);
+        else if (Math.Round(dByte / 1048576.0, 1) > 100.0)
+          size = Math.Truncate(dByte / 1048576.0);
         else
-          num2 = Math.Truncate(num3 / 1048576.0 * 10.0) / 10.0;
+          size = Math.Truncate(dByte / 1048576.0 * 10.0) / 10.0;
       }
-      else if (Math.Round(num3 / 1024.0, 1) > 100.0)
-        num2 = Math.Truncate(num3 / 1024.0);
+      else if (Math.Round(dByte / 1024.0, 1) > 100.0)
+        size = Math.Truncate(dByte / 1024.0);
       else
-        num2 = Math.Truncate(num3 / 1024.0 * 10.0) / 10.0;
-      return num2;
+        size = Math.Truncate(dByte / 1024.0 * 10.0) / 10.0;
+      return size;
     }
 
     /// <summary>
