@@ -73,8 +73,8 @@ namespace Importer
 			//WindowManager.RunWinFormsEnviron()の有無に関わらずここでHighContrast
 			WindowManager.RunWinFormEnviron();
 
-			MessageBoxResult dr;
-			MessageBoxResult dr2;
+			MessageBoxResult dpiScaleResult;
+			MessageBoxResult resolutionResult;
 			int dpi = SystemInfo.GetSystemDPI();
 			// The minimum window size of 1024x568 is scaled to the DPI. At 144 dpi this is
 			// 1536x852, and 30 scaled pixels are also taken off the screen height for the taskbar.
@@ -85,8 +85,8 @@ namespace Importer
 
 			StringLoader strLoader = new StringLoader();
 			string title = strLoader.GetString("IMP_IM-MES5_RES_1");
-			string mesConfirm = strLoader.GetString("IMP_MES_CONFIRM_TO_LAUNCH_DPI_SCALE");
-			string mesConfirm2 = strLoader.GetString("IMP_MES_CONFIRM_TO_LAUNCH_SCREEN_RESOLUTION");
+			string mesConfirmDpiScale = strLoader.GetString("IMP_MES_CONFIRM_TO_LAUNCH_DPI_SCALE");
+			string mesConfirmResolution = strLoader.GetString("IMP_MES_CONFIRM_TO_LAUNCH_SCREEN_RESOLUTION");
 
 
 			try
@@ -119,8 +119,8 @@ namespace Importer
                     //あほだけど、IDで判別するよりか明示的に。。。
 		            if (dpi > 96)
 		            {
-		                dr = OnimushaUICommon.MessageBox.Show(mesConfirm, title, MessageBoxButton.YesNo, MessageBoxImage.Warning);
-		                if (dr == MessageBoxResult.Yes)
+		                dpiScaleResult = OnimushaUICommon.MessageBox.Show(mesConfirmDpiScale, title, MessageBoxButton.YesNo, MessageBoxImage.Warning);
+		                if (dpiScaleResult == MessageBoxResult.Yes)
 		                {
 		                    singleMan.Run(args);
 		                }
@@ -132,8 +132,8 @@ namespace Importer
 		            }
 		            else
 		            {
-		                dr2 = OnimushaUICommon.MessageBox.Show(mesConfirm2, title, MessageBoxButton.YesNo, MessageBoxImage.Warning);
-		                if (dr2 == MessageBoxResult.Yes)
+		                resolutionResult = OnimushaUICommon.MessageBox.Show(mesConfirmResolution, title, MessageBoxButton.YesNo, MessageBoxImage.Warning);
+		                if (resolutionResult == MessageBoxResult.Yes)
 		                {
 		                    singleMan.Run(args);
 		                }
@@ -187,7 +187,7 @@ namespace Importer
 							// The arguments are joined with ';', and cbData is the byte count for
 							// UTF-16 at two bytes per char, with the terminating null, which the
 							// receiver reads the string up to.
-							cds.lpData = EncrypCommandLine(args);
+							cds.lpData = EncodeCommandLine(args);
 
 							cds.cbData = (cds.lpData.Length + 1) * 2; // For Unicode 
 
@@ -226,22 +226,22 @@ namespace Importer
 		/// </summary>
 		/// <param name="args"></param>
 		/// <returns></returns>
-		public static string EncrypCommandLine(string[] args)
+		public static string EncodeCommandLine(string[] args)
 		{
 			// Each argument is followed by ';', e.g. {"a","b"} becomes "a;b;". An argument that
 			// contains ';' is split apart when decoded.
-			string encryp = string.Empty;
+			string encoded = string.Empty;
 
 			if(args.Length > 0)
 			{
 				foreach(var arg in args)
 				{
-					encryp += arg;
-					encryp += ";";
+					encoded += arg;
+					encoded += ";";
 				}
 			}
 
-			return encryp;
+			return encoded;
 		}
 
 		/// <summary>
@@ -249,7 +249,7 @@ namespace Importer
 		/// </summary>
 		/// <param name="commandline"></param>
 		/// <returns></returns>
-		public static ReadOnlyCollection<string> DecrypCommandLine(string commandline)
+		public static ReadOnlyCollection<string> DecodeCommandLine(string commandline)
 		{
 			// Empty pieces are dropped, so the trailing ';' and any empty argument vanish when
 			// decoded.

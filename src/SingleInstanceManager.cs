@@ -242,7 +242,7 @@ namespace Importer
 		{
 			// Gives a command line received from outside the normal launch path the same handling
 			// as a second launch, so it is stored and the app is reactivated.
-			OnStartupNextInstance(new StartupNextInstanceEventArgs(App.DecrypCommandLine(commandline), true));
+			OnStartupNextInstance(new StartupNextInstanceEventArgs(App.DecodeCommandLine(commandline), true));
 		}
 		/// <summary>
 		/// アプリケーションの初回起動時に処理する関数
