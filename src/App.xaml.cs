@@ -204,7 +204,7 @@ namespace Importer
 						{
 							// With no arguments, a bare message 1025 (WM_USER + 1) is sent instead
 							// of WM_COPYDATA.
-							WindowManager.SendMessage(intPtrTopWindow, 1025, IntPtr.Zero, IntPtr.Zero);
+							WindowManager.SendMessage(intPtrTopWindow, GetMessageWindow.WM_USER_ACTIVATE, IntPtr.Zero, IntPtr.Zero);
 						}
 					}
 					catch

@@ -19,7 +19,7 @@ namespace Importer
         /// <summary>
         /// 0x0401 is WM_USER + 1, a private message, not the system WM_ACTIVATE.
         /// </summary>
-        private const Int32 WM_ACTIVIATE = 0x0401;
+        internal const Int32 WM_USER_ACTIVATE = 0x0401;
 
         /// <summary>
         /// initialize
@@ -99,7 +99,7 @@ namespace Importer
                     SingleInstanceManager.GetSingleInstanceManager().SetCommandLine(copyData.lpData);
                     handled = true;
                     break;
-                case WM_ACTIVIATE:
+                case WM_USER_ACTIVATE:
                     // The empty command line signals activation only; no import arguments come
                     // with it.
                     SingleInstanceManager.GetSingleInstanceManager().SetCommandLine(string.Empty);
