@@ -191,7 +191,7 @@ namespace Importer
 			int returnResult = 0;
 
 			deviceChecker = new CDeviceChecker();
-			ArrayList coupleArguents = new ArrayList();
+			ArrayList arguments = new ArrayList();
 
 			// GetCommandLineArgs puts the executable path at index 0. That is why the check below
 			// needs more than two entries to read the switch at [1] and the drive at [2]. For
@@ -202,17 +202,17 @@ namespace Importer
 			foreach (string arg in args)
 			{
 				//引数をArrayListに格納
-				coupleArguents.Add(arg);
+				arguments.Add(arg);
 			}
 
 			//起動時の引数が２つ以上の場合
-			if (2 < coupleArguents.Count)
+			if (2 < arguments.Count)
 			{
 				//起動時引数
-				string driveName = coupleArguents[2].ToString();
+				string driveName = arguments[2].ToString();
 
 				//"/WIAImportPicture"が引数として渡された場合
-				if (string.Compare(coupleArguents[1].ToString(), WIA_IMPORTPICTURE) == 0)
+				if (string.Compare(arguments[1].ToString(), WIA_IMPORTPICTURE) == 0)
 				{
 					//"/WIAImportPicture"の場合はdeviceTypeをスチルに設定する
 					imDeviceType = deviceType.DCFStill;
@@ -405,20 +405,20 @@ namespace Importer
 				{
 					// GetWindowThreadProcessId returns the thread ID of the window, which is
 					// compared with this thread below.
-					uint ForePID = 0;
-					uint ThisPID = 0;
+					uint foreThreadId = 0;
+					uint thisThreadId = 0;
 					uint ID = 0;
 
 					//プロセスIDを取得
-					ForePID = GetWindowThreadProcessId(GetForegroundWindow(), ID);
+					foreThreadId = GetWindowThreadProcessId(GetForegroundWindow(), ID);
 					//自分で作ったスレッドのIDを取得
-					ThisPID = GetCurrentThreadId();
+					thisThreadId = GetCurrentThreadId();
 
 					//自分で作ったスレッドが一番前ではない場合
-					if (ThisPID != ForePID)
+					if (thisThreadId != foreThreadId)
 					{
 						//自分のスレッドに、一番前のスレッドの処理を渡す
-						AttachThreadInput(ThisPID, ForePID, true);
+						AttachThreadInput(thisThreadId, foreThreadId, true);
 						
 						uint oldTimeOut = 0;
 						//自分のスレッドの処理を一番前に変更
@@ -429,7 +429,7 @@ namespace Importer
 						SetForegroundWindow(intPtr);
 						SystemParametersInfo(SPI_SETFOREGROUNDLOCKTIMEOUT, 0, (IntPtr)oldTimeOut, 0);
 						
-						AttachThreadInput(ThisPID, ForePID, false);
+						AttachThreadInput(thisThreadId, foreThreadId, false);
 					}
 					else
 					{
