@@ -136,13 +136,13 @@ namespace Importer
 		private static extern IntPtr CreateToolhelp32Snapshot(uint dwFlags, uint th32ProcessID);
 
 		[DllImport("Kernel32")]
-		private static extern Boolean Process32First(IntPtr hWnd, ref PROCESS32 lpte);
+		private static extern Boolean Process32First(IntPtr hSnapshot, ref PROCESS32 lpte);
 
 		[DllImport("Kernel32")]
-		private static extern bool Process32Next(IntPtr hWnd, ref PROCESS32 lpte);
+		private static extern bool Process32Next(IntPtr hSnapshot, ref PROCESS32 lpte);
 
 		[DllImport("Kernel32")]
-		private static extern bool CloseHandle(IntPtr hWnd);
+		private static extern bool CloseHandle(IntPtr hObject);
 
 		/// <summary>
 		/// Filled only when arguments are present and a VCAutoModeEntrance process exists; it is
@@ -297,8 +297,8 @@ namespace Importer
 				{
 					OnimushaUICommon.MessageBox.Show( MessageBoxManager.IMP_MES_CANNOT_LAUNCH_ANOTHER_PROGRAM_USING, MessageBoxManager.MES_TITLE, System.Windows.MessageBoxButton.OK, MessageBoxImage.Warning );
 					CActivateWindow activateWindow = new CActivateWindow();
-					IntPtr entranceHandler = entrances[0].MainWindowHandle;
-					activateWindow.ActiveFrontWindow( entranceHandler );
+					IntPtr entranceHandle = entrances[0].MainWindowHandle;
+					activateWindow.ActiveFrontWindow( entranceHandle );
 					return false;
 				}
 
@@ -307,8 +307,8 @@ namespace Importer
 				{
 					OnimushaUICommon.MessageBox.Show( MessageBoxManager.IMP_MES_CANNOT_LAUNCH_ANOTHER_PROGRAM_USING, MessageBoxManager.MES_TITLE, System.Windows.MessageBoxButton.OK, MessageBoxImage.Warning );
 					CActivateWindow activateWindow = new CActivateWindow();
-					IntPtr entranceHandler = vcrecorder[0].MainWindowHandle;
-					activateWindow.ActiveFrontWindow( entranceHandler );
+					IntPtr recorderHandle = vcrecorder[0].MainWindowHandle;
+					activateWindow.ActiveFrontWindow( recorderHandle );
 					return false;
 				}
 
@@ -575,11 +575,11 @@ namespace Importer
 		/// </summary>
 		private void StartupSUPBrowser()
 		{
-			string pmbPaht = "";
+			string pmbPath = "";
 			try
 			{
 				// ショートカットからパスとコマンドライン引数を取得
-				OnimushaUICommon.PMBOptions.GetAppPath( ref pmbPaht );
+				OnimushaUICommon.PMBOptions.GetAppPath( ref pmbPath );
 				// xmlファイルパスを取得
 				string pmbXmlPath = Path.GetTempPath() + PMB_XML_NAME;
 				// コマンドライン引数生成
@@ -588,7 +588,7 @@ namespace Importer
 				OnimushaUICommon.PMBXmlCreater.CreateInstance().WriteOutputFile(XML_VALUE_SOURCE_APP, pmbXmlPath);
 
 				// プロセス起動
-				Process.Start( pmbPaht, pmbCommandLine );
+				Process.Start( pmbPath, pmbCommandLine );
 			}
 			catch { }
 		}
@@ -830,7 +830,6 @@ namespace Importer
 					}
 					else
 					{
-						System.IntPtr test = this.parentProcess.MainWindowHandle;
 							parentWindowHandle = this.parentProcess.MainWindowHandle;
 					}
 				}
@@ -846,7 +845,7 @@ namespace Importer
 		/// Kills this process when the parent exits, so a modal import dialog does not outlive its
 		/// owner.
 		/// </summary>
-		private void WaiforParentProcess()
+		private void WaitforParentProcess()
 		{
 			Thread t = new Thread( new ThreadStart( WaitforParentProcessThread ) );
 			t.IsBackground = true;
@@ -880,7 +879,6 @@ namespace Importer
 					}
 					else
 					{
-						System.IntPtr test = this.parentProcess.MainWindowHandle;
 						wih.Owner = this.parentProcess.MainWindowHandle;
 					}
 				}
@@ -899,7 +897,7 @@ namespace Importer
 
 
 					// 親プロセスの終了を待つ
-					WaiforParentProcess();
+					WaitforParentProcess();
 				}
 
 				// Any exception from the dialog is swallowed, and the parent is still re-enabled
