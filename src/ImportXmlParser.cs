@@ -16,11 +16,11 @@ namespace Importer
         // sceneListタグ type属性
         private const string XML_ATTR_TYPE = "type";
         // sceneListタグ type属性 値(movieの場合)
-        private const string XML_ATTR_TYPE_MOVIDE = "movie";
+        private const string XML_ATTR_TYPE_MOVIE = "movie";
         // sceneListタグ type属性 値(imageの場合)
         private const string XML_ATTR_IMAGE = "image";
         // sceneListタグ
-        private const string XML_ELEMENT_SOURCELIST = "sceneList";
+        private const string XML_ELEMENT_SCENELIST = "sceneList";
         // sceneListタグ name属性
         private const string XML_ATTR_NAME = "name";
         // sceneList item タグ
@@ -38,7 +38,7 @@ namespace Importer
         // contentsタグ
         private const string XML_ELEMENT_CONTENTS = "contents";
         // contentsタグ ContentInfoタグ
-        private const string XML_ELEMENT_OPERATIONINFO = "contentInfo";
+        private const string XML_ELEMENT_CONTENTINFO = "contentInfo";
         // importタグ
         private const string XML_ELEMENT_IMPORT = "import";
         // groupguidタグ
@@ -565,7 +565,7 @@ namespace Importer
         /// </summary>
         private void WriterSceneLists(XmlTextWriter writer, ImportXmlParser.ImporterType type)
         {
-            // Only passed on to WriterImgSceneLsit, which increments its own copy, so no name
+            // Only passed on to WriterImgSceneList, which increments its own copy, so no name
             // attribute depends on it.
             int titleIndex = 0;
             ArrayList list = new ArrayList();
@@ -605,8 +605,8 @@ namespace Importer
                             {
                                 titlelist.Add(importInfo.titleName);
                                 // sceneListタグ
-                                writer.WriteStartElement(XML_ELEMENT_SOURCELIST);
-                                writer.WriteAttributeString(XML_ATTR_TYPE, XML_ATTR_TYPE_MOVIDE);
+                                writer.WriteStartElement(XML_ELEMENT_SCENELIST);
+                                writer.WriteAttributeString(XML_ATTR_TYPE, XML_ATTR_TYPE_MOVIE);
                                 if (!isBDjava)
                                 {
                                     // int.Parse throws on a non-numeric titleName; the exception
@@ -660,8 +660,8 @@ namespace Importer
                     if (list.Count > 0)
                     {
                         // sceneListタグ
-                        writer.WriteStartElement(XML_ELEMENT_SOURCELIST);
-                        writer.WriteAttributeString(XML_ATTR_TYPE, XML_ATTR_TYPE_MOVIDE);
+                        writer.WriteStartElement(XML_ELEMENT_SCENELIST);
+                        writer.WriteAttributeString(XML_ATTR_TYPE, XML_ATTR_TYPE_MOVIE);
                         titleIndex++;
                         writer.WriteAttributeString(XML_ATTR_NAME, "");
                         foreach (string path in list)
@@ -684,7 +684,7 @@ namespace Importer
             {
                 // Images always get one separate image sceneList placed after the movie scenes,
                 // whatever the disc titles are.
-                WriterImgSceneLsit(writer, imglist, titleIndex);
+                WriterImgSceneList(writer, imglist, titleIndex);
             }
         }
 
@@ -728,7 +728,7 @@ namespace Importer
             writer.WriteAttributeString(XML_ATTR_SOURCEPATH, filename);
 
             // contentInfo
-            writer.WriteStartElement(XML_ELEMENT_OPERATIONINFO);
+            writer.WriteStartElement(XML_ELEMENT_CONTENTINFO);
 
             // importジャグ
             writer.WriteStartElement(XML_ELEMENT_IMPORT);
@@ -747,9 +747,9 @@ namespace Importer
         /// 画像ファイルのシーンリスト
         /// </summary>
         /// <param name="list">画像のリスト</param>
-        private void WriterImgSceneLsit(XmlTextWriter writer, ArrayList list, int titleIndex)
+        private void WriterImgSceneList(XmlTextWriter writer, ArrayList list, int titleIndex)
         {
-            writer.WriteStartElement(XML_ELEMENT_SOURCELIST);
+            writer.WriteStartElement(XML_ELEMENT_SCENELIST);
             writer.WriteAttributeString(XML_ATTR_TYPE, XML_ATTR_IMAGE);
 
             titleIndex++;
