@@ -79,22 +79,22 @@ namespace Importer
                 }
                 else
                 {
-                    string strVersion2 = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+                    string assemblyVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
                     int pos;
                     // Splits the assembly version on dots; the loop stops at a leading dot because
                     // IndexOf would return 0.
-                    while ((pos = strVersion2.IndexOf(".")) > 0)
+                    while ((pos = assemblyVersion.IndexOf(".")) > 0)
                     {
-                        objArrList.Add(strVersion2.Substring(0, pos));
-                        strVersion2 = strVersion2.Substring(pos + 1);
+                        objArrList.Add(assemblyVersion.Substring(0, pos));
+                        assemblyVersion = assemblyVersion.Substring(pos + 1);
                     }
-                    objArrList.Add(strVersion2);
-                    UInt16 num1 = UInt16.Parse(objArrList[0].ToString());
-                    UInt16 num2 = UInt16.Parse(objArrList[1].ToString());
-                    UInt16 num3 = UInt16.Parse(objArrList[2].ToString());
-                    UInt16 num4 = UInt16.Parse(objArrList[3].ToString());
-                    strVersion = string.Format("{0}.{1}.{2:D2}.{3:D5}", num1, num2, num3, num4);
+                    objArrList.Add(assemblyVersion);
+                    UInt16 major = UInt16.Parse(objArrList[0].ToString());
+                    UInt16 minor = UInt16.Parse(objArrList[1].ToString());
+                    UInt16 build = UInt16.Parse(objArrList[2].ToString());
+                    UInt16 revision = UInt16.Parse(objArrList[3].ToString());
+                    strVersion = string.Format("{0}.{1}.{2:D2}.{3:D5}", major, minor, build, revision);
                 }
             }
             catch { } //バージョンを取得する処理は正常とする。
