@@ -170,33 +170,33 @@ namespace Importer
 		public object Convert( object value, Type targetType, object parameter, System.Globalization.CultureInfo culture )
 		{
 			//引数を代入
-			string str = ( string )value;
+			string dateText = ( string )value;
 
 			try
 			{
 				//nullでなければ
-				if ( !string.IsNullOrEmpty( str ) )
+				if ( !string.IsNullOrEmpty( dateText ) )
 				{
 					//空白を"/"に置換
-					str = str.Trim().Replace( ' ', '/' );
+					dateText = dateText.Trim().Replace( ' ', '/' );
 					// Spaces and colons both become separators, so "2010/08/25 14:30" splits into
 					// five fields: 2010, 8, 25, 14, 30.
-					str = str.Replace( ':', '/' );
+					dateText = dateText.Replace( ':', '/' );
 					//日時情報を分割
-					Array array;
+					Array fields;
 					// Fields beyond the fifth, such as seconds, are ignored; fewer than five
 					// fields gives an empty string.
-					array = str.Split( '/' );
+					fields = dateText.Split( '/' );
 					//5項目あれば
-					if ( 5 <= array.Length )
+					if ( 5 <= fields.Length )
 					{
 						//日付データに変換
 						DateTime dt = new DateTime(
-							int.Parse( array.GetValue( 0 ).ToString() ),
-							int.Parse( array.GetValue( 1 ).ToString() ),
-							int.Parse( array.GetValue( 2 ).ToString() ),
-							int.Parse( array.GetValue( 3 ).ToString() ),
-							int.Parse( array.GetValue( 4 ).ToString() ),
+							int.Parse( fields.GetValue( 0 ).ToString() ),
+							int.Parse( fields.GetValue( 1 ).ToString() ),
+							int.Parse( fields.GetValue( 2 ).ToString() ),
+							int.Parse( fields.GetValue( 3 ).ToString() ),
+							int.Parse( fields.GetValue( 4 ).ToString() ),
 							0 );
 						// 文字に戻して返す
 						return dt.ToString( "g" );
@@ -266,8 +266,7 @@ namespace Importer
 		{
 			// Returns null for an unknown key; a culture without its own table falls back to the
 			// neutral resources.
-			string str = myResourceManager.GetString( param, myCultureInfo );
-			return str;
+			return myResourceManager.GetString( param, myCultureInfo );
 		}
 		/// <summary>
 		/// リソースローダークラスを返すプロパティ
