@@ -100,13 +100,13 @@ namespace Importer
         /// <summary>
         /// インスタンスの初期化を行うコンストラクタ
         /// </summary>
-        public LoadDestinationFolder(string name, string path, System.Windows.Media.Imaging.BitmapImage imageUri)
+        public LoadDestinationFolder(string name, string path, System.Windows.Media.Imaging.BitmapImage image)
         {
             // The constructor writes the fields directly, so no PropertyChanged is raised during
             // construction.
             _name = name;
             _path = path;
-            _image = imageUri;
+            _image = image;
         }
 
         /// <summary>
@@ -115,13 +115,12 @@ namespace Importer
         /// <returns>ユーザーのビデオパス</returns>
         public static string GetVideosPath()
         {
-            string pix_str = Environment.GetFolderPath(
+            string picturesPath = Environment.GetFolderPath(
                         Environment.SpecialFolder.MyPictures);
             // If the path holds no backslash, or is empty, LastIndexOf returns -1 and Substring
             // throws ArgumentOutOfRangeException.
-            int intLastIndex = pix_str.LastIndexOf( "\\" );
-            string vid_str = pix_str.Substring(0,intLastIndex) + "\\" + "Videos";
-            return vid_str;
+            int intLastIndex = picturesPath.LastIndexOf( "\\" );
+            return picturesPath.Substring(0,intLastIndex) + "\\" + "Videos";
         }
 
         /// <summary>
