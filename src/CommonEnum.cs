@@ -71,7 +71,7 @@ namespace Importer
         /// Distinguishes how the importer ended, so cleanup can differ between a user cancel, a
         /// window close and a system shutdown.
         /// </summary>
-        ButtonConcel,                     ///<キャンセルボタンを押して終了した場合
+        ButtonCancel,                     ///<キャンセルボタンを押して終了した場合
         WindowClose,                      ///<ウィンドウの「閉じる」ボタンを押して
                                           ///<終了した場合
         PowerClose,                       ///<終了をシャットダウンイベントで終了した場合
