@@ -471,8 +471,7 @@ namespace Importer
 				//ヘルプファイルパスを取得
 				string helpPath = HelpLoader.GetHelpPath(HELP_NAME);
 
-				HelpNavigator hpN = HelpNavigator.TableOfContents;
-				Help.ShowHelp(txt, helpPath, hpN);
+				Help.ShowHelp(txt, helpPath, HelpNavigator.TableOfContents);
 			}
 			catch
 			{
@@ -671,8 +670,7 @@ namespace Importer
 			}
 			try
 			{
-				HelpNavigator hpN = HelpNavigator.TableOfContents;
-				Help.ShowHelp(txt, path, hpN);
+				Help.ShowHelp(txt, path, HelpNavigator.TableOfContents);
 			}
 			catch
 			{
