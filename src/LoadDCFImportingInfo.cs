@@ -72,13 +72,13 @@ namespace Importer
         }
 
         /// <summary>
-        /// The backing field is named frameRate, but FrameNum raises notification under "FrameNum".
+        /// The backing field is named frameNum, but FrameNum raises notification under "FrameNum".
         /// </summary>
-        private string frameRate = string.Empty;
+        private string frameNum = string.Empty;
         public string FrameNum
         {
-            get { return frameRate; }
-            set { frameRate = value; NotifyPropertyChanged("FrameNum"); }
+            get { return frameNum; }
+            set { frameNum = value; NotifyPropertyChanged("FrameNum"); }
         }
 
         public LoadDCFImportingInfo() { }
@@ -87,12 +87,12 @@ namespace Importer
         /// All four values go through the property setters, so each raises PropertyChanged during
         /// construction; FrameNum is not set here and stays empty.
         /// </summary>
-        public LoadDCFImportingInfo(string retainedTime, string currentImageNum, string totalImageNum, BitmapImage imageUri)
+        public LoadDCFImportingInfo(string retainedTime, string currentImageNum, string totalImageNum, BitmapImage thumbnailImage)
         {
             RetainedTime = retainedTime;
             CurrentImageNum = currentImageNum;
             TotalImageNum = totalImageNum;
-            CurrentThumbnailImage = imageUri;
+            CurrentThumbnailImage = thumbnailImage;
         }
     }
 
