@@ -89,7 +89,7 @@ namespace Importer
 					= FolderSelector.ExtractIcons.GetBitmap(warningSystemIcons);
 				warningSystemIcons.Dispose();
 
-				imgWarining.Source = warningSystemIconsImage;
+				imgWarning.Source = warningSystemIconsImage;
 
 				return true;
 			}
@@ -112,7 +112,7 @@ namespace Importer
 			stringLoader = (Application.Current.Resources["StringLoaderKey"] as System.Windows.Data.ObjectDataProvider).Data as StringLoader;
 
 			//タイトルの設定
-			Title = stringLoader.GetString("IMP_IM-MES5_RES_1");
+			Title = stringLoader.GetString(TITLE_TEXT);
 
 			//前回使用時の状態から、「取り込んだファイルを残す」のチェク状態を決定
 			string historyIsLeaveContentsWhenCancelString = null;
@@ -261,7 +261,7 @@ namespace Importer
 		/// キャンセルボタンを押した時の処理
 		/// </summary>
 		///=================================================================================
-		private void btnCance_Click(object sender, RoutedEventArgs e)
+		private void btnCancel_Click(object sender, RoutedEventArgs e)
 		{
 			// IsClosed is set before DialogResult in the same way here, so OnClosing leaves the
 			// result alone.
