@@ -262,7 +262,7 @@ namespace Importer
                     this.txtRemainedTime.Text = string.Format(stringLoader.GetString("IMP_DCF-03_RES_6_2"), progress.remainedTime.ToString());
                 }
                 // The bar's range is 0 to 100, so percentage is expected within that range.
-                this.pbarDeletingProgress.Value = (double)progress.percentage;
+                this.pbarDeletingProgress.Value = progress.percentage;
 
             }
             else
