@@ -54,9 +54,9 @@ namespace Importer
         private StringLoader stringLoader;
         private CIDCFImporterWrapper importer;
         private LoadDCFImportingInfo importingInfo;
-        private System.Array ar;
-		private bool copeFinished = false;
-		private bool copeFinishedNotify = false;
+        private System.Array thumbnailPixels;
+		private bool copyFinished = false;
+		private bool copyFinishedNotify = false;
 		private System.Timers.Timer aTimer;
 		// 排他制御
 		static private ReaderWriterLock writeLock = new ReaderWriterLock();
@@ -99,9 +99,9 @@ namespace Importer
 
 				GetThumbnailLoop();
 				Util.WriteStartImportInfo();
-				bool isValid = this.importer.StartCopyContents();
+				bool isStarted = this.importer.StartCopyContents();
 				// コンテンツコピーの開始に失敗する場合
-				if (!isValid)
+				if (!isStarted)
 				{
 					if (this.deviceMode == DeviceMode.WIA_MODE)
 					{
@@ -190,8 +190,8 @@ namespace Importer
 					}
 					// Bgr24 uses 3 bytes per pixel packed into 4-byte uints, so w*h*3/4 elements
 					// hold the image exactly: 120*90*3/4 = 8100 uints = 32400 bytes = 120*90*3.
-					this.ar = System.Array.CreateInstance(typeof(uint), w * h * 3 / 4);
-					if (this.importer.GetThumbnail(this.ar, (uint)w, (uint)h))
+					this.thumbnailPixels = System.Array.CreateInstance(typeof(uint), w * h * 3 / 4);
+					if (this.importer.GetThumbnail(this.thumbnailPixels, (uint)w, (uint)h))
 					{
 						BrushConverter converter = new BrushConverter();
 						this.imgCurrentThumbnailImage.Stretch = Stretch.Uniform;
@@ -199,7 +199,7 @@ namespace Importer
 						// The stride is w*3 bytes, with no row padding, which matches the buffer
 						// size above.
 						this.importingInfo.CurrentThumbnailImage = BitmapSource.Create(w, h, 50, 50, System.Windows.Media.PixelFormats.Bgr24,
-															System.Windows.Media.Imaging.BitmapPalettes.Halftone256, this.ar, (w * 3));
+															System.Windows.Media.Imaging.BitmapPalettes.Halftone256, this.thumbnailPixels, (w * 3));
 					}
 					else
 					{
@@ -268,9 +268,9 @@ namespace Importer
 				// even one character is too wide, the loop ends and the full name is returned.
 				for (int i = str.Length / 2; i > 0; i--)
 				{
-					int count = GetCharWidth(str.Substring(0, i));
+					int prefixWidth = GetCharWidth(str.Substring(0, i));
 
-					if (count < MOVIENAMEWIDTH)
+					if (prefixWidth < MOVIENAMEWIDTH)
 					{
 						return str.Substring(0, i) + "...";
 					}
@@ -282,9 +282,9 @@ namespace Importer
 				// prefix before it. If nothing goes over, the whole name fits.
 				for (int i = str.Length / 2 + 2; i <= str.Length; i++)
 				{
-					int count = GetCharWidth(str.Substring(0, i));
+					int prefixWidth = GetCharWidth(str.Substring(0, i));
 
-					if (count > MOVIENAMEWIDTH)
+					if (prefixWidth > MOVIENAMEWIDTH)
 					{
 						return str.Substring(0, i - 1) + "...";
 					}
@@ -339,7 +339,7 @@ namespace Importer
 		protected override void OnClosing(CancelEventArgs e)
 		{
             // Closing by USERCLOSE asks the user to confirm, through WayOutGuide. Closing under
-            // COPYFINISH is held back until calldlgtDialogReturn sets copeFinished. Every other
+            // COPYFINISH is held back until calldlgtDialogReturn sets copyFinished. Every other
             // flag closes at once.
             Util.ReSetOmakaseWaithandle();
 			if (this.defaultFlag == OutFlag.USERCLOSE)
@@ -356,7 +356,7 @@ namespace Importer
 			}
 			else if (defaultFlag == OutFlag.COPYFINISH)
 			{
-				if (!this.copeFinished)
+				if (!this.copyFinished)
 				{
 					e.Cancel = true;
 					return;
@@ -528,9 +528,9 @@ namespace Importer
 		}
 		private void calldlgtDialogReturn()
 		{
-			// copeFinished must be set before Close; otherwise OnClosing, still under COPYFINISH,
+			// copyFinished must be set before Close; otherwise OnClosing, still under COPYFINISH,
 			// would cancel the close.
-			this.copeFinished = true;
+			this.copyFinished = true;
 			this.DialogResult = true;
 			Hide();
 			if (SettingInfo.removeImportedContents)
@@ -601,7 +601,7 @@ namespace Importer
 						outHandle.Reset();
 						this.importer.PauseCopyContents(false);
 						// A finish that arrived while paused runs now, as in the branch below.
-						if (this.copeFinishedNotify)
+						if (this.copyFinishedNotify)
 						{
 							this.defaultFlag = OutFlag.COPYFINISH;
 							DialogReturn();
@@ -642,7 +642,7 @@ namespace Importer
 						// The copy may have finished while paused; if the end notification has
 						// already arrived, the finish path runs now, since its own request was
 						// dropped while outHandle was set.
-						if (this.copeFinishedNotify)
+						if (this.copyFinishedNotify)
 						{
 							this.defaultFlag = OutFlag.COPYFINISH;
 							DialogReturn();
@@ -728,16 +728,16 @@ namespace Importer
 							ImportFileInfo fileInfo = new ImportFileInfo();
 							if (copyFileInfo != null && !String.IsNullOrEmpty(copyFileInfo.destPath))
 							{
-								ExporterWrapper.CMaterialAccessorWrapper acceseor = new ExporterWrapper.CMaterialAccessorWrapper();
+								ExporterWrapper.CMaterialAccessorWrapper accessor = new ExporterWrapper.CMaterialAccessorWrapper();
 								String strDataTime = "";
 								System.DateTime createDate = new System.DateTime();
 
-								FileInfo fLink = new FileInfo(copyFileInfo.destPath);
-								fileInfo.Name = fLink.FullName;
-								fileInfo.ImportDirPath = fLink.DirectoryName;
+								FileInfo destFile = new FileInfo(copyFileInfo.destPath);
+								fileInfo.Name = destFile.FullName;
+								fileInfo.ImportDirPath = destFile.DirectoryName;
 								fileInfo.Tittle = "";
-								fileInfo.DateTimeCreated = fLink.CreationTime;
-								fileInfo.DateTimeModified = fLink.LastWriteTime;
+								fileInfo.DateTimeCreated = destFile.CreationTime;
+								fileInfo.DateTimeModified = destFile.LastWriteTime;
 								if (copyFileInfo.fileCreateTime != null)
 								{
 									// A source timestamp is taken to be UTC and converted to local
@@ -747,7 +747,7 @@ namespace Importer
 								}
 								else
 								{
-									strDataTime = acceseor.GetRecDataTime(copyFileInfo.destPath);
+									strDataTime = accessor.GetRecDataTime(copyFileInfo.destPath);
 									if (!String.IsNullOrEmpty(strDataTime))
 									{
 										DateTimeConvertor.DateTimeFromString(strDataTime, ref createDate);
@@ -755,7 +755,7 @@ namespace Importer
 									}
 									else
 									{
-										fileInfo.DateTimeOriginal = fLink.CreationTime;
+										fileInfo.DateTimeOriginal = destFile.CreationTime;
 									}
 								}
 								ImportArray.GetInstance().AddItemList(fileInfo);
@@ -836,7 +836,7 @@ namespace Importer
                     {
                         // Recorded so that CancelFunc can run the finish path when the user
                         // declines a cancel that was pending as the copy ended.
-                        copeFinishedNotify = true;
+                        copyFinishedNotify = true;
 						DelCopyFinish();
                     }
 					else if (error == ERRORTYPE.HARDWARE_TROUBLE)
