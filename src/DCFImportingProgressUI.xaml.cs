@@ -186,7 +186,7 @@ namespace Importer
 					else
 					{
 						w = 160;
-						h = 90;
+						h = SIDE_LENGTH;
 					}
 					// Bgr24 uses 3 bytes per pixel packed into 4-byte uints, so w*h*3/4 elements
 					// hold the image exactly: 120*90*3/4 = 8100 uints = 32400 bytes = 120*90*3.
@@ -311,7 +311,7 @@ namespace Importer
 			using (System.Drawing.Graphics graphics = control.CreateGraphics())
 			// The WPF font size is truncated to a whole number before use, so the width measured
 			// here can differ a little from the width drawn.
-			using (System.Drawing.Font font = new System.Drawing.Font(this.txtImportingProgressPresentation.FontFamily.Source, (float)(int)this.txtImportingProgressPresentation.FontSize))
+			using (System.Drawing.Font font = new System.Drawing.Font(this.txtImportingProgressPresentation.FontFamily.Source, (int)this.txtImportingProgressPresentation.FontSize))
 			{
 				return (int)graphics.MeasureString(text, font).Width;
 			}
