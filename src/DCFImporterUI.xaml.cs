@@ -335,31 +335,31 @@ namespace Importer
                         strDestPath = strDestinationFolder;
                     }
 
-                    string fileName = string.Empty;
+                    string displayName = string.Empty;
                     FolderSelector.FetchSpecialFolder sf = new FolderSelector.FetchSpecialFolder();
                     if (sf.FetchSpecialFolderInfo())
                     {
-                        string tempHardWords = string.Empty;
+                        string folderSuffix = string.Empty;
                         if (strValidFolderName != null && strValidFolderName.Length > 0)
                         {
-                            tempHardWords = "\\" + strValidFolderName;
+                            folderSuffix = "\\" + strValidFolderName;
                         }
                         if (sf.PICTUREFOLDERPATH.Equals(strDestinationFolder))
                         {
-                            fileName += sf.PICTUREFOLDERNAME + tempHardWords;
+                            displayName += sf.PICTUREFOLDERNAME + folderSuffix;
                         }
                         else if (sf.VIDEOFOLDERPATH.Equals(strDestinationFolder))
                         {
-                            fileName = sf.VIDEOFOLDERNAME + tempHardWords;
+                            displayName = sf.VIDEOFOLDERNAME + folderSuffix;
                         }
                         else
                         {
-                            fileName = strDestinationFolder + tempHardWords;
+                            displayName = strDestinationFolder + folderSuffix;
                         }                      
                     }
                     else
                     {
-                        fileName = strDestPath;
+                        displayName = strDestPath;
                     }
 
                     info.destDir = strDestPath;
@@ -393,7 +393,7 @@ namespace Importer
                     DCFImportingProgressUI uiImportingPage = new DCFImportingProgressUI();
                     uiImportingPage.SetImporter(dcfImporter);
                     
-                    uiImportingPage.DisplayName = fileName;
+                    uiImportingPage.DisplayName = displayName;
                     uiImportingPage.SettingInfo = info;
                   
 
@@ -613,10 +613,9 @@ namespace Importer
                     // selected.
                     if (matchedIndex == -1)
                     {
-                        string fileName = strDestinationFolder;                       
                         // totalCount was taken before the insert, so totalCount - 1 is now the
                         // index of the inserted entry, not of "other".
-                        loadDestinationFolders.Insert(totalCount - 1, new LoadDestinationFolder(fileName, strDestinationFolder, FolderSelector.ExtractIcons.GetBitmap(FolderSelector.ExtractIcons.GetIcon(strDestinationFolder, false).ToBitmap())));
+                        loadDestinationFolders.Insert(totalCount - 1, new LoadDestinationFolder(strDestinationFolder, strDestinationFolder, FolderSelector.ExtractIcons.GetBitmap(FolderSelector.ExtractIcons.GetIcon(strDestinationFolder, false).ToBitmap())));
                         if (DiskInfoManager.PathExists(strDestinationFolder))
                         {
                             cboDestinationFolder.SelectedIndex = totalCount - 1;
@@ -1071,7 +1070,7 @@ namespace Importer
                     }
                     ResultInfo resInfo = ResultInfo.UNKNOW;
                     string strNewCreatedFolderPath = string.Empty;
-                    string fileName = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Name;
+                    string displayName = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Name;
                     if (DiskInfoManager.PathExists(strNewFolderPath) == true)
                     {
                         if (CheckRightsTOFolder(strNewFolderPath) == false)
@@ -1220,13 +1219,13 @@ namespace Importer
                             {
                                 strNewCreatedFolderPath = strDestPath;
                             }
-                            if (fileName.EndsWith(FILE_SEPERATOR) == true)
+                            if (displayName.EndsWith(FILE_SEPERATOR) == true)
                             {
-                                fileName += strNewFolderName;
+                                displayName += strNewFolderName;
                             }
                             else
                             {
-                                fileName = fileName + "\\" + strNewFolderName;
+                                displayName = displayName + "\\" + strNewFolderName;
                             }
                         }
                         else
@@ -1235,7 +1234,7 @@ namespace Importer
                     else
                     {
                         strDestPath = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Path;
-                        fileName = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Name;
+                        displayName = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Name;
                     }
                     DCFImportingProgressUI uiImportingPage = new DCFImportingProgressUI();
 
@@ -1249,7 +1248,7 @@ namespace Importer
 
                     dcfImporter.SetInitInfo(info);
                     uiImportingPage.SetImporter(dcfImporter);
-                    uiImportingPage.DisplayName = fileName;
+                    uiImportingPage.DisplayName = displayName;
                     uiImportingPage.SettingInfo = info;
                     uiImportingPage.Owner = this;
                     
