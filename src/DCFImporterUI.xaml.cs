@@ -744,7 +744,7 @@ namespace Importer
                 {
                     btnStartCopyContents.IsEnabled = false;
                 }
-                string info;
+                string summary;
                 if (sd.Camera_Type == CameraType.CAMERA_NEX_VG20)
                 {
                     chkIsImportDuplicates.IsEnabled = false;
@@ -764,15 +764,15 @@ namespace Importer
                 // it is checked, the full values otherwise.
                 if (!this.chkIsImportDuplicates.IsChecked.Value)
                 {
-                    string totalCountString = DiskInfoGetter.DiskSpaceFormatConvert_Round(sd.FileTotalSize);
-                    info = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), sd.FileCounts, totalCountString);
-                    this.txtImageSizeSum.Text = info;
+                    string totalSize = DiskInfoGetter.DiskSpaceFormatConvert_Round(sd.FileTotalSize);
+                    summary = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), sd.FileCounts, totalSize);
+                    this.txtImageSizeSum.Text = summary;
                 }
                 else
                 {
-                    string filteredCount = DiskInfoGetter.DiskSpaceFormatConvert_Round(sd.FilteredFileTotalSize);
-                    info = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), sd.FilteredFileCounts, filteredCount);
-                    this.txtImageSizeSum.Text = info;
+                    string filteredSize = DiskInfoGetter.DiskSpaceFormatConvert_Round(sd.FilteredFileTotalSize);
+                    summary = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), sd.FilteredFileCounts, filteredSize);
+                    this.txtImageSizeSum.Text = summary;
                 }
             }
         }
@@ -1378,9 +1378,9 @@ namespace Importer
             {
                 if ((sender as CheckBox).IsChecked.Value)
                 {
-                    string filteredCount = DiskInfoGetter.DiskSpaceFormatConvert_Round(drive.FilteredFileTotalSize);
-                    string info = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), drive.FilteredFileCounts, filteredCount);      
-                    txtImageSizeSum.Text = info;
+                    string filteredSize = DiskInfoGetter.DiskSpaceFormatConvert_Round(drive.FilteredFileTotalSize);
+                    string summary = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), drive.FilteredFileCounts, filteredSize);      
+                    txtImageSizeSum.Text = summary;
                 }
             }
         }
@@ -1392,9 +1392,9 @@ namespace Importer
             {
                 if ((sender as CheckBox).IsChecked.Value==false)
                 {
-                    string filteredCount = DiskInfoGetter.DiskSpaceFormatConvert_Round(drive.FileTotalSize);
-                    string info = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), drive.FileCounts, filteredCount);      
-                    txtImageSizeSum.Text = info;
+                    string totalSize = DiskInfoGetter.DiskSpaceFormatConvert_Round(drive.FileTotalSize);
+                    string summary = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), drive.FileCounts, totalSize);      
+                    txtImageSizeSum.Text = summary;
                 }
             }
         }
