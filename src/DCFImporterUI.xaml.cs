@@ -426,7 +426,7 @@ namespace Importer
         {
 
             string strCreateFolder = "1";
-            string strTwoImported = "1";
+            string strDontImportTwice = "1";
             string strRemoveSourceContents = "0";
             string strSourcedrive = null;
             string strDestinationFolder = null;
@@ -434,7 +434,7 @@ namespace Importer
             string strReservedDiskSpace = null;
 
             strCreateFolder = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.CreateFolder.ToString());
-            strTwoImported = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.DontImportTwice.ToString());
+            strDontImportTwice = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.DontImportTwice.ToString());
             strRemoveSourceContents = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.RemoveImportedContents.ToString());
             strSourcedrive = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.SourceDrive.ToString());
             strDestinationFolder = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.DestinationFolder.ToString());
@@ -464,7 +464,7 @@ namespace Importer
                 {
                     strRemoveSourceContents = parser.DeleteSourceFile;
                 }
-                strTwoImported = "0";
+                strDontImportTwice = "0";
             }
             // A registry value that is not a number stops parsing at that point, so later fields
             // keep their defaults or earlier values.
@@ -482,9 +482,9 @@ namespace Importer
                 {
                     m_IsCreateFolder = int.Parse(strCreateFolder);
                 }
-                if (!string.IsNullOrEmpty(strTwoImported))
+                if (!string.IsNullOrEmpty(strDontImportTwice))
                 {
-                    m_IsDontImportTwice = int.Parse(strTwoImported);
+                    m_IsDontImportTwice = int.Parse(strDontImportTwice);
                 } 
                 if (!string.IsNullOrEmpty(strRemoveSourceContents))
                 {
@@ -979,12 +979,12 @@ namespace Importer
             foreach (System.Security.AccessControl.FileSystemAccessRule accessRule in dirSecurty.GetAccessRules(true, true, typeof(System.Security.Principal.NTAccount)))
             {
 
-                string tString = accessRule.IdentityReference.ToString();
-                System.Security.AccessControl.FileSystemRights value1 = accessRule.FileSystemRights;
-                if (tString.ToLower().Contains(authName.ToLower()))
+                string identity = accessRule.IdentityReference.ToString();
+                System.Security.AccessControl.FileSystemRights rights = accessRule.FileSystemRights;
+                if (identity.ToLower().Contains(authName.ToLower()))
                 {
                     singleFileRight = true;                    
-                    if ((value1 & System.Security.AccessControl.FileSystemRights.WriteData) == System.Security.AccessControl.FileSystemRights.WriteData)
+                    if ((rights & System.Security.AccessControl.FileSystemRights.WriteData) == System.Security.AccessControl.FileSystemRights.WriteData)
                     {
                         break;
                     }
@@ -1162,9 +1162,9 @@ namespace Importer
                     {
                         string strNewFolderName = txtNewFolderName.Text.Trim();
 
-                        string temp = strNewFolderName.TrimEnd(strBlankPoint.ToCharArray());
-                        temp = temp.Trim();
-                        int folderNameCount = temp.Length;
+                        string trimmedName = strNewFolderName.TrimEnd(strBlankPoint.ToCharArray());
+                        trimmedName = trimmedName.Trim();
+                        int folderNameCount = trimmedName.Length;
                         // Guards the loop below, because Substring(folderNameCount - 1, 1) throws
                         // on an empty name; an empty result is rejected later by
                         // CheckNewCreateFolderName.
@@ -1173,16 +1173,16 @@ namespace Importer
                             // Keeps trimming while the name still ends in a dot, so a name such as
                             // "trip. . ." reduces to "trip"; folderNameCount is refreshed after
                             // each trim so Substring looks at the new last character.
-                            while (temp.Substring(folderNameCount - 1, 1) == ".") //if the last character is "blank space" or "point", it will be deleted.
+                            while (trimmedName.Substring(folderNameCount - 1, 1) == ".") //if the last character is "blank space" or "point", it will be deleted.
                             {
-                                temp = temp.Trim();
-                                temp = temp.TrimEnd(strBlankPoint.ToCharArray());
-                                folderNameCount = temp.Length;
-                                temp = temp.Trim();
+                                trimmedName = trimmedName.Trim();
+                                trimmedName = trimmedName.TrimEnd(strBlankPoint.ToCharArray());
+                                folderNameCount = trimmedName.Length;
+                                trimmedName = trimmedName.Trim();
                             }
                         }
-                        temp = temp.Trim();
-                        strNewFolderName = temp;
+                        trimmedName = trimmedName.Trim();
+                        strNewFolderName = trimmedName;
                         if (!strNewFolderPath.Trim().EndsWith("\\"))
                         {
                             strNewFolderPath += "\\";
@@ -1361,13 +1361,13 @@ namespace Importer
                     drive = sourceDrives[i];
                 }
             }
-            DriveContentsInfo temp = new DriveContentsInfo();
-            if (drive != null && dcfImporter.GetDriveInfo(drivePath, ref temp))
+            DriveContentsInfo driveInfo = new DriveContentsInfo();
+            if (drive != null && dcfImporter.GetDriveInfo(drivePath, ref driveInfo))
             {
-                drive.FileCounts = temp.fileCounts;
-                drive.FileTotalSize = temp.fileTotalSize;
-                drive.FilteredFileCounts = temp.filteredFileCounts;
-                drive.FilteredFileTotalSize = temp.filteredTotalSize;
+                drive.FileCounts = driveInfo.fileCounts;
+                drive.FileTotalSize = driveInfo.fileTotalSize;
+                drive.FilteredFileCounts = driveInfo.filteredFileCounts;
+                drive.FilteredFileTotalSize = driveInfo.filteredTotalSize;
             }
         }
 
@@ -1512,16 +1512,16 @@ namespace Importer
                     {
                         // For a drive list update, WARNING means media was added and COMPLETED
                         // means removed; any other value is handled as a removal.
-                        bool addOrDel = false;	//Media Add or Remove
+                        bool isAdded = false;	//Media Add or Remove
                         if (error == ERRORTYPE.WARNING)
                         {
-                            addOrDel = true;	//Media Add
+                            isAdded = true;	//Media Add
                         }
                         else if (error == ERRORTYPE.COMPLETED)
                         {
-                            addOrDel = false;	//Media Remove
+                            isAdded = false;	//Media Remove
                         }
-                        DriveListUpdate(fileName, addOrDel);
+                        DriveListUpdate(fileName, isAdded);
                     }
                     break;
                 default:
@@ -1542,11 +1542,11 @@ namespace Importer
                     // Removes the "no media" placeholder (empty or null Drive) before adding a
                     // real drive; the break is needed because the collection cannot be changed
                     // during enumeration.
-                    foreach (SourceDrive sour in sourceDrives)
+                    foreach (SourceDrive sourceDrive in sourceDrives)
                     {
-                        if (sour.Drive == null || sour.Drive.Length <= 0)
+                        if (sourceDrive.Drive == null || sourceDrive.Drive.Length <= 0)
                         {
-                            sourceDrives.Remove(sour);
+                            sourceDrives.Remove(sourceDrive);
                             break;
                         }
                     }
