@@ -510,7 +510,7 @@ namespace Importer
             // DestinationFolderLoader turns them back on on the UI thread.
             cboSourceDrive.IsEnabled = false;
             cboDestinationFolder.IsEnabled = false;
-            chkIsGreateFolder.IsEnabled = false;
+            chkIsCreateFolder.IsEnabled = false;
             chkIsImportDuplicates.IsEnabled = false;
             chkIsDeleteSourceMedia.IsEnabled = false;
             btnStartCopyContents.IsEnabled = false; 
@@ -563,7 +563,7 @@ namespace Importer
             {
                 cboSourceDrive.IsEnabled = true;
                 cboDestinationFolder.IsEnabled = true;
-                chkIsGreateFolder.IsEnabled = true;
+                chkIsCreateFolder.IsEnabled = true;
                 chkIsImportDuplicates.IsEnabled = true;
                 chkIsDeleteSourceMedia.IsEnabled = true;
                 btnStartCopyContents.IsEnabled = true;
@@ -642,11 +642,11 @@ namespace Importer
             {
                 if (m_IsCreateFolder == 1)
                 {
-                    chkIsGreateFolder.IsChecked = true;
+                    chkIsCreateFolder.IsChecked = true;
                 } 
                 else
                 {
-                    chkIsGreateFolder.IsChecked = false;
+                    chkIsCreateFolder.IsChecked = false;
                 }
                 if (m_IsDontImportTwice == 1)
                 {
@@ -674,7 +674,7 @@ namespace Importer
                 }
                 if (isPMBSupportedPath == false)
                 {
-                    chkIsGreateFolder.IsChecked = true;
+                    chkIsCreateFolder.IsChecked = true;
                 }
                 return true;
             }
@@ -898,7 +898,7 @@ namespace Importer
                     int level = FileOperation.FolderLevel(path);
                     if (level < PMB_FOLDER_MIN_LEBEL)
                     {
-                        this.chkIsGreateFolder.IsChecked = true;
+                        this.chkIsCreateFolder.IsChecked = true;
                         isPMBSupportedPath = false;
                         return;
                     }
@@ -923,7 +923,7 @@ namespace Importer
                     int level = FileOperation.FolderLevel(path);
                     if (level < PMB_FOLDER_MIN_LEBEL)
                     {
-                        chkIsGreateFolder.IsChecked = true;
+                        chkIsCreateFolder.IsChecked = true;
                         e.Handled = true;
                         return;
                     }
@@ -1158,7 +1158,7 @@ namespace Importer
                       
                     }
 
-                    if (((CheckBox)chkIsGreateFolder).IsChecked.Value)
+                    if (chkIsCreateFolder.IsChecked.Value)
                     {
                         string strNewFolderName = txtNewFolderName.Text.Trim();
 
@@ -1261,9 +1261,9 @@ namespace Importer
                     // comes back after a cancelled import.
                     if (ImporterStartupor.ImporterOperator == ImporterStarupOperator.ParseXml)
                     {
-                        lable2.IsEnabled = false;
+                        lblDestinationFolder.IsEnabled = false;
                         cboDestinationFolder.IsEnabled = false;
-                        chkIsGreateFolder.IsEnabled = false;
+                        chkIsCreateFolder.IsEnabled = false;
                         lblNewFolderName.IsEnabled = false;
                         txtNewFolderName.IsEnabled = false;
                     }
@@ -1460,7 +1460,7 @@ namespace Importer
         {
             try
             {
-                if (((CheckBox)chkIsGreateFolder).IsChecked == true)
+                if (chkIsCreateFolder.IsChecked == true)
                 {
                     m_IsCreateFolder = 1;
                 }
@@ -1468,7 +1468,7 @@ namespace Importer
                 {
                     m_IsCreateFolder = 0;
                 }
-                if (((CheckBox)chkIsImportDuplicates).IsChecked == true)
+                if (chkIsImportDuplicates.IsChecked == true)
                 {
                     m_IsDontImportTwice = 1;
                 }
@@ -1476,7 +1476,7 @@ namespace Importer
                 {
                     m_IsDontImportTwice = 0;
                 }
-                if (((CheckBox)chkIsDeleteSourceMedia).IsChecked == true)
+                if (chkIsDeleteSourceMedia.IsChecked == true)
                 {
                     m_IsRemoveImportedContents = 1;
                 }
