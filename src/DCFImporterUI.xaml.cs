@@ -59,7 +59,7 @@ namespace Importer
         /// after the parent path.
         /// </summary>
         const int MAXPATH = 248;
-        int CURRENT_MAX_PATH;
+        int currentMaxPath;
         const string strBlankPoint = ". ";
 
         const string HELP_ID = "0110";
@@ -1190,7 +1190,7 @@ namespace Importer
                         // The room left for the new folder name is MAXPATH minus the parent path
                         // with its trailing separator; for "D:\Photos\" (10 characters) the name
                         // must stay under 238 characters.
-                        CURRENT_MAX_PATH = MAXPATH - strNewFolderPath.Length;
+                        currentMaxPath = MAXPATH - strNewFolderPath.Length;
                         if (CheckNewCreateFolderName(strNewFolderName))
                         {
                             resInfo = FolderCreator.CreateFolder(strNewFolderPath, strNewFolderName);
@@ -1407,9 +1407,9 @@ namespace Importer
                 return false;
             }
 
-            // CURRENT_MAX_PATH must be set before this runs; btnStartCopyContents_Click sets it
+            // currentMaxPath must be set before this runs; btnStartCopyContents_Click sets it
             // from the parent path length just before the call.
-            if (strNewFolderName.Length >= CURRENT_MAX_PATH)
+            if (strNewFolderName.Length >= currentMaxPath)
             {
                 OnimushaUICommon.MessageBox.Show(stringLoader.GetString("IMP_MES_TOO_LONG_FILE_NAME"), stringLoader.GetString("IMP-ENT-02_RES_3_1"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return false;
