@@ -428,7 +428,7 @@ namespace Importer
             string strCreateFolder = "1";
             string strDontImportTwice = "1";
             string strRemoveSourceContents = "0";
-            string strSourcedrive = null;
+            string strSourceDriveSetting = null;
             string strDestinationFolder = null;
 
             string strReservedDiskSpace = null;
@@ -436,7 +436,7 @@ namespace Importer
             strCreateFolder = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.CreateFolder.ToString());
             strDontImportTwice = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.DontImportTwice.ToString());
             strRemoveSourceContents = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.RemoveImportedContents.ToString());
-            strSourcedrive = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.SourceDrive.ToString());
+            strSourceDriveSetting = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.SourceDrive.ToString());
             strDestinationFolder = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.DestinationFolder.ToString());
             strReservedDiskSpace = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Common, DCFRegisterItem.ReservedDiskSize.ToString());
 
@@ -453,7 +453,7 @@ namespace Importer
                 }
                 if (!string.IsNullOrEmpty(parser.SourcePath))
                 {
-                    strSourcedrive = parser.SourcePath;
+                    strSourceDriveSetting = parser.SourcePath;
                 }
                 if (!string.IsNullOrEmpty(parser.CreateNewFolder))
                 {
@@ -490,9 +490,9 @@ namespace Importer
                 {
                     m_IsRemoveImportedContents = int.Parse(strRemoveSourceContents);
                 } 
-                if (!string.IsNullOrEmpty(strSourcedrive))
+                if (!string.IsNullOrEmpty(strSourceDriveSetting))
                 {
-                    this.strSourceDrive = strSourcedrive;
+                    this.strSourceDrive = strSourceDriveSetting;
                 }
                 if (!string.IsNullOrEmpty(strDestinationFolder))
                 {
@@ -664,10 +664,10 @@ namespace Importer
                 {
                     chkIsDeleteSourceMedia.IsChecked = false;
                 }
-                string tempStr = stringLoader.GetString(SOURCE_DRIVE_ITEMS_CANNOT);
+                string noMediaText = stringLoader.GetString(SOURCE_DRIVE_ITEMS_CANNOT);
                 if (strSourceDrive != null)
                 {
-                    if (strSourceDrive.Equals(tempStr))
+                    if (strSourceDrive.Equals(noMediaText))
                     {
 
                     }
