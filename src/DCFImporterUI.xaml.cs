@@ -59,7 +59,7 @@ namespace Importer
         /// after the parent path.
         /// </summary>
         const int MAXPATH = 248;
-        int CURRENT_MAX_PATH;
+        int currentMaxPath;
         const string strBlankPoint = ". ";
 
         const string HELP_ID = "0110";
@@ -335,31 +335,31 @@ namespace Importer
                         strDestPath = strDestinationFolder;
                     }
 
-                    string fileName = string.Empty;
+                    string displayName = string.Empty;
                     FolderSelector.FetchSpecialFolder sf = new FolderSelector.FetchSpecialFolder();
                     if (sf.FetchSpecialFolderInfo())
                     {
-                        string tempHardWords = string.Empty;
+                        string folderSuffix = string.Empty;
                         if (strValidFolderName != null && strValidFolderName.Length > 0)
                         {
-                            tempHardWords = "\\" + strValidFolderName;
+                            folderSuffix = "\\" + strValidFolderName;
                         }
                         if (sf.PICTUREFOLDERPATH.Equals(strDestinationFolder))
                         {
-                            fileName += sf.PICTUREFOLDERNAME + tempHardWords;
+                            displayName += sf.PICTUREFOLDERNAME + folderSuffix;
                         }
                         else if (sf.VIDEOFOLDERPATH.Equals(strDestinationFolder))
                         {
-                            fileName = sf.VIDEOFOLDERNAME + tempHardWords;
+                            displayName = sf.VIDEOFOLDERNAME + folderSuffix;
                         }
                         else
                         {
-                            fileName = strDestinationFolder + tempHardWords;
+                            displayName = strDestinationFolder + folderSuffix;
                         }                      
                     }
                     else
                     {
-                        fileName = strDestPath;
+                        displayName = strDestPath;
                     }
 
                     info.destDir = strDestPath;
@@ -393,7 +393,7 @@ namespace Importer
                     DCFImportingProgressUI uiImportingPage = new DCFImportingProgressUI();
                     uiImportingPage.SetImporter(dcfImporter);
                     
-                    uiImportingPage.DisplayName = fileName;
+                    uiImportingPage.DisplayName = displayName;
                     uiImportingPage.SettingInfo = info;
                   
 
@@ -426,17 +426,17 @@ namespace Importer
         {
 
             string strCreateFolder = "1";
-            string strTwoImported = "1";
+            string strDontImportTwice = "1";
             string strRemoveSourceContents = "0";
-            string strSourcedrive = null;
+            string strSourceDriveSetting = null;
             string strDestinationFolder = null;
 
             string strReservedDiskSpace = null;
 
             strCreateFolder = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.CreateFolder.ToString());
-            strTwoImported = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.DontImportTwice.ToString());
+            strDontImportTwice = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.DontImportTwice.ToString());
             strRemoveSourceContents = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.RemoveImportedContents.ToString());
-            strSourcedrive = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.SourceDrive.ToString());
+            strSourceDriveSetting = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.SourceDrive.ToString());
             strDestinationFolder = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Still, DCFRegisterItem.DestinationFolder.ToString());
             strReservedDiskSpace = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Common, DCFRegisterItem.ReservedDiskSize.ToString());
 
@@ -453,7 +453,7 @@ namespace Importer
                 }
                 if (!string.IsNullOrEmpty(parser.SourcePath))
                 {
-                    strSourcedrive = parser.SourcePath;
+                    strSourceDriveSetting = parser.SourcePath;
                 }
                 if (!string.IsNullOrEmpty(parser.CreateNewFolder))
                 {
@@ -464,7 +464,7 @@ namespace Importer
                 {
                     strRemoveSourceContents = parser.DeleteSourceFile;
                 }
-                strTwoImported = "0";
+                strDontImportTwice = "0";
             }
             // A registry value that is not a number stops parsing at that point, so later fields
             // keep their defaults or earlier values.
@@ -482,17 +482,17 @@ namespace Importer
                 {
                     m_IsCreateFolder = int.Parse(strCreateFolder);
                 }
-                if (!string.IsNullOrEmpty(strTwoImported))
+                if (!string.IsNullOrEmpty(strDontImportTwice))
                 {
-                    m_IsDontImportTwice = int.Parse(strTwoImported);
+                    m_IsDontImportTwice = int.Parse(strDontImportTwice);
                 } 
                 if (!string.IsNullOrEmpty(strRemoveSourceContents))
                 {
                     m_IsRemoveImportedContents = int.Parse(strRemoveSourceContents);
                 } 
-                if (!string.IsNullOrEmpty(strSourcedrive))
+                if (!string.IsNullOrEmpty(strSourceDriveSetting))
                 {
-                    this.strSourceDrive = strSourcedrive;
+                    this.strSourceDrive = strSourceDriveSetting;
                 }
                 if (!string.IsNullOrEmpty(strDestinationFolder))
                 {
@@ -510,7 +510,7 @@ namespace Importer
             // DestinationFolderLoader turns them back on on the UI thread.
             cboSourceDrive.IsEnabled = false;
             cboDestinationFolder.IsEnabled = false;
-            chkIsGreateFolder.IsEnabled = false;
+            chkIsCreateFolder.IsEnabled = false;
             chkIsImportDuplicates.IsEnabled = false;
             chkIsDeleteSourceMedia.IsEnabled = false;
             btnStartCopyContents.IsEnabled = false; 
@@ -563,7 +563,7 @@ namespace Importer
             {
                 cboSourceDrive.IsEnabled = true;
                 cboDestinationFolder.IsEnabled = true;
-                chkIsGreateFolder.IsEnabled = true;
+                chkIsCreateFolder.IsEnabled = true;
                 chkIsImportDuplicates.IsEnabled = true;
                 chkIsDeleteSourceMedia.IsEnabled = true;
                 btnStartCopyContents.IsEnabled = true;
@@ -613,10 +613,9 @@ namespace Importer
                     // selected.
                     if (matchedIndex == -1)
                     {
-                        string fileName = strDestinationFolder;                       
                         // totalCount was taken before the insert, so totalCount - 1 is now the
                         // index of the inserted entry, not of "other".
-                        loadDestinationFolders.Insert(totalCount - 1, new LoadDestinationFolder(fileName, strDestinationFolder, FolderSelector.ExtractIcons.GetBitmap(FolderSelector.ExtractIcons.GetIcon(strDestinationFolder, false).ToBitmap())));
+                        loadDestinationFolders.Insert(totalCount - 1, new LoadDestinationFolder(strDestinationFolder, strDestinationFolder, FolderSelector.ExtractIcons.GetBitmap(FolderSelector.ExtractIcons.GetIcon(strDestinationFolder, false).ToBitmap())));
                         if (DiskInfoManager.PathExists(strDestinationFolder))
                         {
                             cboDestinationFolder.SelectedIndex = totalCount - 1;
@@ -643,11 +642,11 @@ namespace Importer
             {
                 if (m_IsCreateFolder == 1)
                 {
-                    chkIsGreateFolder.IsChecked = true;
+                    chkIsCreateFolder.IsChecked = true;
                 } 
                 else
                 {
-                    chkIsGreateFolder.IsChecked = false;
+                    chkIsCreateFolder.IsChecked = false;
                 }
                 if (m_IsDontImportTwice == 1)
                 {
@@ -665,17 +664,17 @@ namespace Importer
                 {
                     chkIsDeleteSourceMedia.IsChecked = false;
                 }
-                string tempStr = stringLoader.GetString(SOURCE_DRIVE_ITEMS_CANNOT);
+                string noMediaText = stringLoader.GetString(SOURCE_DRIVE_ITEMS_CANNOT);
                 if (strSourceDrive != null)
                 {
-                    if (strSourceDrive.Equals(tempStr))
+                    if (strSourceDrive.Equals(noMediaText))
                     {
 
                     }
                 }
                 if (isPMBSupportedPath == false)
                 {
-                    chkIsGreateFolder.IsChecked = true;
+                    chkIsCreateFolder.IsChecked = true;
                 }
                 return true;
             }
@@ -745,7 +744,7 @@ namespace Importer
                 {
                     btnStartCopyContents.IsEnabled = false;
                 }
-                string info;
+                string summary;
                 if (sd.Camera_Type == CameraType.CAMERA_NEX_VG20)
                 {
                     chkIsImportDuplicates.IsEnabled = false;
@@ -765,15 +764,15 @@ namespace Importer
                 // it is checked, the full values otherwise.
                 if (!this.chkIsImportDuplicates.IsChecked.Value)
                 {
-                    string totalCountString = DiskInfoGetter.DiskSpaceFormatConvert_Round(sd.FileTotalSize);
-                    info = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), sd.FileCounts, totalCountString);
-                    this.txtImageSizeSum.Text = info;
+                    string totalSize = DiskInfoGetter.DiskSpaceFormatConvert_Round(sd.FileTotalSize);
+                    summary = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), sd.FileCounts, totalSize);
+                    this.txtImageSizeSum.Text = summary;
                 }
                 else
                 {
-                    string filteredCount = DiskInfoGetter.DiskSpaceFormatConvert_Round(sd.FilteredFileTotalSize);
-                    info = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), sd.FilteredFileCounts, filteredCount);
-                    this.txtImageSizeSum.Text = info;
+                    string filteredSize = DiskInfoGetter.DiskSpaceFormatConvert_Round(sd.FilteredFileTotalSize);
+                    summary = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), sd.FilteredFileCounts, filteredSize);
+                    this.txtImageSizeSum.Text = summary;
                 }
             }
         }
@@ -899,7 +898,7 @@ namespace Importer
                     int level = FileOperation.FolderLevel(path);
                     if (level < PMB_FOLDER_MIN_LEBEL)
                     {
-                        this.chkIsGreateFolder.IsChecked = true;
+                        this.chkIsCreateFolder.IsChecked = true;
                         isPMBSupportedPath = false;
                         return;
                     }
@@ -924,7 +923,7 @@ namespace Importer
                     int level = FileOperation.FolderLevel(path);
                     if (level < PMB_FOLDER_MIN_LEBEL)
                     {
-                        chkIsGreateFolder.IsChecked = true;
+                        chkIsCreateFolder.IsChecked = true;
                         e.Handled = true;
                         return;
                     }
@@ -980,12 +979,12 @@ namespace Importer
             foreach (System.Security.AccessControl.FileSystemAccessRule accessRule in dirSecurty.GetAccessRules(true, true, typeof(System.Security.Principal.NTAccount)))
             {
 
-                string tString = accessRule.IdentityReference.ToString();
-                System.Security.AccessControl.FileSystemRights value1 = accessRule.FileSystemRights;
-                if (tString.ToLower().Contains(authName.ToLower()))
+                string identity = accessRule.IdentityReference.ToString();
+                System.Security.AccessControl.FileSystemRights rights = accessRule.FileSystemRights;
+                if (identity.ToLower().Contains(authName.ToLower()))
                 {
                     singleFileRight = true;                    
-                    if ((value1 & System.Security.AccessControl.FileSystemRights.WriteData) == System.Security.AccessControl.FileSystemRights.WriteData)
+                    if ((rights & System.Security.AccessControl.FileSystemRights.WriteData) == System.Security.AccessControl.FileSystemRights.WriteData)
                     {
                         break;
                     }
@@ -1071,7 +1070,7 @@ namespace Importer
                     }
                     ResultInfo resInfo = ResultInfo.UNKNOW;
                     string strNewCreatedFolderPath = string.Empty;
-                    string fileName = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Name;
+                    string displayName = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Name;
                     if (DiskInfoManager.PathExists(strNewFolderPath) == true)
                     {
                         if (CheckRightsTOFolder(strNewFolderPath) == false)
@@ -1159,13 +1158,13 @@ namespace Importer
                       
                     }
 
-                    if (((CheckBox)chkIsGreateFolder).IsChecked.Value)
+                    if (chkIsCreateFolder.IsChecked.Value)
                     {
                         string strNewFolderName = txtNewFolderName.Text.Trim();
 
-                        string temp = strNewFolderName.TrimEnd(strBlankPoint.ToCharArray());
-                        temp = temp.Trim();
-                        int folderNameCount = temp.Length;
+                        string trimmedName = strNewFolderName.TrimEnd(strBlankPoint.ToCharArray());
+                        trimmedName = trimmedName.Trim();
+                        int folderNameCount = trimmedName.Length;
                         // Guards the loop below, because Substring(folderNameCount - 1, 1) throws
                         // on an empty name; an empty result is rejected later by
                         // CheckNewCreateFolderName.
@@ -1174,16 +1173,16 @@ namespace Importer
                             // Keeps trimming while the name still ends in a dot, so a name such as
                             // "trip. . ." reduces to "trip"; folderNameCount is refreshed after
                             // each trim so Substring looks at the new last character.
-                            while (temp.Substring(folderNameCount - 1, 1) == ".") //if the last character is "blank space" or "point", it will be deleted.
+                            while (trimmedName.Substring(folderNameCount - 1, 1) == ".") //if the last character is "blank space" or "point", it will be deleted.
                             {
-                                temp = temp.Trim();
-                                temp = temp.TrimEnd(strBlankPoint.ToCharArray());
-                                folderNameCount = temp.Length;
-                                temp = temp.Trim();
+                                trimmedName = trimmedName.Trim();
+                                trimmedName = trimmedName.TrimEnd(strBlankPoint.ToCharArray());
+                                folderNameCount = trimmedName.Length;
+                                trimmedName = trimmedName.Trim();
                             }
                         }
-                        temp = temp.Trim();
-                        strNewFolderName = temp;
+                        trimmedName = trimmedName.Trim();
+                        strNewFolderName = trimmedName;
                         if (!strNewFolderPath.Trim().EndsWith("\\"))
                         {
                             strNewFolderPath += "\\";
@@ -1191,7 +1190,7 @@ namespace Importer
                         // The room left for the new folder name is MAXPATH minus the parent path
                         // with its trailing separator; for "D:\Photos\" (10 characters) the name
                         // must stay under 238 characters.
-                        CURRENT_MAX_PATH = MAXPATH - strNewFolderPath.Length;
+                        currentMaxPath = MAXPATH - strNewFolderPath.Length;
                         if (CheckNewCreateFolderName(strNewFolderName))
                         {
                             resInfo = FolderCreator.CreateFolder(strNewFolderPath, strNewFolderName);
@@ -1220,13 +1219,13 @@ namespace Importer
                             {
                                 strNewCreatedFolderPath = strDestPath;
                             }
-                            if (fileName.EndsWith(FILE_SEPERATOR) == true)
+                            if (displayName.EndsWith(FILE_SEPERATOR) == true)
                             {
-                                fileName += strNewFolderName;
+                                displayName += strNewFolderName;
                             }
                             else
                             {
-                                fileName = fileName + "\\" + strNewFolderName;
+                                displayName = displayName + "\\" + strNewFolderName;
                             }
                         }
                         else
@@ -1235,7 +1234,7 @@ namespace Importer
                     else
                     {
                         strDestPath = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Path;
-                        fileName = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Name;
+                        displayName = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Name;
                     }
                     DCFImportingProgressUI uiImportingPage = new DCFImportingProgressUI();
 
@@ -1249,7 +1248,7 @@ namespace Importer
 
                     dcfImporter.SetInitInfo(info);
                     uiImportingPage.SetImporter(dcfImporter);
-                    uiImportingPage.DisplayName = fileName;
+                    uiImportingPage.DisplayName = displayName;
                     uiImportingPage.SettingInfo = info;
                     uiImportingPage.Owner = this;
                     
@@ -1262,9 +1261,9 @@ namespace Importer
                     // comes back after a cancelled import.
                     if (ImporterStartupor.ImporterOperator == ImporterStarupOperator.ParseXml)
                     {
-                        lable2.IsEnabled = false;
+                        lblDestinationFolder.IsEnabled = false;
                         cboDestinationFolder.IsEnabled = false;
-                        chkIsGreateFolder.IsEnabled = false;
+                        chkIsCreateFolder.IsEnabled = false;
                         lblNewFolderName.IsEnabled = false;
                         txtNewFolderName.IsEnabled = false;
                     }
@@ -1362,13 +1361,13 @@ namespace Importer
                     drive = sourceDrives[i];
                 }
             }
-            DriveContentsInfo temp = new DriveContentsInfo();
-            if (drive != null && dcfImporter.GetDriveInfo(drivePath, ref temp))
+            DriveContentsInfo driveInfo = new DriveContentsInfo();
+            if (drive != null && dcfImporter.GetDriveInfo(drivePath, ref driveInfo))
             {
-                drive.FileCounts = temp.fileCounts;
-                drive.FileTotalSize = temp.fileTotalSize;
-                drive.FilteredFileCounts = temp.filteredFileCounts;
-                drive.FilteredFileTotalSize = temp.filteredTotalSize;
+                drive.FileCounts = driveInfo.fileCounts;
+                drive.FileTotalSize = driveInfo.fileTotalSize;
+                drive.FilteredFileCounts = driveInfo.filteredFileCounts;
+                drive.FilteredFileTotalSize = driveInfo.filteredTotalSize;
             }
         }
 
@@ -1379,9 +1378,9 @@ namespace Importer
             {
                 if ((sender as CheckBox).IsChecked.Value)
                 {
-                    string filteredCount = DiskInfoGetter.DiskSpaceFormatConvert_Round(drive.FilteredFileTotalSize);
-                    string info = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), drive.FilteredFileCounts, filteredCount);      
-                    txtImageSizeSum.Text = info;
+                    string filteredSize = DiskInfoGetter.DiskSpaceFormatConvert_Round(drive.FilteredFileTotalSize);
+                    string summary = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), drive.FilteredFileCounts, filteredSize);      
+                    txtImageSizeSum.Text = summary;
                 }
             }
         }
@@ -1393,9 +1392,9 @@ namespace Importer
             {
                 if ((sender as CheckBox).IsChecked.Value==false)
                 {
-                    string filteredCount = DiskInfoGetter.DiskSpaceFormatConvert_Round(drive.FileTotalSize);
-                    string info = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), drive.FileCounts, filteredCount);      
-                    txtImageSizeSum.Text = info;
+                    string totalSize = DiskInfoGetter.DiskSpaceFormatConvert_Round(drive.FileTotalSize);
+                    string summary = string.Format(stringLoader.GetString(MEDIA_FILES_NUMBER), drive.FileCounts, totalSize);      
+                    txtImageSizeSum.Text = summary;
                 }
             }
         }
@@ -1408,9 +1407,9 @@ namespace Importer
                 return false;
             }
 
-            // CURRENT_MAX_PATH must be set before this runs; btnStartCopyContents_Click sets it
+            // currentMaxPath must be set before this runs; btnStartCopyContents_Click sets it
             // from the parent path length just before the call.
-            if (strNewFolderName.Length >= CURRENT_MAX_PATH)
+            if (strNewFolderName.Length >= currentMaxPath)
             {
                 OnimushaUICommon.MessageBox.Show(stringLoader.GetString("IMP_MES_TOO_LONG_FILE_NAME"), stringLoader.GetString("IMP-ENT-02_RES_3_1"), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return false;
@@ -1461,7 +1460,7 @@ namespace Importer
         {
             try
             {
-                if (((CheckBox)chkIsGreateFolder).IsChecked == true)
+                if (chkIsCreateFolder.IsChecked == true)
                 {
                     m_IsCreateFolder = 1;
                 }
@@ -1469,7 +1468,7 @@ namespace Importer
                 {
                     m_IsCreateFolder = 0;
                 }
-                if (((CheckBox)chkIsImportDuplicates).IsChecked == true)
+                if (chkIsImportDuplicates.IsChecked == true)
                 {
                     m_IsDontImportTwice = 1;
                 }
@@ -1477,7 +1476,7 @@ namespace Importer
                 {
                     m_IsDontImportTwice = 0;
                 }
-                if (((CheckBox)chkIsDeleteSourceMedia).IsChecked == true)
+                if (chkIsDeleteSourceMedia.IsChecked == true)
                 {
                     m_IsRemoveImportedContents = 1;
                 }
@@ -1513,16 +1512,16 @@ namespace Importer
                     {
                         // For a drive list update, WARNING means media was added and COMPLETED
                         // means removed; any other value is handled as a removal.
-                        bool addOrDel = false;	//Media Add or Remove
+                        bool isAdded = false;	//Media Add or Remove
                         if (error == ERRORTYPE.WARNING)
                         {
-                            addOrDel = true;	//Media Add
+                            isAdded = true;	//Media Add
                         }
                         else if (error == ERRORTYPE.COMPLETED)
                         {
-                            addOrDel = false;	//Media Remove
+                            isAdded = false;	//Media Remove
                         }
-                        DriveListUpdate(fileName, addOrDel);
+                        DriveListUpdate(fileName, isAdded);
                     }
                     break;
                 default:
@@ -1543,11 +1542,11 @@ namespace Importer
                     // Removes the "no media" placeholder (empty or null Drive) before adding a
                     // real drive; the break is needed because the collection cannot be changed
                     // during enumeration.
-                    foreach (SourceDrive sour in sourceDrives)
+                    foreach (SourceDrive sourceDrive in sourceDrives)
                     {
-                        if (sour.Drive == null || sour.Drive.Length <= 0)
+                        if (sourceDrive.Drive == null || sourceDrive.Drive.Length <= 0)
                         {
-                            sourceDrives.Remove(sour);
+                            sourceDrives.Remove(sourceDrive);
                             break;
                         }
                     }
