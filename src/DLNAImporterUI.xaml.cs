@@ -558,13 +558,13 @@ namespace Importer
 
                 if (this.strDestinationFolder != null)
                 {
-                    IEnumerator I = this.loadDestinationFolders.GetEnumerator();
+                    IEnumerator enumerator = this.loadDestinationFolders.GetEnumerator();
                     int index = -1;
                     int i = -1;
-                    while (I.MoveNext())
+                    while (enumerator.MoveNext())
                     {
                         i++;
-                        LoadDestinationFolder ldf = (LoadDestinationFolder)I.Current;
+                        LoadDestinationFolder ldf = (LoadDestinationFolder)enumerator.Current;
                         // Paths are compared after trimming and upper-casing, so "c:\photos "
                         // matches "C:\Photos". A folder is listed only once.
                         if (this.strDestinationFolder.Trim().ToUpper().Equals(ldf.Path.Trim().ToUpper()))
@@ -639,13 +639,13 @@ namespace Importer
                         path = folderSelector.SelectedPath.ToString();
                         name = path;
 
-                        IEnumerator I = this.loadDestinationFolders.GetEnumerator();
+                        IEnumerator enumerator = this.loadDestinationFolders.GetEnumerator();
                         int index = -1;
                         int i = -1;
-                        while (I.MoveNext())
+                        while (enumerator.MoveNext())
                         {
                             i++;
-                            LoadDestinationFolder ldf = (LoadDestinationFolder)I.Current;
+                            LoadDestinationFolder ldf = (LoadDestinationFolder)enumerator.Current;
                             if (path.Trim().ToUpper().Equals(ldf.Path.Trim().ToUpper()))
                             {
                                 index = i;
@@ -702,10 +702,10 @@ namespace Importer
                         this.m_ComboBoxCurrentIndex = this.cboDestinationFolder.SelectedIndex;
                     }
                 }
-                string path2 = (this.cboDestinationFolder.SelectedItem as LoadDestinationFolder).Path;
-                string freeSpaceString = DiskInfoGetter.GetDiskAvailableFreeSpaceEx(path2);
-                double totalByte = DiskInfoGetter.GetDiskTotalByte(path2);
-                double freeByte = DiskInfoGetter.GetDiskAvailableFreeByte(path2);
+                string selectedPath = (this.cboDestinationFolder.SelectedItem as LoadDestinationFolder).Path;
+                string freeSpaceString = DiskInfoGetter.GetDiskAvailableFreeSpaceEx(selectedPath);
+                double totalByte = DiskInfoGetter.GetDiskTotalByte(selectedPath);
+                double freeByte = DiskInfoGetter.GetDiskAvailableFreeByte(selectedPath);
 
                 this.pbarDiskSpace.Maximum = totalByte;
                 this.pbarDiskSpace.Minimum = 0;
@@ -719,7 +719,7 @@ namespace Importer
                 // replaces whatever the user had typed. A folder name from the XML settings is
                 // the suggestion in place of the built one.
                 this.txtNewFolderName.Text = ((ImportXmlParser.Parser != null) && (!string.IsNullOrEmpty(ImportXmlParser.Parser.FolderName)))
-                    ? ImportXmlParser.Parser.FolderName : FolderCreator.BuildFolderName(path2);
+                    ? ImportXmlParser.Parser.FolderName : FolderCreator.BuildFolderName(selectedPath);
             }
             catch
             {
