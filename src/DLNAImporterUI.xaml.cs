@@ -745,7 +745,7 @@ namespace Importer
 
             try
             {
-                ObservableCollection<ImageItem> IList = this.ImageItems;
+                ObservableCollection<ImageItem> items = this.ImageItems;
                 //[IR39264]Importer(DLNA)でサーバからツリーを展開し、コンテンツが存在しない状態で
                 //別のサーバのツリー展開を行っても警告メッセージが出ない
                 if (!string.IsNullOrEmpty(this.strServerID) && this.strServerID != "")
@@ -756,11 +756,11 @@ namespace Importer
                 #region InnerMethod()
                 // If any item is still checked, the user is warned that the selection will be
                 // lost. The list is cleared after the first hit, so the message appears once.
-                if (IList.Count > 0)
+                if (items.Count > 0)
                 {
-                    for (int i = 0; i < IList.Count; i++)
+                    for (int i = 0; i < items.Count; i++)
                     {
-                        if (IList[i].Status)
+                        if (items[i].Status)
                             if (!IsLostedServer)
                                 if (activeServerFlag)
                                 {
@@ -768,7 +768,7 @@ namespace Importer
                                     MessageBoxManager.MES_TITLE,
                                     MessageBoxButton.OK,
                                     MessageBoxImage.Exclamation);
-                                    IList.Clear();
+                                    items.Clear();
                                     break;
                                 }
                     }
@@ -777,7 +777,7 @@ namespace Importer
                 // Every tree selection starts from an empty list in thumbnail mode with import
                 // disabled. Results for the new node then arrive through the OnContentChange
                 // callbacks.
-                IList.Clear();
+                items.Clear();
                 this.ThumbnailViewMode();
                 this.isWaitingView = false;
                 this.btnStartImporter.IsEnabled = false;
@@ -1060,11 +1060,10 @@ namespace Importer
                 bool hasZeroFile = false;
                 #region choose contents
 
-                ObservableCollection<ImageItem> IList = this.imageItems;
                 // Only checked items become download entries. The three lists stay index-aligned:
                 // entry n of contentsList, imagePathList and imageNameList all describe the same
                 // item.
-                foreach (ImageItem item in IList)
+                foreach (ImageItem item in this.imageItems)
                 {
                     if (item.Status == false)
                     {
@@ -1424,8 +1423,7 @@ namespace Importer
         {
             try
             {
-                ObservableCollection<ImageItem> IList = this.imageItems;
-                foreach (ImageItem item in IList)
+                foreach (ImageItem item in this.imageItems)
                 {
                     item.Status = true;
                 }
@@ -1448,8 +1446,7 @@ namespace Importer
         {
             try
             {
-                ObservableCollection<ImageItem> IList = this.imageItems;
-                foreach (ImageItem item in IList)
+                foreach (ImageItem item in this.imageItems)
                 {
                     item.Status = false;
                 }
@@ -1490,10 +1487,9 @@ namespace Importer
                         // Thumbnail mode swaps the whole ListView template for the wrap panel.
                         // List and Details clear the style so the GridView shows again.
                         this.lstImageView.SetValue(FrameworkElement.StyleProperty, this.Resources["thumbnailStyle"] as Style);
-                        ObservableCollection<ImageItem> IList = this.ImageItems;
                         gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
-                        foreach (ImageItem item in IList)
+                        foreach (ImageItem item in this.ImageItems)
                         {
                             // SpecialFeatures drives the DataTemplate trigger that picks which
                             // checkbox a cell shows, so every item must be switched along with the
@@ -1537,10 +1533,9 @@ namespace Importer
                         lv = this.lstImageView.Style;
                         gv = this.lstImageView.View as GridView;
                         this.lstImageView.SetValue(FrameworkElement.StyleProperty, null);
-                        ObservableCollection<ImageItem> IList = this.ImageItems;
                         gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
-                        foreach (ImageItem item in IList)
+                        foreach (ImageItem item in this.ImageItems)
                         {
                             item.SpecialFeatures = BDJDataCollection.SpecialFeatures.List;
                         }
@@ -1579,10 +1574,9 @@ namespace Importer
                         lv = this.lstImageView.Style;
                         gv = this.lstImageView.View as GridView;
                         this.lstImageView.SetValue(FrameworkElement.StyleProperty, null);
-                        ObservableCollection<ImageItem> IList = this.ImageItems;
                         gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
-                        foreach (ImageItem item in IList)
+                        foreach (ImageItem item in this.ImageItems)
                         {
                             item.SpecialFeatures = BDJDataCollection.SpecialFeatures.Detail;
                         }
@@ -1606,17 +1600,17 @@ namespace Importer
         {
             try
             {               
-                ObservableCollection<ImageItem> IList = this.ImageItems;
+                ObservableCollection<ImageItem> items = this.ImageItems;
                 // The list is cleared before the loop, so the loop below never runs. The effect of
                 // this method is a reset to an empty list with the List and Details toggles
                 // released.
-                IList.Clear();
+                items.Clear();
 
                 lv = this.lstImageView.Style;
                 gv = this.lstImageView.View as GridView;
                 gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
-                foreach (ImageItem item in IList)
+                foreach (ImageItem item in items)
                 {
                     item.SpecialFeatures = BDJDataCollection.SpecialFeatures.Thumbnail;
                 }
@@ -1639,8 +1633,8 @@ namespace Importer
                 // The row count is reported as 0 because isWaitingView is set.
                 if (this.isWaitingView)
                 {
-                    ObservableCollection<ImageItem> IList = this.ImageItems;
-                    IList.Clear();
+                    ObservableCollection<ImageItem> items = this.ImageItems;
+                    items.Clear();
                     ImageItem item = new ImageItem();
                     // The placeholder row borrows the "other" caption string for its title.
                     item.Title = stringLoader.GetString(OTHER_SELECT_TEXT);
@@ -1651,7 +1645,7 @@ namespace Importer
                     gv = this.lstImageView.View as GridView;
                     gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
-                    foreach (ImageItem i in IList)
+                    foreach (ImageItem i in items)
                     {
                         i.SpecialFeatures = BDJDataCollection.SpecialFeatures.Wait;
                     }
@@ -2892,8 +2886,7 @@ namespace Importer
         {
             try
             {
-                ObservableCollection<ImageItem> IList = this.imageItems;
-                IList.Clear();
+                this.imageItems.Clear();
                 this.VdCollection.Clear();
                 this.m_TotalItemsSum = 0;
                 this.m_SelectItemsSum = 0;
