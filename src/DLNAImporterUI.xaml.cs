@@ -2226,8 +2226,6 @@ namespace Importer
             try
             {
                 ArrayList picList = new ArrayList();
-                ArrayList fList = new ArrayList();
-                fList = fileInfo;
 
                 // The selected node must still be a user folder. If the selection moved on, the
                 // cast yields null and the exception ends this update.
@@ -2237,12 +2235,12 @@ namespace Importer
                 ThumbnailViewMode();
                 this.isWaitingView = false;
                 this.dLNAImporter.SetFlags(ImporterWrapper.powerStatus.noImport);
-                if (fList.Count > 0)
+                if (fileInfo.Count > 0)
                 {
                     int j = 0;
-                    for (int i = 0; i < fList.Count; i++)
+                    for (int i = 0; i < fileInfo.Count; i++)
                     {
-                        ImporterWrapper.fileProp pFile = (ImporterWrapper.fileProp)fList[i];
+                        ImporterWrapper.fileProp pFile = (ImporterWrapper.fileProp)fileInfo[i];
 
                         if (folderType == ImporterWrapper.folderType.Video)
                         {
@@ -2270,7 +2268,7 @@ namespace Importer
                         string formatString = pFile.Format;
                         // A missing format leaves 0, and that or any unlisted code leaves Type
                         // unset.
-                        int format = 0;
+                        int format = vzFormat_Unknown;
                         if (!string.IsNullOrEmpty(formatString))
                         {
                             // int.Parse throws on a format that is not numeric, and the outer
