@@ -2542,15 +2542,14 @@ namespace Importer
                                 // Count minus the number of "Other" servers is the start of the
                                 // "Other" block. With 5 nodes, 2 of them "Other", a VMiS server
                                 // goes in at index 3.
-                                int order1 = this.VdCollection.Count - iServerOtherSum;
-                                this.VdCollection.Insert(order1, fc);
+                                int otherBlockStart = this.VdCollection.Count - iServerOtherSum;
+                                this.VdCollection.Insert(otherBlockStart, fc);
                                 break;
                             case SERVER_OTHER:
                                 fc = new FrameCollectoin("pack://application:,,,/icons/Other.png", errorcode.svrName, errorcode.subRootID, ServerType.Other, true);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
-                                int count = this.VdCollection.Count;
-                                this.VdCollection.Insert(count, fc);
+                                this.VdCollection.Insert(this.VdCollection.Count, fc);
                                 // iServerOtherSum must match the number of "Other" nodes in the
                                 // tree. Every insert and remove of such a node adjusts it, and the
                                 // VMiS position depends on it.
@@ -2635,44 +2634,43 @@ namespace Importer
                     for (int i = 0; i < svrList.Length; i++)
                     {
                         // Each entry is a boxed serverProp and is unboxed back to the struct.
-                        ImporterWrapper.serverProp Source = (ImporterWrapper.serverProp)(object)svrList[i];
+                        ImporterWrapper.serverProp server = (ImporterWrapper.serverProp)svrList[i];
                         FrameCollectoin fc = null;
 
                         // framecollection's children
-                        SureFolder video = new SureFolder(standardFolderIcon, stringLoader.GetString(VIDEO_TEXT), Source.serverID);
-                        SureFolder picture = new SureFolder(standardFolderIcon, stringLoader.GetString(PICTURE_TEXT), Source.serverID);
+                        SureFolder video = new SureFolder(standardFolderIcon, stringLoader.GetString(VIDEO_TEXT), server.serverID);
+                        SureFolder picture = new SureFolder(standardFolderIcon, stringLoader.GetString(PICTURE_TEXT), server.serverID);
 
-                        bool ServerActiveStatus = false;
+                        bool isActive = false;
                         // Only the exact text "Active" marks a server as active. "UnActive" and
                         // anything else count as inactive.
-                        if (Source.svrActiveStatus == SERVER_ACTIVE)
+                        if (server.svrActiveStatus == SERVER_ACTIVE)
                         {
-                            ServerActiveStatus = true;
+                            isActive = true;
                         }
 
                         #region switch
 
-                        switch (Source.mediaServerStatus)
+                        switch (server.mediaServerStatus)
                         {
                             case SERVER_VAIS:
-                                fc = new FrameCollectoin("pack://application:,,,/icons/VAiS.png", Source.serverName, Source.serverID, ServerType.VAiS, ServerActiveStatus);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VAiS.png", server.serverName, server.serverID, ServerType.VAiS, isActive);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 this.VdCollection.Insert(0, fc);
                                 break;
                             case SERVER_VMIS:
-                                fc = new FrameCollectoin("pack://application:,,,/icons/VMiS.png", Source.serverName, Source.serverID, ServerType.VMiS, ServerActiveStatus);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VMiS.png", server.serverName, server.serverID, ServerType.VMiS, isActive);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
-                                int order1 = this.VdCollection.Count - this.iServerOtherSum;
-                                this.VdCollection.Insert(order1, fc);
+                                int otherBlockStart = this.VdCollection.Count - this.iServerOtherSum;
+                                this.VdCollection.Insert(otherBlockStart, fc);
                                 break;
                             case SERVER_OTHER:
-                                fc = new FrameCollectoin("pack://application:,,,/icons/Other.png", Source.serverName, Source.serverID, ServerType.Other, ServerActiveStatus);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/Other.png", server.serverName, server.serverID, ServerType.Other, isActive);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
-                                int count = this.VdCollection.Count;
-                                this.VdCollection.Insert(count, fc);
+                                this.VdCollection.Insert(this.VdCollection.Count, fc);
                                 this.iServerOtherSum++;
                                 break;
                             // Servers of an unknown kind are left out of the tree.
