@@ -2494,21 +2494,21 @@ namespace Importer
             this.UpdateTreeviewServer(errorcode);
         }
 
-        #region UpdateTreeviewServer(ImporterWrapper.serverNotify errorcode)
-        /// <param name="errorcode">ImporterWrapper.serverNotify errorcode</param>
-        private void UpdateTreeviewServer(ImporterWrapper.serverNotify errorcode)
+        #region UpdateTreeviewServer(ImporterWrapper.serverNotify notice)
+        /// <param name="notice">ImporterWrapper.serverNotify notice</param>
+        private void UpdateTreeviewServer(ImporterWrapper.serverNotify notice)
         {
-            this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new UpdateServer(this.callUpdateTreeviewServer), errorcode);
+            this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new UpdateServer(this.callUpdateTreeviewServer), notice);
         }
 
-        /// <param name="errorcode">ImporterWrapper.serverNotify errorcode</param>
-        private void callUpdateTreeviewServer(ImporterWrapper.serverNotify errorcode)
+        /// <param name="notice">ImporterWrapper.serverNotify notice</param>
+        private void callUpdateTreeviewServer(ImporterWrapper.serverNotify notice)
         {
             try
             {
                 // Only change type "1" (add) and "2" (delete) alter the tree. The listed other
                 // values are accepted and ignored.
-                switch (errorcode.changeType)
+                switch (notice.changeType)
                 {
                     case "0":
                     case "3":
@@ -2521,22 +2521,22 @@ namespace Importer
                         FrameCollectoin fc = null;
 
                         // framecollection's children
-                        SureFolder video = new SureFolder(standardFolderIcon, stringLoader.GetString(VIDEO_TEXT), errorcode.subRootID);
-                        SureFolder picture = new SureFolder(standardFolderIcon, stringLoader.GetString(PICTURE_TEXT), errorcode.subRootID);
+                        SureFolder video = new SureFolder(standardFolderIcon, stringLoader.GetString(VIDEO_TEXT), notice.subRootID);
+                        SureFolder picture = new SureFolder(standardFolderIcon, stringLoader.GetString(PICTURE_TEXT), notice.subRootID);
 
-                        switch (errorcode.svrType)
+                        switch (notice.svrType)
                         {
                             case SERVER_VAIS:
                                 // VAiS servers go to the top, VMiS servers go before the block of
                                 // "Other" servers, and "Other" servers are appended. The tree
                                 // therefore stays grouped in that order.
-                                fc = new FrameCollectoin("pack://application:,,,/icons/VAiS.png", errorcode.svrName, errorcode.subRootID, ServerType.VAiS, true);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VAiS.png", notice.svrName, notice.subRootID, ServerType.VAiS, true);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 this.VdCollection.Insert(0, fc);
                                 break;
                             case SERVER_VMIS:
-                                fc = new FrameCollectoin("pack://application:,,,/icons/VMiS.png", errorcode.svrName, errorcode.subRootID, ServerType.VMiS, true);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VMiS.png", notice.svrName, notice.subRootID, ServerType.VMiS, true);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 // Count minus the number of "Other" servers is the start of the
@@ -2546,7 +2546,7 @@ namespace Importer
                                 this.VdCollection.Insert(otherBlockStart, fc);
                                 break;
                             case SERVER_OTHER:
-                                fc = new FrameCollectoin("pack://application:,,,/icons/Other.png", errorcode.svrName, errorcode.subRootID, ServerType.Other, true);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/Other.png", notice.svrName, notice.subRootID, ServerType.Other, true);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 this.VdCollection.Insert(this.VdCollection.Count, fc);
@@ -2564,7 +2564,7 @@ namespace Importer
                             {
                                 // The tree items are indexed in parallel with VdCollection, since
                                 // the tree is bound to it.
-                                if ((this.VideoTreeView.Items[i] as FrameCollectoin).ServerID == errorcode.subRootID)
+                                if ((this.VideoTreeView.Items[i] as FrameCollectoin).ServerID == notice.subRootID)
                                 {
                                     if ((this.VideoTreeView.Items[i] as FrameCollectoin).ServerType == ServerType.Other)
                                     {
@@ -2576,7 +2576,7 @@ namespace Importer
                                     this.VdCollection.RemoveAt(i);
                                     // The lost-server message is only shown for the server that is
                                     // currently browsed, and only once until the tree loses focus.
-                                    if (this.strServerID == errorcode.subRootID && this.m_isResumefromSuspend && !IsLostedServer)
+                                    if (this.strServerID == notice.subRootID && this.m_isResumefromSuspend && !IsLostedServer)
                                     {
                                         this.m_isResumefromSuspend = false;
                                         Util.WriteExceptionInfo("MES-56");
@@ -2778,7 +2778,7 @@ namespace Importer
         private delegate void UpdateFolder(string[,] folderList);
         private delegate void GetFileInfoFromFolder(ArrayList fileInfo);
         private delegate void GetPhotePath(int index, string thumbnailPath);
-        private delegate void UpdateServer(ImporterWrapper.serverNotify errorcode);
+        private delegate void UpdateServer(ImporterWrapper.serverNotify notice);
         private delegate void UpdateViewMode();
         private delegate void UpdateListFinishStatus();
         private delegate void UpdateShowShowDLNAWaitingModeIcon();
