@@ -925,9 +925,8 @@ namespace Importer
 
             try
             {
-                string str = OnimushaUICommon.HelpLoader.GetHelpPath(HELP_NAME);
-                System.Windows.Forms.HelpNavigator n = System.Windows.Forms.HelpNavigator.TopicId;
-                System.Windows.Forms.Help.ShowHelp(txt, str, n, HELP_ID);
+                string helpPath = OnimushaUICommon.HelpLoader.GetHelpPath(HELP_NAME);
+                System.Windows.Forms.Help.ShowHelp(txt, helpPath, System.Windows.Forms.HelpNavigator.TopicId, HELP_ID);
             }
             catch (System.IO.FileNotFoundException)
             {
@@ -1831,8 +1830,7 @@ namespace Importer
             }
             try
             {
-                System.Windows.Forms.HelpNavigator n = System.Windows.Forms.HelpNavigator.TopicId;
-                System.Windows.Forms.Help.ShowHelp(txt, strCurrentPath + HELP_NAME + ".htm", n, HELP_ID);
+                System.Windows.Forms.Help.ShowHelp(txt, strCurrentPath + HELP_NAME + ".htm", System.Windows.Forms.HelpNavigator.TopicId, HELP_ID);
             }
             catch
             {
@@ -1881,9 +1879,9 @@ namespace Importer
         }
 
         #region CheckBox click option changed
-        /// <param name="seneder">Parent</param>
+        /// <param name="sender">Parent</param>
         /// <param name="e">RoutedEventArgs</param>
-        private void chkThumbnail_Click(object seneder, RoutedEventArgs e)
+        private void chkThumbnail_Click(object sender, RoutedEventArgs e)
         {
             this.UpdateSelectItemsInfo();
         }
