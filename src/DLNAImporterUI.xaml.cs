@@ -252,7 +252,7 @@ namespace Importer
         /// </summary>
         private IntPtr parentWindowHandle = System.IntPtr.Zero;
 
-        private static Style lv = null;
+        private static Style listViewStyle = null;
 
         private static GridView gv = null;
 
@@ -419,10 +419,10 @@ namespace Importer
         {
             try
             {
-                Binding b1 = new Binding();
-                b1.Mode = BindingMode.OneWay;
-                b1.Source = this.ImageItems;
-                BindingOperations.SetBinding(this.lstImageView, ListView.ItemsSourceProperty, b1);
+                Binding itemsBinding = new Binding();
+                itemsBinding.Mode = BindingMode.OneWay;
+                itemsBinding.Source = this.ImageItems;
+                BindingOperations.SetBinding(this.lstImageView, ListView.ItemsSourceProperty, itemsBinding);
 
                 //Set resource
                 this.stringLoader = (StringLoader)(Application.Current.Resources["StringLoaderKey"] as ObjectDataProvider).Data;
@@ -1481,7 +1481,7 @@ namespace Importer
                     {
                         // The current style and view are kept in static fields shared by all
                         // instances. They are not read back anywhere in this class.
-                        lv = this.lstImageView.Style;
+                        listViewStyle = this.lstImageView.Style;
                         gv = this.lstImageView.View as GridView;
                         // Thumbnail mode swaps the whole ListView template for the wrap panel.
                         // List and Details clear the style so the GridView shows again.
@@ -1529,7 +1529,7 @@ namespace Importer
                     }
                     else
                     {
-                        lv = this.lstImageView.Style;
+                        listViewStyle = this.lstImageView.Style;
                         gv = this.lstImageView.View as GridView;
                         this.lstImageView.SetValue(FrameworkElement.StyleProperty, null);
                         gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
@@ -1570,7 +1570,7 @@ namespace Importer
                     }
                     else
                     {
-                        lv = this.lstImageView.Style;
+                        listViewStyle = this.lstImageView.Style;
                         gv = this.lstImageView.View as GridView;
                         this.lstImageView.SetValue(FrameworkElement.StyleProperty, null);
                         gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
@@ -1605,7 +1605,7 @@ namespace Importer
                 // released.
                 items.Clear();
 
-                lv = this.lstImageView.Style;
+                listViewStyle = this.lstImageView.Style;
                 gv = this.lstImageView.View as GridView;
                 gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
@@ -1640,7 +1640,7 @@ namespace Importer
                     item.CurrentIndex = 0;
                     this.ImageItems.Add(item);
 
-                    lv = this.lstImageView.Style;
+                    listViewStyle = this.lstImageView.Style;
                     gv = this.lstImageView.View as GridView;
                     gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
@@ -1700,9 +1700,9 @@ namespace Importer
                 // through the UI dispatcher.
                 this.VdCollection = new VideoCollections();
 
-                Binding b2 = new Binding();
-                b2.Source = VdCollection;
-                BindingOperations.SetBinding(this.VideoTreeView, ItemsControl.ItemsSourceProperty, b2);
+                Binding serverBinding = new Binding();
+                serverBinding.Source = VdCollection;
+                BindingOperations.SetBinding(this.VideoTreeView, ItemsControl.ItemsSourceProperty, serverBinding);
                 ICollectionView view = CollectionViewSource.GetDefaultView(this.VideoTreeView.ItemsSource);
                 view.Refresh();
 
