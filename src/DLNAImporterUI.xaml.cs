@@ -2789,67 +2789,67 @@ namespace Importer
         /// <summary>
         /// [IR38863]IMP_DI-01_RES_6/IMP_DI-01_RES_11表示の横幅について
         /// </summary>
-        /// <param name="str">名称</param>
+        /// <param name="name">名称</param>
         /// <returns>minimum density</returns>
-        private string GetMovieName(string str)
+        private string GetMovieName(string name)
         {
             try
             {
                 // Names shorter than 3 characters are returned as they are.
-                if (str.Length < 3)
+                if (name.Length < 3)
                 {
-                    return str;
+                    return name;
                 }
 
-                int W = 0;
+                int halfWidth = 0;
                 // Measuring starts from the first half plus one character. From there the search
                 // walks down to shorten the name, or up to find where it overflows.
-                W = this.GetCharWidth(str.Substring(0, str.Length / 2 + 1));
+                halfWidth = this.GetCharWidth(name.Substring(0, name.Length / 2 + 1));
 
                 int i = 0;
-                int j = 0;
+                int width = 0;
                 int k = 0;
 
 
                 // The width limit is 270 pixels. When the half already exceeds it, the longest
                 // shorter prefix that fits gets "...". For example, if the first 20 characters
                 // measure 268 px, the result is those 20 characters plus "...".
-                if (W > MOVIENAMEWIDTH)//如果文字的宽度大于270
+                if (halfWidth > MOVIENAMEWIDTH)//如果文字的宽度大于270
                 {
-                    for (i = str.Length / 2; i > 0; i--)
+                    for (i = name.Length / 2; i > 0; i--)
                     {
-                        j = this.GetCharWidth(str.Substring(0, i));
-                        if (j < MOVIENAMEWIDTH)
+                        width = this.GetCharWidth(name.Substring(0, i));
+                        if (width < MOVIENAMEWIDTH)
                         {
-                            return str.Substring(0, i) + "...";
+                            return name.Substring(0, i) + "...";
                         }
                     }
                 }
                 else
                 {
-                    if (W < MOVIENAMEWIDTH)//如果字符串宽度小于270
+                    if (halfWidth < MOVIENAMEWIDTH)//如果字符串宽度小于270
                     {
                         // When the half fits, one character is added at a time until the width
                         // exceeds 270. The last prefix that fit gets "...". If the whole name
                         // fits, it is returned unchanged.
-                        for (k = str.Length / 2 + 2; k <= str.Length; k++)
+                        for (k = name.Length / 2 + 2; k <= name.Length; k++)
                         {
-                            int z = this.GetCharWidth(str.Substring(0, k));  //把文字加上1个字母
-                            if (z > MOVIENAMEWIDTH)
+                            int nextWidth = this.GetCharWidth(name.Substring(0, k));  //把文字加上1个字母
+                            if (nextWidth > MOVIENAMEWIDTH)
                             {
-                                return str.Substring(0, k - 1) + "...";
+                                return name.Substring(0, k - 1) + "...";
                             }
                         }
-                        return str;//不满足条件，返回name
+                        return name;//不满足条件，返回name
                     }
                     else
                     {
-                        return str;
+                        return name;
                     }
                 }
                 // This is reached only when even one character is wider than the limit. The full
                 // string is returned then.
-                return str;
+                return name;
             }
             catch
             {
