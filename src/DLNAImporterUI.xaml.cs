@@ -2034,13 +2034,11 @@ namespace Importer
             {
                 string originalString = datetime;
                 string tempString = null;
-                string returnString = null;
                 StringBuilder sb = new StringBuilder();
-                int originalStringLenth = originalString.Length;
                 // The date needs more than 16 characters, with year, month, day and time at fixed
                 // positions. For example, "2010-05-03T14:22:10" becomes "2010/05/03 14:22".
                 // Shorter input gives null, and the Date cell stays empty.
-                if (originalStringLenth > 16)
+                if (originalString.Length > 16)
                 {
                     // year
                     tempString = originalString.Substring(0, 4);
@@ -2062,8 +2060,7 @@ namespace Importer
                 {
                     return null;
                 }
-                returnString = sb.ToString();
-                return returnString;
+                return sb.ToString();
 
             }
             catch
