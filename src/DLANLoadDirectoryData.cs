@@ -44,9 +44,9 @@ namespace Importer
             {
                 if (d.Exists)
                 {
-                    SelectableDirectory sd1 = new SelectableDirectory(d);
-                    _userfile.Add(sd1);
-                    sd1.PropertyChanged += sd_PropertyChanged;
+                    SelectableDirectory sd = new SelectableDirectory(d);
+                    _userfile.Add(sd);
+                    sd.PropertyChanged += sd_PropertyChanged;
                 }
             }
         }
@@ -70,12 +70,12 @@ namespace Importer
         {
             get
             {
-                if (_roCache1 == null)
+                if (_userfileRoCache == null)
                 {
-                    _roCache1 = new ReadOnlyCollection<SelectableDirectory>(_userfile);
+                    _userfileRoCache = new ReadOnlyCollection<SelectableDirectory>(_userfile);
                 }
 
-                return _roCache1;
+                return _userfileRoCache;
             }
         }
 
@@ -92,9 +92,9 @@ namespace Importer
                         yield return sd;
                     }
 
-                    foreach (var sd1 in sd.SelectedDirectories)
+                    foreach (var subDir in sd.SelectedDirectories)
                     {
-                        yield return sd1;
+                        yield return subDir;
                     }
                 }
             }
@@ -117,6 +117,6 @@ namespace Importer
         private ReadOnlyCollection<SelectableDirectory> _roCache;
 
         private List<SelectableDirectory> _userfile;
-        private ReadOnlyCollection<SelectableDirectory> _roCache1;
+        private ReadOnlyCollection<SelectableDirectory> _userfileRoCache;
     }
 }
