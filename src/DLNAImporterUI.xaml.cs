@@ -2725,7 +2725,7 @@ namespace Importer
                 {
                     for (int i = 0; i < folderList.GetLength(0); i++)
                     {
-                        UserCreatedFolder videoFolder = null;
+                        UserCreatedFolder childFolder = null;
 
                         // The type recorded at selection time decides whether new children become
                         // photo or video folders. Any other value leaves the child null.
@@ -2735,14 +2735,14 @@ namespace Importer
                             case SelectedTreeViewItemsType.UserCreatedFolder_Photo:
                                 // Each folder row holds the ID in column 0 and the display name in
                                 // column 1.
-                                videoFolder = new UserCreatedFolder(standardFolderIcon, folderList[i, 1], folderList[i, 0], ImporterWrapper.folderType.Photo, this.strServerID);
+                                childFolder = new UserCreatedFolder(standardFolderIcon, folderList[i, 1], folderList[i, 0], ImporterWrapper.folderType.Photo, this.strServerID);
                                 break;
                             case SelectedTreeViewItemsType.SureFolder_Video:
                             case SelectedTreeViewItemsType.UserCreatedFolder_Video:
-                                videoFolder = new UserCreatedFolder(standardFolderIcon, folderList[i, 1], folderList[i, 0], ImporterWrapper.folderType.Video, this.strServerID);
+                                childFolder = new UserCreatedFolder(standardFolderIcon, folderList[i, 1], folderList[i, 0], ImporterWrapper.folderType.Video, this.strServerID);
                                 break;
                         }
-                        (VideoTreeView.SelectedItem as SureFolder).UserCreatedFolder.Add(videoFolder);
+                        (VideoTreeView.SelectedItem as SureFolder).UserCreatedFolder.Add(childFolder);
                     }
                 }
             }
