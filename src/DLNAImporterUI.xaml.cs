@@ -252,7 +252,7 @@ namespace Importer
         /// </summary>
         private IntPtr parentWindowHandle = System.IntPtr.Zero;
 
-        private static Style lv = null;
+        private static Style listViewStyle = null;
 
         private static GridView gv = null;
 
@@ -419,10 +419,10 @@ namespace Importer
         {
             try
             {
-                Binding b1 = new Binding();
-                b1.Mode = BindingMode.OneWay;
-                b1.Source = this.ImageItems;
-                BindingOperations.SetBinding(this.lstImageView, ListView.ItemsSourceProperty, b1);
+                Binding itemsBinding = new Binding();
+                itemsBinding.Mode = BindingMode.OneWay;
+                itemsBinding.Source = this.ImageItems;
+                BindingOperations.SetBinding(this.lstImageView, ListView.ItemsSourceProperty, itemsBinding);
 
                 //Set resource
                 this.stringLoader = (StringLoader)(Application.Current.Resources["StringLoaderKey"] as ObjectDataProvider).Data;
@@ -558,13 +558,13 @@ namespace Importer
 
                 if (this.strDestinationFolder != null)
                 {
-                    IEnumerator I = this.loadDestinationFolders.GetEnumerator();
+                    IEnumerator enumerator = this.loadDestinationFolders.GetEnumerator();
                     int index = -1;
                     int i = -1;
-                    while (I.MoveNext())
+                    while (enumerator.MoveNext())
                     {
                         i++;
-                        LoadDestinationFolder ldf = (LoadDestinationFolder)I.Current;
+                        LoadDestinationFolder ldf = (LoadDestinationFolder)enumerator.Current;
                         // Paths are compared after trimming and upper-casing, so "c:\photos "
                         // matches "C:\Photos". A folder is listed only once.
                         if (this.strDestinationFolder.Trim().ToUpper().Equals(ldf.Path.Trim().ToUpper()))
@@ -639,13 +639,13 @@ namespace Importer
                         path = folderSelector.SelectedPath.ToString();
                         name = path;
 
-                        IEnumerator I = this.loadDestinationFolders.GetEnumerator();
+                        IEnumerator enumerator = this.loadDestinationFolders.GetEnumerator();
                         int index = -1;
                         int i = -1;
-                        while (I.MoveNext())
+                        while (enumerator.MoveNext())
                         {
                             i++;
-                            LoadDestinationFolder ldf = (LoadDestinationFolder)I.Current;
+                            LoadDestinationFolder ldf = (LoadDestinationFolder)enumerator.Current;
                             if (path.Trim().ToUpper().Equals(ldf.Path.Trim().ToUpper()))
                             {
                                 index = i;
@@ -702,10 +702,10 @@ namespace Importer
                         this.m_ComboBoxCurrentIndex = this.cboDestinationFolder.SelectedIndex;
                     }
                 }
-                string path2 = (this.cboDestinationFolder.SelectedItem as LoadDestinationFolder).Path;
-                string freeSpaceString = DiskInfoGetter.GetDiskAvailableFreeSpaceEx(path2);
-                double totalByte = DiskInfoGetter.GetDiskTotalByte(path2);
-                double freeByte = DiskInfoGetter.GetDiskAvailableFreeByte(path2);
+                string selectedPath = (this.cboDestinationFolder.SelectedItem as LoadDestinationFolder).Path;
+                string freeSpaceString = DiskInfoGetter.GetDiskAvailableFreeSpaceEx(selectedPath);
+                double totalByte = DiskInfoGetter.GetDiskTotalByte(selectedPath);
+                double freeByte = DiskInfoGetter.GetDiskAvailableFreeByte(selectedPath);
 
                 this.pbarDiskSpace.Maximum = totalByte;
                 this.pbarDiskSpace.Minimum = 0;
@@ -719,7 +719,7 @@ namespace Importer
                 // replaces whatever the user had typed. A folder name from the XML settings is
                 // the suggestion in place of the built one.
                 this.txtNewFolderName.Text = ((ImportXmlParser.Parser != null) && (!string.IsNullOrEmpty(ImportXmlParser.Parser.FolderName)))
-                    ? ImportXmlParser.Parser.FolderName : FolderCreator.BuildFolderName(path2);
+                    ? ImportXmlParser.Parser.FolderName : FolderCreator.BuildFolderName(selectedPath);
             }
             catch
             {
@@ -745,7 +745,7 @@ namespace Importer
 
             try
             {
-                ObservableCollection<ImageItem> IList = this.ImageItems;
+                ObservableCollection<ImageItem> items = this.ImageItems;
                 //[IR39264]Importer(DLNA)でサーバからツリーを展開し、コンテンツが存在しない状態で
                 //別のサーバのツリー展開を行っても警告メッセージが出ない
                 if (!string.IsNullOrEmpty(this.strServerID) && this.strServerID != "")
@@ -756,11 +756,11 @@ namespace Importer
                 #region InnerMethod()
                 // If any item is still checked, the user is warned that the selection will be
                 // lost. The list is cleared after the first hit, so the message appears once.
-                if (IList.Count > 0)
+                if (items.Count > 0)
                 {
-                    for (int i = 0; i < IList.Count; i++)
+                    for (int i = 0; i < items.Count; i++)
                     {
-                        if (IList[i].Status)
+                        if (items[i].Status)
                             if (!IsLostedServer)
                                 if (activeServerFlag)
                                 {
@@ -768,7 +768,7 @@ namespace Importer
                                     MessageBoxManager.MES_TITLE,
                                     MessageBoxButton.OK,
                                     MessageBoxImage.Exclamation);
-                                    IList.Clear();
+                                    items.Clear();
                                     break;
                                 }
                     }
@@ -777,7 +777,7 @@ namespace Importer
                 // Every tree selection starts from an empty list in thumbnail mode with import
                 // disabled. Results for the new node then arrive through the OnContentChange
                 // callbacks.
-                IList.Clear();
+                items.Clear();
                 this.ThumbnailViewMode();
                 this.isWaitingView = false;
                 this.btnStartImporter.IsEnabled = false;
@@ -925,9 +925,8 @@ namespace Importer
 
             try
             {
-                string str = OnimushaUICommon.HelpLoader.GetHelpPath(HELP_NAME);
-                System.Windows.Forms.HelpNavigator n = System.Windows.Forms.HelpNavigator.TopicId;
-                System.Windows.Forms.Help.ShowHelp(txt, str, n, HELP_ID);
+                string helpPath = OnimushaUICommon.HelpLoader.GetHelpPath(HELP_NAME);
+                System.Windows.Forms.Help.ShowHelp(txt, helpPath, System.Windows.Forms.HelpNavigator.TopicId, HELP_ID);
             }
             catch (System.IO.FileNotFoundException)
             {
@@ -1060,11 +1059,10 @@ namespace Importer
                 bool hasZeroFile = false;
                 #region choose contents
 
-                ObservableCollection<ImageItem> IList = this.imageItems;
                 // Only checked items become download entries. The three lists stay index-aligned:
                 // entry n of contentsList, imagePathList and imageNameList all describe the same
                 // item.
-                foreach (ImageItem item in IList)
+                foreach (ImageItem item in this.imageItems)
                 {
                     if (item.Status == false)
                     {
@@ -1424,8 +1422,7 @@ namespace Importer
         {
             try
             {
-                ObservableCollection<ImageItem> IList = this.imageItems;
-                foreach (ImageItem item in IList)
+                foreach (ImageItem item in this.imageItems)
                 {
                     item.Status = true;
                 }
@@ -1448,8 +1445,7 @@ namespace Importer
         {
             try
             {
-                ObservableCollection<ImageItem> IList = this.imageItems;
-                foreach (ImageItem item in IList)
+                foreach (ImageItem item in this.imageItems)
                 {
                     item.Status = false;
                 }
@@ -1485,15 +1481,14 @@ namespace Importer
                     {
                         // The current style and view are kept in static fields shared by all
                         // instances. They are not read back anywhere in this class.
-                        lv = this.lstImageView.Style;
+                        listViewStyle = this.lstImageView.Style;
                         gv = this.lstImageView.View as GridView;
                         // Thumbnail mode swaps the whole ListView template for the wrap panel.
                         // List and Details clear the style so the GridView shows again.
                         this.lstImageView.SetValue(FrameworkElement.StyleProperty, this.Resources["thumbnailStyle"] as Style);
-                        ObservableCollection<ImageItem> IList = this.ImageItems;
                         gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
-                        foreach (ImageItem item in IList)
+                        foreach (ImageItem item in this.ImageItems)
                         {
                             // SpecialFeatures drives the DataTemplate trigger that picks which
                             // checkbox a cell shows, so every item must be switched along with the
@@ -1534,13 +1529,12 @@ namespace Importer
                     }
                     else
                     {
-                        lv = this.lstImageView.Style;
+                        listViewStyle = this.lstImageView.Style;
                         gv = this.lstImageView.View as GridView;
                         this.lstImageView.SetValue(FrameworkElement.StyleProperty, null);
-                        ObservableCollection<ImageItem> IList = this.ImageItems;
                         gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
-                        foreach (ImageItem item in IList)
+                        foreach (ImageItem item in this.ImageItems)
                         {
                             item.SpecialFeatures = BDJDataCollection.SpecialFeatures.List;
                         }
@@ -1576,13 +1570,12 @@ namespace Importer
                     }
                     else
                     {
-                        lv = this.lstImageView.Style;
+                        listViewStyle = this.lstImageView.Style;
                         gv = this.lstImageView.View as GridView;
                         this.lstImageView.SetValue(FrameworkElement.StyleProperty, null);
-                        ObservableCollection<ImageItem> IList = this.ImageItems;
                         gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
-                        foreach (ImageItem item in IList)
+                        foreach (ImageItem item in this.ImageItems)
                         {
                             item.SpecialFeatures = BDJDataCollection.SpecialFeatures.Detail;
                         }
@@ -1606,17 +1599,17 @@ namespace Importer
         {
             try
             {               
-                ObservableCollection<ImageItem> IList = this.ImageItems;
+                ObservableCollection<ImageItem> items = this.ImageItems;
                 // The list is cleared before the loop, so the loop below never runs. The effect of
                 // this method is a reset to an empty list with the List and Details toggles
                 // released.
-                IList.Clear();
+                items.Clear();
 
-                lv = this.lstImageView.Style;
+                listViewStyle = this.lstImageView.Style;
                 gv = this.lstImageView.View as GridView;
                 gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
-                foreach (ImageItem item in IList)
+                foreach (ImageItem item in items)
                 {
                     item.SpecialFeatures = BDJDataCollection.SpecialFeatures.Thumbnail;
                 }
@@ -1639,19 +1632,19 @@ namespace Importer
                 // The row count is reported as 0 because isWaitingView is set.
                 if (this.isWaitingView)
                 {
-                    ObservableCollection<ImageItem> IList = this.ImageItems;
-                    IList.Clear();
+                    ObservableCollection<ImageItem> items = this.ImageItems;
+                    items.Clear();
                     ImageItem item = new ImageItem();
                     // The placeholder row borrows the "other" caption string for its title.
                     item.Title = stringLoader.GetString(OTHER_SELECT_TEXT);
                     item.CurrentIndex = 0;
                     this.ImageItems.Add(item);
 
-                    lv = this.lstImageView.Style;
+                    listViewStyle = this.lstImageView.Style;
                     gv = this.lstImageView.View as GridView;
                     gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
 
-                    foreach (ImageItem i in IList)
+                    foreach (ImageItem i in items)
                     {
                         i.SpecialFeatures = BDJDataCollection.SpecialFeatures.Wait;
                     }
@@ -1707,9 +1700,9 @@ namespace Importer
                 // through the UI dispatcher.
                 this.VdCollection = new VideoCollections();
 
-                Binding b2 = new Binding();
-                b2.Source = VdCollection;
-                BindingOperations.SetBinding(this.VideoTreeView, ItemsControl.ItemsSourceProperty, b2);
+                Binding serverBinding = new Binding();
+                serverBinding.Source = VdCollection;
+                BindingOperations.SetBinding(this.VideoTreeView, ItemsControl.ItemsSourceProperty, serverBinding);
                 ICollectionView view = CollectionViewSource.GetDefaultView(this.VideoTreeView.ItemsSource);
                 view.Refresh();
 
@@ -1837,8 +1830,7 @@ namespace Importer
             }
             try
             {
-                System.Windows.Forms.HelpNavigator n = System.Windows.Forms.HelpNavigator.TopicId;
-                System.Windows.Forms.Help.ShowHelp(txt, strCurrentPath + HELP_NAME + ".htm", n, HELP_ID);
+                System.Windows.Forms.Help.ShowHelp(txt, strCurrentPath + HELP_NAME + ".htm", System.Windows.Forms.HelpNavigator.TopicId, HELP_ID);
             }
             catch
             {
@@ -1887,9 +1879,9 @@ namespace Importer
         }
 
         #region CheckBox click option changed
-        /// <param name="seneder">Parent</param>
+        /// <param name="sender">Parent</param>
         /// <param name="e">RoutedEventArgs</param>
-        private void chkThumbnail_Click(object seneder, RoutedEventArgs e)
+        private void chkThumbnail_Click(object sender, RoutedEventArgs e)
         {
             this.UpdateSelectItemsInfo();
         }
@@ -2042,13 +2034,11 @@ namespace Importer
             {
                 string originalString = datetime;
                 string tempString = null;
-                string returnString = null;
                 StringBuilder sb = new StringBuilder();
-                int originalStringLenth = originalString.Length;
                 // The date needs more than 16 characters, with year, month, day and time at fixed
                 // positions. For example, "2010-05-03T14:22:10" becomes "2010/05/03 14:22".
                 // Shorter input gives null, and the Date cell stays empty.
-                if (originalStringLenth > 16)
+                if (originalString.Length > 16)
                 {
                     // year
                     tempString = originalString.Substring(0, 4);
@@ -2070,8 +2060,7 @@ namespace Importer
                 {
                     return null;
                 }
-                returnString = sb.ToString();
-                return returnString;
+                return sb.ToString();
 
             }
             catch
@@ -2232,8 +2221,6 @@ namespace Importer
             try
             {
                 ArrayList picList = new ArrayList();
-                ArrayList fList = new ArrayList();
-                fList = fileInfo;
 
                 // The selected node must still be a user folder. If the selection moved on, the
                 // cast yields null and the exception ends this update.
@@ -2243,12 +2230,12 @@ namespace Importer
                 ThumbnailViewMode();
                 this.isWaitingView = false;
                 this.dLNAImporter.SetFlags(ImporterWrapper.powerStatus.noImport);
-                if (fList.Count > 0)
+                if (fileInfo.Count > 0)
                 {
                     int j = 0;
-                    for (int i = 0; i < fList.Count; i++)
+                    for (int i = 0; i < fileInfo.Count; i++)
                     {
-                        ImporterWrapper.fileProp pFile = (ImporterWrapper.fileProp)fList[i];
+                        ImporterWrapper.fileProp pFile = (ImporterWrapper.fileProp)fileInfo[i];
 
                         if (folderType == ImporterWrapper.folderType.Video)
                         {
@@ -2276,7 +2263,7 @@ namespace Importer
                         string formatString = pFile.Format;
                         // A missing format leaves 0, and that or any unlisted code leaves Type
                         // unset.
-                        int format = 0;
+                        int format = vzFormat_Unknown;
                         if (!string.IsNullOrEmpty(formatString))
                         {
                             // int.Parse throws on a format that is not numeric, and the outer
@@ -2502,21 +2489,21 @@ namespace Importer
             this.UpdateTreeviewServer(errorcode);
         }
 
-        #region UpdateTreeviewServer(ImporterWrapper.serverNotify errorcode)
-        /// <param name="errorcode">ImporterWrapper.serverNotify errorcode</param>
-        private void UpdateTreeviewServer(ImporterWrapper.serverNotify errorcode)
+        #region UpdateTreeviewServer(ImporterWrapper.serverNotify notice)
+        /// <param name="notice">ImporterWrapper.serverNotify notice</param>
+        private void UpdateTreeviewServer(ImporterWrapper.serverNotify notice)
         {
-            this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new UpdateServer(this.callUpdateTreeviewServer), errorcode);
+            this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new UpdateServer(this.callUpdateTreeviewServer), notice);
         }
 
-        /// <param name="errorcode">ImporterWrapper.serverNotify errorcode</param>
-        private void callUpdateTreeviewServer(ImporterWrapper.serverNotify errorcode)
+        /// <param name="notice">ImporterWrapper.serverNotify notice</param>
+        private void callUpdateTreeviewServer(ImporterWrapper.serverNotify notice)
         {
             try
             {
                 // Only change type "1" (add) and "2" (delete) alter the tree. The listed other
                 // values are accepted and ignored.
-                switch (errorcode.changeType)
+                switch (notice.changeType)
                 {
                     case "0":
                     case "3":
@@ -2529,36 +2516,35 @@ namespace Importer
                         FrameCollectoin fc = null;
 
                         // framecollection's children
-                        SureFolder video = new SureFolder(standardFolderIcon, stringLoader.GetString(VIDEO_TEXT), errorcode.subRootID);
-                        SureFolder picture = new SureFolder(standardFolderIcon, stringLoader.GetString(PICTURE_TEXT), errorcode.subRootID);
+                        SureFolder video = new SureFolder(standardFolderIcon, stringLoader.GetString(VIDEO_TEXT), notice.subRootID);
+                        SureFolder picture = new SureFolder(standardFolderIcon, stringLoader.GetString(PICTURE_TEXT), notice.subRootID);
 
-                        switch (errorcode.svrType)
+                        switch (notice.svrType)
                         {
                             case SERVER_VAIS:
                                 // VAiS servers go to the top, VMiS servers go before the block of
                                 // "Other" servers, and "Other" servers are appended. The tree
                                 // therefore stays grouped in that order.
-                                fc = new FrameCollectoin("pack://application:,,,/icons/VAiS.png", errorcode.svrName, errorcode.subRootID, ServerType.VAiS, true);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VAiS.png", notice.svrName, notice.subRootID, ServerType.VAiS, true);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 this.VdCollection.Insert(0, fc);
                                 break;
                             case SERVER_VMIS:
-                                fc = new FrameCollectoin("pack://application:,,,/icons/VMiS.png", errorcode.svrName, errorcode.subRootID, ServerType.VMiS, true);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VMiS.png", notice.svrName, notice.subRootID, ServerType.VMiS, true);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 // Count minus the number of "Other" servers is the start of the
                                 // "Other" block. With 5 nodes, 2 of them "Other", a VMiS server
                                 // goes in at index 3.
-                                int order1 = this.VdCollection.Count - iServerOtherSum;
-                                this.VdCollection.Insert(order1, fc);
+                                int otherBlockStart = this.VdCollection.Count - iServerOtherSum;
+                                this.VdCollection.Insert(otherBlockStart, fc);
                                 break;
                             case SERVER_OTHER:
-                                fc = new FrameCollectoin("pack://application:,,,/icons/Other.png", errorcode.svrName, errorcode.subRootID, ServerType.Other, true);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/Other.png", notice.svrName, notice.subRootID, ServerType.Other, true);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
-                                int count = this.VdCollection.Count;
-                                this.VdCollection.Insert(count, fc);
+                                this.VdCollection.Insert(this.VdCollection.Count, fc);
                                 // iServerOtherSum must match the number of "Other" nodes in the
                                 // tree. Every insert and remove of such a node adjusts it, and the
                                 // VMiS position depends on it.
@@ -2573,7 +2559,7 @@ namespace Importer
                             {
                                 // The tree items are indexed in parallel with VdCollection, since
                                 // the tree is bound to it.
-                                if ((this.VideoTreeView.Items[i] as FrameCollectoin).ServerID == errorcode.subRootID)
+                                if ((this.VideoTreeView.Items[i] as FrameCollectoin).ServerID == notice.subRootID)
                                 {
                                     if ((this.VideoTreeView.Items[i] as FrameCollectoin).ServerType == ServerType.Other)
                                     {
@@ -2585,7 +2571,7 @@ namespace Importer
                                     this.VdCollection.RemoveAt(i);
                                     // The lost-server message is only shown for the server that is
                                     // currently browsed, and only once until the tree loses focus.
-                                    if (this.strServerID == errorcode.subRootID && this.m_isResumefromSuspend && !IsLostedServer)
+                                    if (this.strServerID == notice.subRootID && this.m_isResumefromSuspend && !IsLostedServer)
                                     {
                                         this.m_isResumefromSuspend = false;
                                         Util.WriteExceptionInfo("MES-56");
@@ -2643,44 +2629,43 @@ namespace Importer
                     for (int i = 0; i < svrList.Length; i++)
                     {
                         // Each entry is a boxed serverProp and is unboxed back to the struct.
-                        ImporterWrapper.serverProp Source = (ImporterWrapper.serverProp)(object)svrList[i];
+                        ImporterWrapper.serverProp server = (ImporterWrapper.serverProp)svrList[i];
                         FrameCollectoin fc = null;
 
                         // framecollection's children
-                        SureFolder video = new SureFolder(standardFolderIcon, stringLoader.GetString(VIDEO_TEXT), Source.serverID);
-                        SureFolder picture = new SureFolder(standardFolderIcon, stringLoader.GetString(PICTURE_TEXT), Source.serverID);
+                        SureFolder video = new SureFolder(standardFolderIcon, stringLoader.GetString(VIDEO_TEXT), server.serverID);
+                        SureFolder picture = new SureFolder(standardFolderIcon, stringLoader.GetString(PICTURE_TEXT), server.serverID);
 
-                        bool ServerActiveStatus = false;
+                        bool isActive = false;
                         // Only the exact text "Active" marks a server as active. "UnActive" and
                         // anything else count as inactive.
-                        if (Source.svrActiveStatus == SERVER_ACTIVE)
+                        if (server.svrActiveStatus == SERVER_ACTIVE)
                         {
-                            ServerActiveStatus = true;
+                            isActive = true;
                         }
 
                         #region switch
 
-                        switch (Source.mediaServerStatus)
+                        switch (server.mediaServerStatus)
                         {
                             case SERVER_VAIS:
-                                fc = new FrameCollectoin("pack://application:,,,/icons/VAiS.png", Source.serverName, Source.serverID, ServerType.VAiS, ServerActiveStatus);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VAiS.png", server.serverName, server.serverID, ServerType.VAiS, isActive);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
                                 this.VdCollection.Insert(0, fc);
                                 break;
                             case SERVER_VMIS:
-                                fc = new FrameCollectoin("pack://application:,,,/icons/VMiS.png", Source.serverName, Source.serverID, ServerType.VMiS, ServerActiveStatus);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/VMiS.png", server.serverName, server.serverID, ServerType.VMiS, isActive);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
-                                int order1 = this.VdCollection.Count - this.iServerOtherSum;
-                                this.VdCollection.Insert(order1, fc);
+                                int otherBlockStart = this.VdCollection.Count - this.iServerOtherSum;
+                                this.VdCollection.Insert(otherBlockStart, fc);
                                 break;
                             case SERVER_OTHER:
-                                fc = new FrameCollectoin("pack://application:,,,/icons/Other.png", Source.serverName, Source.serverID, ServerType.Other, ServerActiveStatus);
+                                fc = new FrameCollectoin("pack://application:,,,/icons/Other.png", server.serverName, server.serverID, ServerType.Other, isActive);
                                 fc.SureFolder.Add(video);
                                 fc.SureFolder.Add(picture);
-                                int count = this.VdCollection.Count;
-                                this.VdCollection.Insert(count, fc);
+                                this.VdCollection.Insert(this.VdCollection.Count, fc);
                                 this.iServerOtherSum++;
                                 break;
                             // Servers of an unknown kind are left out of the tree.
@@ -2740,7 +2725,7 @@ namespace Importer
                 {
                     for (int i = 0; i < folderList.GetLength(0); i++)
                     {
-                        UserCreatedFolder videoFolder = null;
+                        UserCreatedFolder childFolder = null;
 
                         // The type recorded at selection time decides whether new children become
                         // photo or video folders. Any other value leaves the child null.
@@ -2750,14 +2735,14 @@ namespace Importer
                             case SelectedTreeViewItemsType.UserCreatedFolder_Photo:
                                 // Each folder row holds the ID in column 0 and the display name in
                                 // column 1.
-                                videoFolder = new UserCreatedFolder(standardFolderIcon, folderList[i, 1], folderList[i, 0], ImporterWrapper.folderType.Photo, this.strServerID);
+                                childFolder = new UserCreatedFolder(standardFolderIcon, folderList[i, 1], folderList[i, 0], ImporterWrapper.folderType.Photo, this.strServerID);
                                 break;
                             case SelectedTreeViewItemsType.SureFolder_Video:
                             case SelectedTreeViewItemsType.UserCreatedFolder_Video:
-                                videoFolder = new UserCreatedFolder(standardFolderIcon, folderList[i, 1], folderList[i, 0], ImporterWrapper.folderType.Video, this.strServerID);
+                                childFolder = new UserCreatedFolder(standardFolderIcon, folderList[i, 1], folderList[i, 0], ImporterWrapper.folderType.Video, this.strServerID);
                                 break;
                         }
-                        (VideoTreeView.SelectedItem as SureFolder).UserCreatedFolder.Add(videoFolder);
+                        (VideoTreeView.SelectedItem as SureFolder).UserCreatedFolder.Add(childFolder);
                     }
                 }
             }
@@ -2788,7 +2773,7 @@ namespace Importer
         private delegate void UpdateFolder(string[,] folderList);
         private delegate void GetFileInfoFromFolder(ArrayList fileInfo);
         private delegate void GetPhotePath(int index, string thumbnailPath);
-        private delegate void UpdateServer(ImporterWrapper.serverNotify errorcode);
+        private delegate void UpdateServer(ImporterWrapper.serverNotify notice);
         private delegate void UpdateViewMode();
         private delegate void UpdateListFinishStatus();
         private delegate void UpdateShowShowDLNAWaitingModeIcon();
@@ -2801,67 +2786,67 @@ namespace Importer
         /// <summary>
         /// [IR38863]IMP_DI-01_RES_6/IMP_DI-01_RES_11表示の横幅について
         /// </summary>
-        /// <param name="str">名称</param>
+        /// <param name="name">名称</param>
         /// <returns>minimum density</returns>
-        private string GetMovieName(string str)
+        private string GetMovieName(string name)
         {
             try
             {
                 // Names shorter than 3 characters are returned as they are.
-                if (str.Length < 3)
+                if (name.Length < 3)
                 {
-                    return str;
+                    return name;
                 }
 
-                int W = 0;
+                int halfWidth = 0;
                 // Measuring starts from the first half plus one character. From there the search
                 // walks down to shorten the name, or up to find where it overflows.
-                W = this.GetCharWidth(str.Substring(0, str.Length / 2 + 1));
+                halfWidth = this.GetCharWidth(name.Substring(0, name.Length / 2 + 1));
 
                 int i = 0;
-                int j = 0;
+                int width = 0;
                 int k = 0;
 
 
                 // The width limit is 270 pixels. When the half already exceeds it, the longest
                 // shorter prefix that fits gets "...". For example, if the first 20 characters
                 // measure 268 px, the result is those 20 characters plus "...".
-                if (W > MOVIENAMEWIDTH)//如果文字的宽度大于270
+                if (halfWidth > MOVIENAMEWIDTH)//如果文字的宽度大于270
                 {
-                    for (i = str.Length / 2; i > 0; i--)
+                    for (i = name.Length / 2; i > 0; i--)
                     {
-                        j = this.GetCharWidth(str.Substring(0, i));
-                        if (j < MOVIENAMEWIDTH)
+                        width = this.GetCharWidth(name.Substring(0, i));
+                        if (width < MOVIENAMEWIDTH)
                         {
-                            return str.Substring(0, i) + "...";
+                            return name.Substring(0, i) + "...";
                         }
                     }
                 }
                 else
                 {
-                    if (W < MOVIENAMEWIDTH)//如果字符串宽度小于270
+                    if (halfWidth < MOVIENAMEWIDTH)//如果字符串宽度小于270
                     {
                         // When the half fits, one character is added at a time until the width
                         // exceeds 270. The last prefix that fit gets "...". If the whole name
                         // fits, it is returned unchanged.
-                        for (k = str.Length / 2 + 2; k <= str.Length; k++)
+                        for (k = name.Length / 2 + 2; k <= name.Length; k++)
                         {
-                            int z = this.GetCharWidth(str.Substring(0, k));  //把文字加上1个字母
-                            if (z > MOVIENAMEWIDTH)
+                            int nextWidth = this.GetCharWidth(name.Substring(0, k));  //把文字加上1个字母
+                            if (nextWidth > MOVIENAMEWIDTH)
                             {
-                                return str.Substring(0, k - 1) + "...";
+                                return name.Substring(0, k - 1) + "...";
                             }
                         }
-                        return str;//不满足条件，返回name
+                        return name;//不满足条件，返回name
                     }
                     else
                     {
-                        return str;
+                        return name;
                     }
                 }
                 // This is reached only when even one character is wider than the limit. The full
                 // string is returned then.
-                return str;
+                return name;
             }
             catch
             {
@@ -2892,8 +2877,7 @@ namespace Importer
         {
             try
             {
-                ObservableCollection<ImageItem> IList = this.imageItems;
-                IList.Clear();
+                this.imageItems.Clear();
                 this.VdCollection.Clear();
                 this.m_TotalItemsSum = 0;
                 this.m_SelectItemsSum = 0;
