@@ -957,7 +957,7 @@ dontImportTwice = "0";
                     status = false;
                     if (localDrivesInfo.TryGetValue(tempDrive.Name, out status) == true)
                     {
-                        if (!((Boolean)status).Equals(tempDrive.IsReady))
+                        if (!status.Equals(tempDrive.IsReady))
                         {
                             if (tempDrive.IsReady)
                             {
@@ -1044,9 +1044,9 @@ dontImportTwice = "0";
                 txtImageView.Visibility = Visibility.Visible;
                 lstImageView.Visibility = Visibility.Collapsed;
                 lblWaitingMode.Visibility = Visibility.Hidden;
-                string DiskSpaceString = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
-                string DiskSpaceString2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
-                string DiskSpaceString3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
+                string DiskSpaceString = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                string DiskSpaceString2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                string DiskSpaceString3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
                 txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), DiskSpaceString3, DiskSpaceString2, DiskSpaceString); 
             }
             else
@@ -1590,9 +1590,8 @@ dontImportTwice = "0";
             gv = lstImageView.View as GridView;
             lv = lstImageView.Style;
             lstImageView.SetValue(ListView.StyleProperty, this.Resources["thumbnailStyle"] as Style);
-            BDJDataCollection.ImageList imgTemp = imageItems;
             gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
-            foreach (BDJDataCollection.ImageItem instance in imgTemp)
+            foreach (BDJDataCollection.ImageItem instance in imageItems)
             {
             	instance.SpecialFeatures = BDJDataCollection.SpecialFeatures.SF_THUMBNAIL;
             }
@@ -1632,9 +1631,8 @@ dontImportTwice = "0";
             gv = lstImageView.View as GridView;
             lv = lstImageView.Style;
             lstImageView.SetValue(ListView.StyleProperty, null);
-            BDJDataCollection.ImageList imgTemp = imageItems;
             gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
-            foreach (BDJDataCollection.ImageItem instance in imgTemp)
+            foreach (BDJDataCollection.ImageItem instance in imageItems)
             {
                 instance.SpecialFeatures = BDJDataCollection.SpecialFeatures.SF_LIST;
             }
@@ -1676,9 +1674,8 @@ dontImportTwice = "0";
         {
             gv = lstImageView.View as GridView;
             lstImageView.SetValue(ListView.StyleProperty, null);
-            BDJDataCollection.ImageList imgTemp = imageItems;
             gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
-            foreach (BDJDataCollection.ImageItem instance in imgTemp)
+            foreach (BDJDataCollection.ImageItem instance in imageItems)
             {
                 instance.SpecialFeatures = BDJDataCollection.SpecialFeatures.SF_DETAIL;
             }
@@ -1696,7 +1693,6 @@ dontImportTwice = "0";
     {
         if (isWaitingView)
         {
-            BDJDataCollection.ImageList imageItems = ImageItems;
             imageItems.Clear();
             BDJDataCollection.ImageItem wImage = new BDJDataCollection.ImageItem();
             wImage.Title = stringLoader.GetString(messageId);
@@ -1721,7 +1717,6 @@ dontImportTwice = "0";
 
     private void btnSelectAllContent_Click(object sender, RoutedEventArgs e)
     {
-        BDJDataCollection.ImageList imageItems = ImageItems;
         foreach (BDJDataCollection.ImageItem instance in imageItems)
         {
             instance.Status = true;
@@ -1731,7 +1726,6 @@ dontImportTwice = "0";
 
     private void btnSelectNoneContent_Click(object sender, RoutedEventArgs e)
     {
-        BDJDataCollection.ImageList imageItems = ImageItems;
         foreach (BDJDataCollection.ImageItem instance in imageItems)
         {
             instance.Status = false;
@@ -1795,7 +1789,6 @@ dontImportTwice = "0";
             ArrayList titleList = new ArrayList();
 
             List<BDJDataCollection.Content> contentList = new List<BDJDataCollection.Content>();
-            BDJDataCollection.ImageList imageItems = ImageItems;
 
             // On BDJ discs selected play units are expanded into their file indexes through the
             // parser, so titleList stays empty in that case.
@@ -2113,8 +2106,7 @@ dontImportTwice = "0";
                     else
                     {
                         sourceDrives.Clear();
-                        BDJDataCollection.ImageList imageItems1 = this.imageItems;
-                        imageItems1.Clear();
+                        imageItems.Clear();
                         txtDiscType.Text = string.Empty;
                         imgPausedStatus.Visibility = Visibility.Collapsed;
                         imgPlayingStatus.Visibility = Visibility.Collapsed;
@@ -2127,9 +2119,9 @@ dontImportTwice = "0";
                         borderNoneWindow.Visibility = Visibility.Visible;
                         borderPlayWindow.Visibility = Visibility.Collapsed;
                         txtPlayTimeInfo.Visibility = Visibility.Collapsed;
-                        string diskSpace1 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
-                        string diskSpace2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
-                        string diskSpace3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
+                        string diskSpace1 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                        string diskSpace2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                        string diskSpace3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
                         txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), diskSpace3, diskSpace2, diskSpace1);
 
                         UpdateSelectItemsInfo();
@@ -2158,9 +2150,8 @@ dontImportTwice = "0";
         long importedPhotoFileSize = 0; 
         long freeDiskSize = 0; 
         long importFileSize = 0;
-        string destDrive = destFolder;
         discImporter.GetPhotoInfo(ref totalPhotoFileCount, ref totalPhotoFileSize, ref importedPhotoFileSize);
-        freeDiskSize = (long)DiskInfoGetter.GetDiskAvailableFreeByte(destDrive);
+        freeDiskSize = (long)DiskInfoGetter.GetDiskAvailableFreeByte(destFolder);
         
         if (chkImportAllPictures.IsChecked == true)
         {
@@ -3149,16 +3140,13 @@ if (ImportXmlParser.Parser == null)
     public void Update(discEventCode eventCode, String fileName,String ThumbName, int currentNo, int TotalNum, 
                        int progress, int totalProgress, int remainTime, String desFileName, CopyFileInfo copyFileInfo)
     {
-    	int iProgress;
-        discEventCode eCode = eventCode;
-        iProgress = progress;
-        switch (eCode)
+        switch (eventCode)
         {
             case discEventCode.UPDATE_PREVIEW_INFO:
-                LoadImageInfo(fileName, iProgress);
+                LoadImageInfo(fileName, progress);
                 break;
             case discEventCode.RELOAD_VIDEO_IMAGE:
-            	UpdateVideoImage(iProgress);
+            	UpdateVideoImage(progress);
                 break;
             case discEventCode.PREVIEW_FILE_CORRUPTED:		//プレビュー動画が開けない場合
                 // A preview file that cannot be opened is skipped by moving to the next file.
@@ -3172,7 +3160,7 @@ if (ImportXmlParser.Parser == null)
                 }
                 else
                 {
-                    LoadImageInfo(GET_LIST_COMPLETE,iProgress);
+                    LoadImageInfo(GET_LIST_COMPLETE,progress);
                 }
                 break;
              case discEventCode.DEVICE_QUERYSUSPEND:
@@ -3268,13 +3256,12 @@ if (ImportXmlParser.Parser == null)
         discImporter.GetPhotoInfo(ref totalPhotoFileCount, ref totalPhotoFileSize, ref importedPhotoFileSize);
         totalPhotoFileSizeStr = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalPhotoFileSize);
 
-        BDJDataCollection.ImageList imageItems1 = imageItems;
-        int tempItemCount = imageItems1.Count;
+        int tempItemCount = imageItems.Count;
         long totalMovieSize = 0;
         string totalSelectText = null;
         for (int currentImageItem = 0; currentImageItem < tempItemCount; currentImageItem++)
         {
-            totalMovieSize += imageItems1[currentImageItem].Size;
+            totalMovieSize += imageItems[currentImageItem].Size;
         }
 
         m_TotalItemsSize = totalMovieSize;
@@ -3325,12 +3312,10 @@ if (ImportXmlParser.Parser == null)
     /// </summary>
     private void LoadImageInfo(String fileName, int iProgress)
     {
-    	object[] fileNameList;
     	object[] fileNameInstance = {fileName, iProgress};
-    	fileNameList = fileNameInstance;
         lock (m_FileNameList)
         {
-            m_FileNameList.Add(fileNameList);
+            m_FileNameList.Add(fileNameInstance);
         }
         UpdateImageInfoThread();
     }
@@ -3622,7 +3607,6 @@ if (ImportXmlParser.Parser == null)
             string coverimg = null;
 
             discImporter.GetContentsStringValue(ref coverimg, CoverArt, iProgress);
-            BDJDataCollection.ImageList imageItems1 = ImageItems;
             BitmapImage images = new BitmapImage();
             images.BeginInit();
             if (!string.IsNullOrEmpty(coverimg) && coverimg != "")
@@ -3631,7 +3615,7 @@ if (ImportXmlParser.Parser == null)
 
             }
             images.EndInit();
-            foreach (BDJDataCollection.ImageItem item in imageItems1)
+            foreach (BDJDataCollection.ImageItem item in imageItems)
             {
                 if (item.CurrentIndex == iProgress)
                     item.Images = images;
@@ -3645,8 +3629,7 @@ if (ImportXmlParser.Parser == null)
 
     public void UpdateDeviceInfo(deviceEvent devent, String drive, String driveWithLabel)
     {
-        deviceEvent eventType = devent;
-        switch (eventType)
+        switch (devent)
         {
             case deviceEvent.DEVICE_ARRIVAL:
                 OccurDeviceArrival(drive, driveWithLabel);
@@ -3892,7 +3875,6 @@ if (ImportXmlParser.Parser == null)
     /// </summary>
     private void UpdateSelectItemsInfo()
     {
-        BDJDataCollection.ImageList imageItems = this.imageItems;
         m_TotalItemsSum = imageItems.Count;
         m_SelectItemsSum = 0;
         m_SelectItemsSize = 0.0f;
