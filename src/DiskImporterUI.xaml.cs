@@ -1044,10 +1044,10 @@ dontImportTwice = "0";
                 txtImageView.Visibility = Visibility.Visible;
                 lstImageView.Visibility = Visibility.Collapsed;
                 lblWaitingMode.Visibility = Visibility.Hidden;
-                string DiskSpaceString = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                string DiskSpaceString2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                string DiskSpaceString3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), DiskSpaceString3, DiskSpaceString2, DiskSpaceString); 
+                string photoSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                string movieSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                string allSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), allSizeText, movieSizeText, photoSizeText); 
             }
             else
             {
@@ -2119,10 +2119,10 @@ dontImportTwice = "0";
                         borderNoneWindow.Visibility = Visibility.Visible;
                         borderPlayWindow.Visibility = Visibility.Collapsed;
                         txtPlayTimeInfo.Visibility = Visibility.Collapsed;
-                        string diskSpace1 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                        string diskSpace2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                        string diskSpace3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                        txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), diskSpace3, diskSpace2, diskSpace1);
+                        string photoSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                        string movieSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                        string allSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                        txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), allSizeText, movieSizeText, photoSizeText);
 
                         UpdateSelectItemsInfo();
                         LoadedDrives();
@@ -3258,16 +3258,16 @@ if (ImportXmlParser.Parser == null)
 
         int tempItemCount = imageItems.Count;
         long totalMovieSize = 0;
-        string totalSelectText = null;
+        string movieSizeText = null;
         for (int currentImageItem = 0; currentImageItem < tempItemCount; currentImageItem++)
         {
             totalMovieSize += imageItems[currentImageItem].Size;
         }
 
         m_TotalItemsSize = totalMovieSize;
-        totalSelectText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalMovieSize);
-        string DiskSpaceString3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalMovieSize + totalPhotoFileSize);
-        txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), DiskSpaceString3, totalSelectText, totalPhotoFileSizeStr);
+        movieSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalMovieSize);
+        string allSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalMovieSize + totalPhotoFileSize);
+        txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), allSizeText, movieSizeText, totalPhotoFileSizeStr);
         isGetListComplete = true;
         // isGetListComplete must be true before this point, otherwise
         // lstImageView_SelectionChanged clears the selection again.
@@ -3818,10 +3818,10 @@ if (ImportXmlParser.Parser == null)
                     borderPlayWindow.Visibility = Visibility.Collapsed;
                     txtPlayTimeInfo.Visibility = Visibility.Collapsed;
                     m_TotalItemsSize = 0;
-                    string diskSpace1 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                    string diskSpace2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                    string diskSpace3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                    txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), diskSpace3, diskSpace2, diskSpace1);
+                    string photoSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                    string movieSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                    string allSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                    txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), allSizeText, movieSizeText, photoSizeText);
                     imageItems.Clear();
                     UpdateSelectItemsInfo();
                 }
@@ -3974,10 +3974,10 @@ if (ImportXmlParser.Parser == null)
         }
         else
         {
-            string diskSpace2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalPhotoFileSize);
-            string diskSpace3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(m_TotalItemsSize);
-            string diskSpace4 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(m_TotalItemsSize + totalPhotoFileSize);
-            txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), diskSpace4, diskSpace3, diskSpace2);
+            string photoSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalPhotoFileSize);
+            string movieSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(m_TotalItemsSize);
+            string allSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(m_TotalItemsSize + totalPhotoFileSize);
+            txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), allSizeText, movieSizeText, photoSizeText);
         }
 
     }
