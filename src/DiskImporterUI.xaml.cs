@@ -380,7 +380,7 @@ dvdDiscType discType = dvdDiscType.HD_DISC;
         loadThread.Start();
     }
 
-    private delegate void dldlgtLoadedDrives(ArrayList tlDriverLetter, ArrayList tlDriverLable);
+    private delegate void dldlgtLoadedDrives(ArrayList driveLetters, ArrayList driveLabels);
     private void LoadDrivesThreadFunc()
     {
         try
@@ -431,18 +431,18 @@ dvdDiscType discType = dvdDiscType.HD_DISC;
     /// other code checks DriveVolumn against that text to spot the placeholder. Otherwise the last
     /// used drive is selected, falling back to the first.
     /// </summary>
-    private void dlgtLoadedDrives(ArrayList tlDriverLetter, ArrayList tlDriverLable)
+    private void dlgtLoadedDrives(ArrayList driveLetters, ArrayList driveLabels)
     {
         try
         {
-            for (int index = 0; index < tlDriverLetter.Count; index++)
+            for (int index = 0; index < driveLetters.Count; index++)
             {
                 bool isExist = false;
                 if (cboSourceDrive.Items.Count > 0)
                 {
                     for (int i = 0; i < sourceDrives.Count; i++)
                     {
-                        if (tlDriverLetter[index].Equals(sourceDrives[i].Drive))
+                        if (driveLetters[index].Equals(sourceDrives[i].Drive))
                         {
                             isExist = true;
                             break;
@@ -452,8 +452,8 @@ dvdDiscType discType = dvdDiscType.HD_DISC;
                 if (!isExist)
                 {
                     SourceDrive newInstance = new SourceDrive();
-                    newInstance.Drive = tlDriverLetter[index].ToString();
-                    newInstance.DriveVolumn = tlDriverLable[index].ToString();
+                    newInstance.Drive = driveLetters[index].ToString();
+                    newInstance.DriveVolumn = driveLabels[index].ToString();
                     sourceDrives.Add(newInstance);
                 }
             }
@@ -1007,11 +1007,11 @@ dontImportTwice = "0";
     }
 
     //残り再生時間表示フォーマット変換
-    private string FormatTime(long second)
+    private string FormatTime(long milliseconds)
     {
-        // The input is in milliseconds, despite the parameter name. For example, 3,725,000 ms
+        // The input is in milliseconds. For example, 3,725,000 ms
         // gives 3725 s, which is 1 h 2 min 5 s and is shown as "01:02:05".
-        long tempSecond = second / 1000;
+        long tempSecond = milliseconds / 1000;
         long hour = tempSecond / (60 * 60);
         tempSecond = tempSecond - (hour * (60 * 60));
         long minute = tempSecond / 60;
@@ -1966,14 +1966,14 @@ dontImportTwice = "0";
                         m_PreviewPos = 0;
                         discImporter.SetCurrentFile(m_CurrentPreviewIndex);
 
-                        String strProgMlType =	(lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
-                        if (string.IsNullOrEmpty(strProgMlType) || strProgMlType == "")
+                        String inTimesText =	(lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
+                        if (string.IsNullOrEmpty(inTimesText) || inTimesText == "")
                         {
                             inTimes = 0;
                         }
                         else
                         {
-                            inTimes = long.Parse(strProgMlType);
+                            inTimes = long.Parse(inTimesText);
                         }
                         discImporter.SetPreviewPos(m_PreviewPos + inTimes);
                         discImporter.SetAudioVolume(0);
@@ -2070,14 +2070,14 @@ dontImportTwice = "0";
                             aTimer.Start();
                             m_PreviewPos = 0;
 
-                            String strProgMlType = (lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
-                            if (string.IsNullOrEmpty(strProgMlType) || strProgMlType == "")
+                            String inTimesText = (lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
+                            if (string.IsNullOrEmpty(inTimesText) || inTimesText == "")
                             {
                                 inTimes = 0;
                             }
                             else
                             {
-                                inTimes = long.Parse(strProgMlType);
+                                inTimes = long.Parse(inTimesText);
                             }
 
                             playDispatcher.SetCurrentFile(m_CurrentPreviewIndex);
@@ -2788,14 +2788,14 @@ dontImportTwice = "0";
             m_PreviewPos = 0;
             playDispatcher.SelectbyIndex();
 
-            String strProgMlType = (lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
-            if (string.IsNullOrEmpty(strProgMlType) || strProgMlType == "")
+            String inTimesText = (lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
+            if (string.IsNullOrEmpty(inTimesText) || inTimesText == "")
             {
                 inTimes = 0;
             }
             else
             {
-                inTimes = long.Parse(strProgMlType);
+                inTimes = long.Parse(inTimesText);
             }
 
             // A duration of -1 means it was not known when the item was listed, so it is fetched
@@ -3234,12 +3234,12 @@ if (ImportXmlParser.Parser == null)
     private delegate void UpdateImageListIndex();
 
     /// <summary>
-    /// The thread sleeps 100 ms (the value of MAX_VOLUME_VALUE) before the list totals are applied
+    /// The thread sleeps 100 ms before the list totals are applied
     /// on the UI thread.
     /// </summary>
     private void SelectImageListIndex()
     {
-        Thread.Sleep(MAX_VOLUME_VALUE);
+        Thread.Sleep(100);
         Dispatcher.BeginInvoke(DispatcherPriority.Send, new UpdateImageListIndex(cllSelectImageListIndex));
     }
     /// <summary>
@@ -3853,7 +3853,7 @@ if (ImportXmlParser.Parser == null)
 			}
     #endregion
 
-    private void chkThumbnail_Click(object seneder, RoutedEventArgs e)
+    private void chkThumbnail_Click(object sender, RoutedEventArgs e)
     {
         UpdateSelectItemsInfo();
     }
