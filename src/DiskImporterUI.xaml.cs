@@ -3035,7 +3035,7 @@ dontImportTwice = "0";
         {
             if (this.DiscHDDType == OnimushaModule.Disc)
             {
-                sonyTempPath = Path.GetTempPath() + sonyTempFolderName + "DVD";
+                sonyTempPath = Path.GetTempPath() + sonyTempFolderName + Disc;
                 if (OnimushaUICommon.DiskInfoManager.PathExists(sonyTempPath))
                 {
                     Directory.Delete(sonyTempPath, true);
@@ -3044,7 +3044,7 @@ dontImportTwice = "0";
 
             if (this.DiscHDDType == OnimushaModule.HDD)
             {
-                sonyTempPath = Path.GetTempPath() + sonyTempFolderName + "HDD";
+                sonyTempPath = Path.GetTempPath() + sonyTempFolderName + HDD;
                 if (OnimushaUICommon.DiskInfoManager.PathExists(sonyTempPath))
                 {
                     Directory.Delete(sonyTempPath, true);
