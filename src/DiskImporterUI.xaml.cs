@@ -1148,32 +1148,32 @@ dontImportTwice = "0";
         try
         {
             string strSelectDrive = (this.cboSourceDrive.SelectedItem as SourceDrive).Drive; ;
-            string temp_DiscTypeValue = null;
+            string discTypeName = null;
             switch (discType)
             {
                 case dvdDiscType.DVD_HDD_DISC:
-                	temp_DiscTypeValue = stringLoader.GetString(HARD_DISK_DRIVE);
+                	discTypeName = stringLoader.GetString(HARD_DISK_DRIVE);
                 	break;
                 case dvdDiscType.HDD_DISC: 
-                    temp_DiscTypeValue = stringLoader.GetString(HARD_DISK_DRIVE);
+                    discTypeName = stringLoader.GetString(HARD_DISK_DRIVE);
                     break;
                 case dvdDiscType.DVD_VIDEO:
-                	temp_DiscTypeValue = stringLoader.GetString(DVD_VIDEO);//DVD_VIDEO
+                	discTypeName = stringLoader.GetString(DVD_VIDEO);//DVD_VIDEO
                 	break;
                 case dvdDiscType.DVD_VR1:
-                	temp_DiscTypeValue = stringLoader.GetString(DVD_VR1);//DVD_VR1
+                	discTypeName = stringLoader.GetString(DVD_VR1);//DVD_VR1
                 	break;
                 case dvdDiscType.DVD_VR2:
-                	temp_DiscTypeValue = stringLoader.GetString(DVD_VR2);//DVD_VR2
+                	discTypeName = stringLoader.GetString(DVD_VR2);//DVD_VR2
                 	break;
                 case dvdDiscType.HD_DISC:
-                	temp_DiscTypeValue = stringLoader.GetString(HD_DISC);//HD Disc
+                	discTypeName = stringLoader.GetString(HD_DISC);//HD Disc
                 	break;
                 case dvdDiscType.AVCHD_DISC:
-                	temp_DiscTypeValue = stringLoader.GetString(AVCHD_FORMAT_DISC);//AVCHD format Disc
+                	discTypeName = stringLoader.GetString(AVCHD_FORMAT_DISC);//AVCHD format Disc
                 	break;
                 case dvdDiscType.BDAV_DISC:
-                    temp_DiscTypeValue = stringLoader.GetString(BDAV_FORMAT);//BDAV
+                    discTypeName = stringLoader.GetString(BDAV_FORMAT);//BDAV
                     break;
                 case dvdDiscType.BDMV_DISC:
                     // A BDMV disc is treated as BDJ only when a BDJ description is found on it. If
@@ -1182,11 +1182,11 @@ dontImportTwice = "0";
                     if (BDJDataCollection.BDJXmlParser.IsExist(m_StrSelectComboItem))                    	
                     {
                         bdType = DiscType.BDJava;
-                        temp_DiscTypeValue = stringLoader.GetString(BDJ_FORMAT);//BDJ
+                        discTypeName = stringLoader.GetString(BDJ_FORMAT);//BDJ
                     }
                     else
                     {
-                        temp_DiscTypeValue = stringLoader.GetString(BDMV_FORMAT);//BDMV_DISC
+                        discTypeName = stringLoader.GetString(BDMV_FORMAT);//BDMV_DISC
                     }
 
                     break;
@@ -1212,7 +1212,7 @@ dontImportTwice = "0";
                 playDispatcher = new NormalPlayDispatcher(this);
             }
         
-            this.txtDiscType.Text = temp_DiscTypeValue;        
+            this.txtDiscType.Text = discTypeName;        
             if (m_IsCopyProtection == true)
             {
                 isWaitingView = true;
@@ -1224,7 +1224,7 @@ dontImportTwice = "0";
         
             // An empty type name means an unsupported or vanished medium, which is handled as a
             // removal of the selected drive.
-            if (string.IsNullOrEmpty(temp_DiscTypeValue) == true)
+            if (string.IsNullOrEmpty(discTypeName) == true)
             {
                 UpdateDeviceInfo( deviceEvent.DEVICE_DELETED,m_StrSelectComboItem , strSelectDrive);
                 return;
