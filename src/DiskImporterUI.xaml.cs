@@ -3310,9 +3310,9 @@ if (ImportXmlParser.Parser == null)
     /// Device callbacks are queued here as {fileName, index} pairs. Each call starts a worker that
     /// handles at most one entry, and the mutex makes those workers run one at a time.
     /// </summary>
-    private void LoadImageInfo(String fileName, int iProgress)
+    private void LoadImageInfo(String fileName, int itemIndex)
     {
-    	object[] fileNameInstance = {fileName, iProgress};
+    	object[] fileNameInstance = {fileName, itemIndex};
         lock (m_FileNameList)
         {
             m_FileNameList.Add(fileNameInstance);
@@ -3384,27 +3384,27 @@ if (ImportXmlParser.Parser == null)
         }
     }
     
-    private delegate bool DlgtThreadUpdateImageInfo(string fileName, int iProgress);
+    private delegate bool DlgtThreadUpdateImageInfo(string fileName, int itemIndex);
     
-	private void ThreadUpdateImageInfo(string fileName, int iProgress)
+	private void ThreadUpdateImageInfo(string fileName, int itemIndex)
 	{
 	    Dispatcher.Invoke(DispatcherPriority.Send, 
 	    	                                             new DlgtThreadUpdateImageInfo(UpdateLoadedImageInfo), 
-	    	                                             fileName, iProgress);
+	    	                                             fileName, itemIndex);
     }
     
     /// <summary>
     /// This runs on the UI thread. Results for a drive that is no longer selected are dropped,
     /// which stops a late callback from the previous drive from filling the list.
     /// </summary>
-    private bool UpdateLoadedImageInfo(string fileName, int iProgress)
+    private bool UpdateLoadedImageInfo(string fileName, int itemIndex)
     {
     	if (cboSourceDrive.SelectedItem == null)
             return false;
-    	string destDriveChar = (cboSourceDrive.SelectedItem as SourceDrive).Drive;
+    	string selectedDrive = (cboSourceDrive.SelectedItem as SourceDrive).Drive;
     	if (bdType == DiscType.BDJava)
     	{
-    		if (!fileName.Equals(destDriveChar))
+    		if (!fileName.Equals(selectedDrive))
                 return false;
     		
     	}
@@ -3412,7 +3412,7 @@ if (ImportXmlParser.Parser == null)
     	{
     		// m_FileName is the shared field set by the worker, not the fileName parameter. A
     		// later worker can replace it before this runs.
-    		if (!m_FileName.Equals(destDriveChar))
+    		if (!m_FileName.Equals(selectedDrive))
                 return false;
     	}
         
@@ -3439,33 +3439,33 @@ if (ImportXmlParser.Parser == null)
 				String titleSetNumStr = String.Empty;
 				String programNumStr = String.Empty;
              	
-                discImporter.GetContentsStringValue(ref titleStr, SubTitle, iProgress);
-                newContent.EssentialListIndex = iProgress;
+                discImporter.GetContentsStringValue(ref titleStr, SubTitle, itemIndex);
+                newContent.EssentialListIndex = itemIndex;
              	
-                discImporter.GetContentsStringValue(ref titleSetNumStr, DvdVideoTitle, iProgress);
+                discImporter.GetContentsStringValue(ref titleSetNumStr, DvdVideoTitle, itemIndex);
                 UInt32 uiNumber = 0;
                 bool status = UInt32.TryParse(titleSetNumStr, out uiNumber);
                 newContent.Title = uiNumber;
                 
-                discImporter.GetContentsStringValue(ref programNumStr, DvdVideoChapter, iProgress);
+                discImporter.GetContentsStringValue(ref programNumStr, DvdVideoChapter, itemIndex);
                 status &= UInt32.TryParse(programNumStr, out uiNumber);
                 newContent.Chapter = uiNumber;
              	
                 long tempSize = 0;
 
-                discImporter.GetContentsStringValue(ref sizeStr, Size, iProgress);
+                discImporter.GetContentsStringValue(ref sizeStr, Size, itemIndex);
                 
                 status &= long.TryParse(sizeStr, out tempSize);
                 newContent.Size = tempSize;
                 
-                discImporter.GetContentsStringValue(ref durationStr, Duration, iProgress);
+                discImporter.GetContentsStringValue(ref durationStr, Duration, itemIndex);
                 status &= long.TryParse(durationStr, out tempSize);
                 newContent.Duration = tempSize;
                 
-	            discImporter.GetContentsStringValue(ref inTimesStr, ContentInTimes, iProgress); //for LFIO
+	            discImporter.GetContentsStringValue(ref inTimesStr, ContentInTimes, itemIndex); //for LFIO
                 newContent.InTimes = inTimesStr;
                 
-				discImporter.GetContentsStringValue(ref coverStr, CoverArt, iProgress);
+				discImporter.GetContentsStringValue(ref coverStr, CoverArt, itemIndex);
 				newContent.ImagePath = coverStr;
 				
 		        BDJDataCollection.ImageItem instance =  bdjparser.UpdateAllList(newContent, imgMode);
@@ -3590,23 +3590,23 @@ if (ImportXmlParser.Parser == null)
     #endregion  
 
     #region update image
-    delegate void UpdateImage(int iProgress);
-    private void UpdateVideoImage(int iProgress)
+    delegate void UpdateImage(int itemIndex);
+    private void UpdateVideoImage(int itemIndex)
     {
-        Dispatcher.BeginInvoke(DispatcherPriority.Send, new UpdateImage(cllUpdateVideoImage), iProgress);
+        Dispatcher.BeginInvoke(DispatcherPriority.Send, new UpdateImage(cllUpdateVideoImage), itemIndex);
     }
     /// <summary>
-    /// This replaces the cover image of the item whose device index is iProgress. Merged or
+    /// This replaces the cover image of the item whose device index is itemIndex. Merged or
     /// skipped items leave gaps, so the number is not used as a list position.
     /// </summary>
-    private void cllUpdateVideoImage(int iProgress)
+    private void cllUpdateVideoImage(int itemIndex)
     {
         try
         {
         	
             string coverimg = null;
 
-            discImporter.GetContentsStringValue(ref coverimg, CoverArt, iProgress);
+            discImporter.GetContentsStringValue(ref coverimg, CoverArt, itemIndex);
             BitmapImage images = new BitmapImage();
             images.BeginInit();
             if (!string.IsNullOrEmpty(coverimg) && coverimg != "")
@@ -3617,7 +3617,7 @@ if (ImportXmlParser.Parser == null)
             images.EndInit();
             foreach (BDJDataCollection.ImageItem item in imageItems)
             {
-                if (item.CurrentIndex == iProgress)
+                if (item.CurrentIndex == itemIndex)
                     item.Images = images;
             }
         }
