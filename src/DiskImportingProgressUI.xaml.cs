@@ -156,15 +156,14 @@ namespace Importer
                             imageName = GetMovieName(imageName, 330);
                             txtCurrentImageName.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_12), imageName);
                             // 現在コピー中のイメージのコピー進行状況（パーセンテージ）
-                            txtCurrentImageProgress.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_4), (int)0);
+                            txtCurrentImageProgress.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_4), 0);
                             pbarCurrentImageProgress.Minimum = 0;
-                            pbarCurrentImageProgress.Maximum = 100;
+                            pbarCurrentImageProgress.Maximum = MAX_PROGRESS;
                             pbarCurrentImageProgress.Value = 0;
                             // コピー予定のイメージ数
-                            int intempFrame = (int)dlnaImportInfo.importList.Count;
-                            txtFrameNum.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_9), 1, intempFrame);
+                            txtFrameNum.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_9), 1, dlnaImportInfo.importList.Count);
                             pbarImportingProgress.Minimum = 0;
-                            pbarImportingProgress.Maximum = 100;
+                            pbarImportingProgress.Maximum = MAX_PROGRESS;
                             pbarImportingProgress.Value = 0;
 
                             BitmapImage bitmap = new BitmapImage();
@@ -1674,13 +1673,13 @@ namespace Importer
                     // コピー中の動画のコピー進行状況（パーセンテージ）
                     txtCurrentImageProgress.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_4), progress);
                     pbarCurrentImageProgress.Minimum = 0;
-                    pbarCurrentImageProgress.Maximum = 100;
+                    pbarCurrentImageProgress.Maximum = MAX_PROGRESS;
                     pbarCurrentImageProgress.Value = progress;
 
                     // コピー動画数
                     txtFrameNum.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_9), currentNo, TotalNum);
                     pbarImportingProgress.Minimum = 0;
-                    pbarImportingProgress.Maximum = 100;
+                    pbarImportingProgress.Maximum = MAX_PROGRESS;
 
                     // 全体のコピー進行状況
                     if (totalProgress > 0)
@@ -2003,7 +2002,7 @@ namespace Importer
         {
             this.Dispatcher.BeginInvoke(DispatcherPriority.Send,
                                         new UpdateCopyFile(cllDLNAStartCopyFile),
-                                        (object)num,
+                                        num,
                                         new object[] {percent, remainTime, totalpercent});
         }
 
@@ -2026,7 +2025,7 @@ namespace Importer
                 // 現在コピー中の動画のコピー進行状況（パーセンテージ）
                 txtCurrentImageProgress.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_4), percent);
                 pbarCurrentImageProgress.Minimum = 0;
-                pbarCurrentImageProgress.Maximum = 100;
+                pbarCurrentImageProgress.Maximum = MAX_PROGRESS;
                 pbarCurrentImageProgress.Value = percent;
 
                 // With zero-byte files the overall bar uses a file-count scale set in
@@ -2038,7 +2037,7 @@ namespace Importer
                     txtFrameNum.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_9), num, importFileCount);
 
                     pbarImportingProgress.Minimum = 0;
-                    pbarImportingProgress.Maximum = 100;
+                    pbarImportingProgress.Maximum = MAX_PROGRESS;
                     pbarImportingProgress.Value = totalpercent;
                 }
 
@@ -2117,7 +2116,7 @@ namespace Importer
         {
             this.Dispatcher.BeginInvoke(DispatcherPriority.Send,
                                         new DLNAUpdateCopyImage(cllDLNAStartUpdateImage),
-                                        (object)num,
+                                        num,
                                         new object[] { percent });
         }
 
@@ -2127,7 +2126,7 @@ namespace Importer
             try
             {
                 // 現在コピー中の動画のコピー進行状況（パーセンテージ）
-                pbarCurrentImageProgress.Value = 100;
+                pbarCurrentImageProgress.Value = MAX_PROGRESS;
                 txtCurrentImageProgress.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_4), MAX_PROGRESS);
 
                 // ０バイトファイルを含まないときは終了
@@ -2210,8 +2209,8 @@ namespace Importer
                 // DoProgressCancel replays it if the user declines.
                 if (isBtnCancelEvent == false)
                 {
-                    pbarImportingProgress.Value = 100;
-                    txtRetainedTime.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_10_2), (int)0);
+                    pbarImportingProgress.Value = MAX_PROGRESS;
+                    txtRetainedTime.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_10_2), 0);
                     Activate();
 
                     Util.FinishImporter();
