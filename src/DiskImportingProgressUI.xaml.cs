@@ -885,22 +885,22 @@ namespace Importer
 
                 case discEventCode.DISC_NTY_REQUIRE_NEXT_FILE:
                     {
-                        bool isTrue = false;
+                        bool nextFileQueued = false;
                         // For BD-J discs currentNo indexes contentList directly. For other discs
                         // it indexes importList, which holds indices into totalImageList.
                         if (discImportInfo.isBDJDisc)
                         {
                             BDJDataCollection.Content contentItem = discImportInfo.contentList[currentNo];
-                            isTrue = discImporter.ImportNextFile((int)contentItem.Title, (int)contentItem.Chapter);
+                            nextFileQueued = discImporter.ImportNextFile((int)contentItem.Title, (int)contentItem.Chapter);
                         }
                         else
                         {
                             ImageItem imageItem = discImportInfo.totalImageList[(int)discImportInfo.importList[currentNo]];
-                            isTrue = discImporter.ImportNextFile(imageItem.VideoTitle, imageItem.VideoChapter);
+                            nextFileQueued = discImporter.ImportNextFile(imageItem.VideoTitle, imageItem.VideoChapter);
                         }
                         // A failure to queue the next file is reported as a copy error only while
                         // the device is still connected. Removal has its own message.
-                        if ((isTrue == false) && (bDeviceDisConnect == false))
+                        if ((nextFileQueued == false) && (bDeviceDisConnect == false))
                         {
                             DiskDoCopyError();
                         }
@@ -960,17 +960,17 @@ namespace Importer
         }
         private void CallNotifyDestName(int currentNo, string desFileName, CopyFileInfo copyFileInfo)
         {
-            int vt = 0;
-            int vc = 0;
+            int videoTitle = 0;
+            int videoChapter = 0;
             string title = "";
             try
             {
-                // GetTitleAndChapter treats currentNo as 1-based. If it fails, vt stays -1 and
+                // GetTitleAndChapter treats currentNo as 1-based. If it fails, videoTitle stays -1 and
                 // "-1" is recorded as the title.
                 if (!discImportInfo.isBDJDisc)
                 {
-                    GetTitleAndChapter(currentNo, out vt, out vc);
-                    title = vt.ToString();
+                    GetTitleAndChapter(currentNo, out videoTitle, out videoChapter);
+                    title = videoTitle.ToString();
                 }
                 else
                 {
@@ -986,7 +986,7 @@ namespace Importer
                     {
                         if (!discImportInfo.isBDJDisc)
                         {
-                            ImportXmlParser.Parser.AddItemList(copyFileInfo.destPath, vt.ToString());
+                            ImportXmlParser.Parser.AddItemList(copyFileInfo.destPath, videoTitle.ToString());
                         }
                         else
                         {
@@ -998,7 +998,7 @@ namespace Importer
                     {
                         if (!discImportInfo.isBDJDisc)
                         {
-                            ImportXmlParser.Parser.AddItemList(desFileName, vt.ToString());
+                            ImportXmlParser.Parser.AddItemList(desFileName, videoTitle.ToString());
                         }
                         else
                         {
@@ -1434,11 +1434,11 @@ namespace Importer
                 if (this.discImportInfo.importList != null
                     && this.discImportInfo.importList.Count > index)
                 {
-                    int kk = (int)this.discImportInfo.importList[index];
+                    int imageIndex = (int)this.discImportInfo.importList[index];
                     if (this.discImportInfo.totalImageList != null
-                        && this.discImportInfo.totalImageList.Count > kk)
+                        && this.discImportInfo.totalImageList.Count > imageIndex)
                     {
-                        ImageItem item = this.discImportInfo.totalImageList[kk];
+                        ImageItem item = this.discImportInfo.totalImageList[imageIndex];
                         videoTitle = item.VideoTitle;
                         videoChapter = item.VideoChapter;
                         res = true;
@@ -1457,8 +1457,8 @@ namespace Importer
             if (this.discImportInfo.importList != null
                 && this.discImportInfo.importList.Count > index)
             {
-                int kk = (int)this.discImportInfo.importList[index];
-                vItem = this.discImportInfo.bdjparser.GetImageItemByEssentialInex(kk);
+                int imageIndex = (int)this.discImportInfo.importList[index];
+                vItem = this.discImportInfo.bdjparser.GetImageItemByEssentialInex(imageIndex);
             }
             return vItem;
         }
@@ -1692,7 +1692,7 @@ namespace Importer
 
                 // コピーの残り時間
                 long tmptime = 0;
-                bool isTrue = false;
+                bool showRemainTime = false;
                 if (discType == OnimushaModule.HDD)
                 {
                     tmptime = HDDCamRemainTime(remainTime);
@@ -1700,11 +1700,11 @@ namespace Importer
                     // HDDCamRemainTime keeps the previous text.
                     if (tmptime == 0 && remainTime == 0)
                     {
-                        isTrue = true;
+                        showRemainTime = true;
                     }
                     else if (tmptime > 0)
                     {
-                        isTrue = true;
+                        showRemainTime = true;
                     }
                 }
                 else
@@ -1712,10 +1712,10 @@ namespace Importer
                     tmptime = remainTime;
                     if (remainTime > 0 || totalProgress > 0)
                     {
-                        isTrue = true;
+                        showRemainTime = true;
                     }
                 }
-                if (isTrue)
+                if (showRemainTime)
                 {
                     long mintue = tmptime / 60;
                     tmptime = tmptime - (mintue * 60);
