@@ -348,12 +348,12 @@ namespace Importer
             charWidth = GetCharWidth(str.Substring(0, (str.Length / 2) + 1));
             if (charWidth > maxLength)
             {
-                for (int wcount = (str.Length / 2); wcount > 0; wcount--)
+                for (int length = (str.Length / 2); length > 0; length--)
                 {
-                    int cnt = GetCharWidth(str.Substring(0, wcount));
-                    if (cnt < maxLength)
+                    int width = GetCharWidth(str.Substring(0, length));
+                    if (width < maxLength)
                     {
-                        return str.Substring(0, wcount) + "...";
+                        return str.Substring(0, length) + "...";
                     }
                 }
             }
@@ -361,14 +361,14 @@ namespace Importer
             {
                 if (charWidth < maxLength)
                 {
-                    for (int wcount = (str.Length / 2) + 2; wcount <= str.Length; wcount++)
+                    for (int length = (str.Length / 2) + 2; length <= str.Length; length++)
                     {
-                        int cnt = GetCharWidth(str.Substring(0, wcount));
-                        if (cnt > maxLength)
+                        int width = GetCharWidth(str.Substring(0, length));
+                        if (width > maxLength)
                         {
                             // The longest prefix that still fits gets "..." added. The width of
                             // "..." itself is not counted against maxLength.
-                            return str.Substring(0, wcount - 1) + "...";
+                            return str.Substring(0, length - 1) + "...";
                         }
                     }
                     return str;
@@ -2012,12 +2012,12 @@ namespace Importer
             try
             {
                 // num is 1-based; num 0 gives index -1, which throws and returns false.
-                int imgCount = (int)num - 1;
+                int imageIndex = (int)num - 1;
                 // 現在保存を実施しているイメージ名を取得する型を文字列に変更する。
-                string currentFileName = dlnaImportInfo.imageNameList[imgCount].ToString();
+                string currentFileName = dlnaImportInfo.imageNameList[imageIndex].ToString();
 
                 // 現在コピー中のイメージ名
-                string qq = currentFileName;
+                string fullFileName = currentFileName;
                 currentFileName = GetMovieName(currentFileName, 330);
 
                 txtCurrentImageName.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_12), currentFileName);
@@ -2044,8 +2044,8 @@ namespace Importer
                 BitmapImage bitmap = new BitmapImage();
 
                 // 初期化
-                if (dlnaImportInfo.imagePathList[imgCount] == null
-                    || dlnaImportInfo.imagePathList[imgCount].ToString() == "")
+                if (dlnaImportInfo.imagePathList[imageIndex] == null
+                    || dlnaImportInfo.imagePathList[imageIndex].ToString() == "")
                 {
                     imgCurrentThumbnailImage.Height = 20;
                     imgCurrentThumbnailImage.Width = 20;
@@ -2077,7 +2077,7 @@ namespace Importer
                     bitmap.BeginInit();
                     imgCurrentThumbnailImage.Visibility = Visibility.Visible;
                     imgFailedThumbnailImage.Visibility = Visibility.Collapsed;
-                    bitmap.UriSource = new System.Uri(dlnaImportInfo.imagePathList[imgCount].ToString());
+                    bitmap.UriSource = new System.Uri(dlnaImportInfo.imagePathList[imageIndex].ToString());
                     bitmap.EndInit();
                     imgCurrentThumbnailImage.Source = bitmap;
                 }
@@ -2098,9 +2098,9 @@ namespace Importer
 
                 if (ImportXmlParser.Parser != null)
                 {
-                    // The destination path is built from the unshortened name kept in qq, not from
+                    // The destination path is built from the unshortened name kept in fullFileName, not from
                     // the display text.
-                    string destFullFileName = dlnaImportInfo.destPath + "\\" + qq;
+                    string destFullFileName = dlnaImportInfo.destPath + "\\" + fullFileName;
                     ImportXmlParser.Parser.AddItemList(destFullFileName);
                 }
                 
@@ -2137,9 +2137,9 @@ namespace Importer
 
                 int importFileCount = dlnaImportInfo.importList.Count;
 
-                int imgCount = (int)num - 1;
+                int imageIndex = (int)num - 1;
                 // 現在保存を実施しているイメージ名を取得する型を文字列に変更する。
-                string currentFileName = dlnaImportInfo.imageNameList[imgCount].ToString();
+                string currentFileName = dlnaImportInfo.imageNameList[imageIndex].ToString();
                 currentFileName = GetMovieName(currentFileName, 330);
                 txtCurrentImageName.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_12), currentFileName);
                 txtFrameNum.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_9), num, importFileCount);
@@ -2150,7 +2150,7 @@ namespace Importer
                 pbarImportingProgress.Value = num;
 
                 BitmapImage bitmap = new BitmapImage();
-                if (string.IsNullOrEmpty(dlnaImportInfo.imagePathList[imgCount].ToString()))
+                if (string.IsNullOrEmpty(dlnaImportInfo.imagePathList[imageIndex].ToString()))
                 {
                     imgCurrentThumbnailImage.Height = 20;
                     imgCurrentThumbnailImage.Width = 20;
@@ -2179,7 +2179,7 @@ namespace Importer
                     bitmap.BeginInit();
                     imgCurrentThumbnailImage.Visibility = Visibility.Visible;
                     imgFailedThumbnailImage.Visibility = Visibility.Collapsed;
-                    bitmap.UriSource = new System.Uri(dlnaImportInfo.imagePathList[imgCount].ToString());
+                    bitmap.UriSource = new System.Uri(dlnaImportInfo.imagePathList[imageIndex].ToString());
                     bitmap.EndInit();
                     imgCurrentThumbnailImage.Source = bitmap;
                 }
