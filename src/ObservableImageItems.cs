@@ -98,12 +98,12 @@ namespace Importer
         public LoadDiskImportingInfos()
         {
             // sample data
-            BitmapImage imageUri = new BitmapImage();
-            imageUri.BeginInit();
-            imageUri.UriSource = new Uri("pack://application:,,,/icons/dragon.jpg");
+            BitmapImage sampleImage = new BitmapImage();
+            sampleImage.BeginInit();
+            sampleImage.UriSource = new Uri("pack://application:,,,/icons/dragon.jpg");
             // EndInit loads the image; an invalid pack URI fails at this point.
-            imageUri.EndInit(); 
-            Add(new LoadDiskImportingInfo(6, "555", "66", "88", imageUri));
+            sampleImage.EndInit(); 
+            Add(new LoadDiskImportingInfo(6, "555", "66", "88", sampleImage));
         }
     }
     #endregion
@@ -226,13 +226,13 @@ namespace Importer
         /// <summary>
         /// Counts and time are passed in as display strings, while progress is a number.
         /// </summary>
-        public LoadDiskImportingInfo(long currentImageProgress, String retainedTime, String currentImageNum, String totalImageNum, BitmapImage imageUri)
+        public LoadDiskImportingInfo(long currentImageProgress, String retainedTime, String currentImageNum, String totalImageNum, BitmapImage currentThumbnailImage)
         {
             _CurrentImageProgress = currentImageProgress;
             _RetainedTime = retainedTime;
             _CurrentImageNum = currentImageNum;
             _TotalImageNum = totalImageNum;
-            _CurrentThumbnailImage = imageUri;
+            _CurrentThumbnailImage = currentThumbnailImage;
         }
         #endregion
     }
