@@ -2215,7 +2215,7 @@ dontImportTwice = "0";
     /// </summary>
     private bool CheckDestinationFolder(string destFolder)
     {
-        bool tlFlag = false;
+        bool succeeded = false;
         String destDrive = destFolder;
 
         try
@@ -2232,7 +2232,7 @@ dontImportTwice = "0";
                     Util.WriteExceptionInfo("MES-21");
                     OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_WRITE, MessageBoxManager.MES_TITLE, 
                         MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                    return tlFlag;
+                    return succeeded;
                 }
             }
             else
@@ -2245,7 +2245,7 @@ dontImportTwice = "0";
                 //取り込み先フォルダ作成しない選択した場合、保存先未確認
                 if (result == MessageBoxResult.No)
                 {
-                    return tlFlag;
+                    return succeeded;
                 }
 
                 //取りこみ先フォルダ作成処理
@@ -2260,7 +2260,7 @@ dontImportTwice = "0";
                         Util.WriteExceptionInfo("MES-22");
                         OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_CREATE_FOLDER, MessageBoxManager.MES_TITLE,
                             MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                        return tlFlag;
+                        return succeeded;
                     }
                 }
                 catch //作成失敗。
@@ -2269,17 +2269,17 @@ dontImportTwice = "0";
                     Util.WriteExceptionInfo("MES-22");
                     OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_CREATE_FOLDER, MessageBoxManager.MES_TITLE,
                         MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                    return tlFlag;
+                    return succeeded;
                 }
             }
-            tlFlag = true;
+            succeeded = true;
         }
         catch
         {
-            return tlFlag;
+            return succeeded;
         }
 
-        return tlFlag;
+        return succeeded;
     }
 
     /// <summary>
@@ -2289,7 +2289,7 @@ dontImportTwice = "0";
     /// </summary>
     private bool CreateNewFolder(string destFolder, string newFolder)
     {
-        bool tlFlag = false;
+        bool succeeded = false;
         String destDrive = destFolder;
         String newDestFolder = newFolder;
         // The length is measured with one separator added, even if the destination already ends in
@@ -2303,7 +2303,7 @@ dontImportTwice = "0";
                 Util.WriteExceptionInfo("MES-24");
                 OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_INPUT_FOLDER_NAME, MessageBoxManager.MES_TITLE,
                     MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return tlFlag;
+                return succeeded;
             }
 
             //チェックフォルダ名は248文字以上時
@@ -2312,7 +2312,7 @@ dontImportTwice = "0";
                 Util.WriteExceptionInfo("MES-30");
                 OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_TOO_LONG_FILE_NAME, MessageBoxManager.MES_TITLE,
                     MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return tlFlag;
+                return succeeded;
             }
 
             //チェック特殊文字
@@ -2321,7 +2321,7 @@ dontImportTwice = "0";
                 Util.WriteExceptionInfo("MES-23");
                 OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_USE_CHARACTER, MessageBoxManager.MES_TITLE,
                     MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return tlFlag;
+                return succeeded;
             }
 
             ResultInfo result = FolderCreator.CreateFolder(destDrive, newDestFolder);
@@ -2329,21 +2329,21 @@ dontImportTwice = "0";
             {
                 Util.WriteExceptionInfo("MES-21");
                 OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_WRITE, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return tlFlag;
+                return succeeded;
             }
             else if (result == ResultInfo.UNKNOW)
             {
                 Util.WriteExceptionInfo("MES-22");
                 OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_CREATE_DESTINATION_FOLDER, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return tlFlag;
+                return succeeded;
             }
-            tlFlag = true;
+            succeeded = true;
         }
         catch
         {
-            return tlFlag;
+            return succeeded;
         }
-        return tlFlag;
+        return succeeded;
     }
     //プレビュー　再生ボタンを押したら
     private void btnPlay_Click(object sender, RoutedEventArgs e)
