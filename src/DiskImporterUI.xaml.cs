@@ -137,7 +137,7 @@ private const string IMP_DI_01A_RES_7_2 = "IMP_DI-01A_RES_7_2";                 
     private int m_TotalItemsSum = 0;
     //選択項目数参照変数
     private int m_SelectItemsSum = 0;
-    private static Style lv = null;
+    private static Style listViewStyle = null;
     private static GridView gv = null;
     //プレビュー対象ファイルのインデックス参照変数
     private int m_CurrentPreviewIndex = 0;    
@@ -812,7 +812,7 @@ dontImportTwice = "0";
 
 
             //選択位置
-            int tlCount = cboDestinationFolder.Items.Count;
+            int itemCount = cboDestinationFolder.Items.Count;
             //前回の紐付けおよび位置設定
             if (strDestinationFolder != null)
             {
@@ -830,14 +830,14 @@ dontImportTwice = "0";
                 }
                 if (checkIndex == -1)
                 {
-                    // A last-used folder not in the list is inserted just before "Other…". tlCount
+                    // A last-used folder not in the list is inserted just before "Other…". itemCount
                     // was read before that entry was added, so the insert index and the selected
-                    // index are computed with tlCount as it was at that point.
-                    loadDestinationFolders.Insert(tlCount - 1, new LoadDestinationFolder(strDestinationFolder, strDestinationFolder, ExtractIcons.GetBitmap(ExtractIcons.GetIcon(strDestinationFolder, false).ToBitmap())));
+                    // index are computed with itemCount as it was at that point.
+                    loadDestinationFolders.Insert(itemCount - 1, new LoadDestinationFolder(strDestinationFolder, strDestinationFolder, ExtractIcons.GetBitmap(ExtractIcons.GetIcon(strDestinationFolder, false).ToBitmap())));
                     if (OnimushaUICommon.DiskInfoManager.PathExists(strDestinationFolder))
                     {
-                        cboDestinationFolder.SelectedIndex = tlCount - 1;
-                        m_ComboBoxCurrentIndex = tlCount - 1;
+                        cboDestinationFolder.SelectedIndex = itemCount - 1;
+                        m_ComboBoxCurrentIndex = itemCount - 1;
 
                     }
                     else
@@ -1265,8 +1265,8 @@ dontImportTwice = "0";
         {
         isPMBSupportedPath = true;
         //Automatic　フォルダ作成未チェイックできない時対応
-            int tlCount = cboDestinationFolder.Items.Count;
-            if (cboDestinationFolder.SelectedIndex == (tlCount - 1))
+            int itemCount = cboDestinationFolder.Items.Count;
+            if (cboDestinationFolder.SelectedIndex == (itemCount - 1))
             {
                 folderSelector = new FolderSelectorProxy();
                 folderSelector.Owner = this;
@@ -1312,7 +1312,7 @@ dontImportTwice = "0";
                             //「その他」を押したとき
                             LoadDestinationFolder loadFolderInstance = new LoadDestinationFolder(newFolderName, newFolderPath, ExtractIcons.GetBitmap(ExtractIcons.GetIcon(newFolderPath, false).ToBitmap()));
                             loadFolderInstance.IsWatched = folderSelector.IsWatched;
-                            loadDestinationFolders.Insert(tlCount - 1, loadFolderInstance);
+                            loadDestinationFolders.Insert(itemCount - 1, loadFolderInstance);
                         }
                         cboDestinationFolder.SelectedIndex = loadDestinationFolders.Count -2;
                         m_ComboBoxCurrentIndex = loadDestinationFolders.Count - 2;                        
@@ -1588,7 +1588,7 @@ dontImportTwice = "0";
         try
         {
             gv = lstImageView.View as GridView;
-            lv = lstImageView.Style;
+            listViewStyle = lstImageView.Style;
             lstImageView.SetValue(ListView.StyleProperty, this.Resources["thumbnailStyle"] as Style);
             gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
             foreach (BDJDataCollection.ImageItem instance in imageItems)
@@ -1629,7 +1629,7 @@ dontImportTwice = "0";
         try
         {
             gv = lstImageView.View as GridView;
-            lv = lstImageView.Style;
+            listViewStyle = lstImageView.Style;
             lstImageView.SetValue(ListView.StyleProperty, null);
             gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
             foreach (BDJDataCollection.ImageItem instance in imageItems)
@@ -1699,7 +1699,7 @@ dontImportTwice = "0";
             wImage.CurrentIndex = 0;
             wImage.SpecialFeatures = BDJDataCollection.SpecialFeatures.SF_READING;
             ImageItems.Add(wImage);
-            lv = lstImageView.Style;
+            listViewStyle = lstImageView.Style;
             gv = lstImageView.View as GridView;
             gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
             foreach (BDJDataCollection.ImageItem instance in imageItems)
