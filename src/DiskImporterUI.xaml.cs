@@ -137,7 +137,7 @@ private const string IMP_DI_01A_RES_7_2 = "IMP_DI-01A_RES_7_2";                 
     private int m_TotalItemsSum = 0;
     //選択項目数参照変数
     private int m_SelectItemsSum = 0;
-    private static Style lv = null;
+    private static Style listViewStyle = null;
     private static GridView gv = null;
     //プレビュー対象ファイルのインデックス参照変数
     private int m_CurrentPreviewIndex = 0;    
@@ -380,7 +380,7 @@ dvdDiscType discType = dvdDiscType.HD_DISC;
         loadThread.Start();
     }
 
-    private delegate void dldlgtLoadedDrives(ArrayList tlDriverLetter, ArrayList tlDriverLable);
+    private delegate void dldlgtLoadedDrives(ArrayList driveLetters, ArrayList driveLabels);
     private void LoadDrivesThreadFunc()
     {
         try
@@ -431,18 +431,18 @@ dvdDiscType discType = dvdDiscType.HD_DISC;
     /// other code checks DriveVolumn against that text to spot the placeholder. Otherwise the last
     /// used drive is selected, falling back to the first.
     /// </summary>
-    private void dlgtLoadedDrives(ArrayList tlDriverLetter, ArrayList tlDriverLable)
+    private void dlgtLoadedDrives(ArrayList driveLetters, ArrayList driveLabels)
     {
         try
         {
-            for (int index = 0; index < tlDriverLetter.Count; index++)
+            for (int index = 0; index < driveLetters.Count; index++)
             {
                 bool isExist = false;
                 if (cboSourceDrive.Items.Count > 0)
                 {
                     for (int i = 0; i < sourceDrives.Count; i++)
                     {
-                        if (tlDriverLetter[index].Equals(sourceDrives[i].Drive))
+                        if (driveLetters[index].Equals(sourceDrives[i].Drive))
                         {
                             isExist = true;
                             break;
@@ -452,8 +452,8 @@ dvdDiscType discType = dvdDiscType.HD_DISC;
                 if (!isExist)
                 {
                     SourceDrive newInstance = new SourceDrive();
-                    newInstance.Drive = tlDriverLetter[index].ToString();
-                    newInstance.DriveVolumn = tlDriverLable[index].ToString();
+                    newInstance.Drive = driveLetters[index].ToString();
+                    newInstance.DriveVolumn = driveLabels[index].ToString();
                     sourceDrives.Add(newInstance);
                 }
             }
@@ -812,7 +812,7 @@ dontImportTwice = "0";
 
 
             //選択位置
-            int tlCount = cboDestinationFolder.Items.Count;
+            int itemCount = cboDestinationFolder.Items.Count;
             //前回の紐付けおよび位置設定
             if (strDestinationFolder != null)
             {
@@ -830,14 +830,14 @@ dontImportTwice = "0";
                 }
                 if (checkIndex == -1)
                 {
-                    // A last-used folder not in the list is inserted just before "Other…". tlCount
+                    // A last-used folder not in the list is inserted just before "Other…". itemCount
                     // was read before that entry was added, so the insert index and the selected
-                    // index are computed with tlCount as it was at that point.
-                    loadDestinationFolders.Insert(tlCount - 1, new LoadDestinationFolder(strDestinationFolder, strDestinationFolder, ExtractIcons.GetBitmap(ExtractIcons.GetIcon(strDestinationFolder, false).ToBitmap())));
+                    // index are computed with itemCount as it was at that point.
+                    loadDestinationFolders.Insert(itemCount - 1, new LoadDestinationFolder(strDestinationFolder, strDestinationFolder, ExtractIcons.GetBitmap(ExtractIcons.GetIcon(strDestinationFolder, false).ToBitmap())));
                     if (OnimushaUICommon.DiskInfoManager.PathExists(strDestinationFolder))
                     {
-                        cboDestinationFolder.SelectedIndex = tlCount - 1;
-                        m_ComboBoxCurrentIndex = tlCount - 1;
+                        cboDestinationFolder.SelectedIndex = itemCount - 1;
+                        m_ComboBoxCurrentIndex = itemCount - 1;
 
                     }
                     else
@@ -957,7 +957,7 @@ dontImportTwice = "0";
                     status = false;
                     if (localDrivesInfo.TryGetValue(tempDrive.Name, out status) == true)
                     {
-                        if (!((Boolean)status).Equals(tempDrive.IsReady))
+                        if (!status.Equals(tempDrive.IsReady))
                         {
                             if (tempDrive.IsReady)
                             {
@@ -1007,11 +1007,11 @@ dontImportTwice = "0";
     }
 
     //残り再生時間表示フォーマット変換
-    private string FormatTime(long second)
+    private string FormatTime(long milliseconds)
     {
-        // The input is in milliseconds, despite the parameter name. For example, 3,725,000 ms
+        // The input is in milliseconds. For example, 3,725,000 ms
         // gives 3725 s, which is 1 h 2 min 5 s and is shown as "01:02:05".
-        long tempSecond = second / 1000;
+        long tempSecond = milliseconds / 1000;
         long hour = tempSecond / (60 * 60);
         tempSecond = tempSecond - (hour * (60 * 60));
         long minute = tempSecond / 60;
@@ -1044,10 +1044,10 @@ dontImportTwice = "0";
                 txtImageView.Visibility = Visibility.Visible;
                 lstImageView.Visibility = Visibility.Collapsed;
                 lblWaitingMode.Visibility = Visibility.Hidden;
-                string DiskSpaceString = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
-                string DiskSpaceString2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
-                string DiskSpaceString3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
-                txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), DiskSpaceString3, DiskSpaceString2, DiskSpaceString); 
+                string photoSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                string movieSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                string allSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), allSizeText, movieSizeText, photoSizeText); 
             }
             else
             {
@@ -1148,32 +1148,32 @@ dontImportTwice = "0";
         try
         {
             string strSelectDrive = (this.cboSourceDrive.SelectedItem as SourceDrive).Drive; ;
-            string temp_DiscTypeValue = null;
+            string discTypeName = null;
             switch (discType)
             {
                 case dvdDiscType.DVD_HDD_DISC:
-                	temp_DiscTypeValue = stringLoader.GetString(HARD_DISK_DRIVE);
+                	discTypeName = stringLoader.GetString(HARD_DISK_DRIVE);
                 	break;
                 case dvdDiscType.HDD_DISC: 
-                    temp_DiscTypeValue = stringLoader.GetString(HARD_DISK_DRIVE);
+                    discTypeName = stringLoader.GetString(HARD_DISK_DRIVE);
                     break;
                 case dvdDiscType.DVD_VIDEO:
-                	temp_DiscTypeValue = stringLoader.GetString(DVD_VIDEO);//DVD_VIDEO
+                	discTypeName = stringLoader.GetString(DVD_VIDEO);//DVD_VIDEO
                 	break;
                 case dvdDiscType.DVD_VR1:
-                	temp_DiscTypeValue = stringLoader.GetString(DVD_VR1);//DVD_VR1
+                	discTypeName = stringLoader.GetString(DVD_VR1);//DVD_VR1
                 	break;
                 case dvdDiscType.DVD_VR2:
-                	temp_DiscTypeValue = stringLoader.GetString(DVD_VR2);//DVD_VR2
+                	discTypeName = stringLoader.GetString(DVD_VR2);//DVD_VR2
                 	break;
                 case dvdDiscType.HD_DISC:
-                	temp_DiscTypeValue = stringLoader.GetString(HD_DISC);//HD Disc
+                	discTypeName = stringLoader.GetString(HD_DISC);//HD Disc
                 	break;
                 case dvdDiscType.AVCHD_DISC:
-                	temp_DiscTypeValue = stringLoader.GetString(AVCHD_FORMAT_DISC);//AVCHD format Disc
+                	discTypeName = stringLoader.GetString(AVCHD_FORMAT_DISC);//AVCHD format Disc
                 	break;
                 case dvdDiscType.BDAV_DISC:
-                    temp_DiscTypeValue = stringLoader.GetString(BDAV_FORMAT);//BDAV
+                    discTypeName = stringLoader.GetString(BDAV_FORMAT);//BDAV
                     break;
                 case dvdDiscType.BDMV_DISC:
                     // A BDMV disc is treated as BDJ only when a BDJ description is found on it. If
@@ -1182,11 +1182,11 @@ dontImportTwice = "0";
                     if (BDJDataCollection.BDJXmlParser.IsExist(m_StrSelectComboItem))                    	
                     {
                         bdType = DiscType.BDJava;
-                        temp_DiscTypeValue = stringLoader.GetString(BDJ_FORMAT);//BDJ
+                        discTypeName = stringLoader.GetString(BDJ_FORMAT);//BDJ
                     }
                     else
                     {
-                        temp_DiscTypeValue = stringLoader.GetString(BDMV_FORMAT);//BDMV_DISC
+                        discTypeName = stringLoader.GetString(BDMV_FORMAT);//BDMV_DISC
                     }
 
                     break;
@@ -1212,7 +1212,7 @@ dontImportTwice = "0";
                 playDispatcher = new NormalPlayDispatcher(this);
             }
         
-            this.txtDiscType.Text = temp_DiscTypeValue;        
+            this.txtDiscType.Text = discTypeName;        
             if (m_IsCopyProtection == true)
             {
                 isWaitingView = true;
@@ -1224,7 +1224,7 @@ dontImportTwice = "0";
         
             // An empty type name means an unsupported or vanished medium, which is handled as a
             // removal of the selected drive.
-            if (string.IsNullOrEmpty(temp_DiscTypeValue) == true)
+            if (string.IsNullOrEmpty(discTypeName) == true)
             {
                 UpdateDeviceInfo( deviceEvent.DEVICE_DELETED,m_StrSelectComboItem , strSelectDrive);
                 return;
@@ -1265,8 +1265,8 @@ dontImportTwice = "0";
         {
         isPMBSupportedPath = true;
         //Automatic　フォルダ作成未チェイックできない時対応
-            int tlCount = cboDestinationFolder.Items.Count;
-            if (cboDestinationFolder.SelectedIndex == (tlCount - 1))
+            int itemCount = cboDestinationFolder.Items.Count;
+            if (cboDestinationFolder.SelectedIndex == (itemCount - 1))
             {
                 folderSelector = new FolderSelectorProxy();
                 folderSelector.Owner = this;
@@ -1312,7 +1312,7 @@ dontImportTwice = "0";
                             //「その他」を押したとき
                             LoadDestinationFolder loadFolderInstance = new LoadDestinationFolder(newFolderName, newFolderPath, ExtractIcons.GetBitmap(ExtractIcons.GetIcon(newFolderPath, false).ToBitmap()));
                             loadFolderInstance.IsWatched = folderSelector.IsWatched;
-                            loadDestinationFolders.Insert(tlCount - 1, loadFolderInstance);
+                            loadDestinationFolders.Insert(itemCount - 1, loadFolderInstance);
                         }
                         cboDestinationFolder.SelectedIndex = loadDestinationFolders.Count -2;
                         m_ComboBoxCurrentIndex = loadDestinationFolders.Count - 2;                        
@@ -1588,11 +1588,10 @@ dontImportTwice = "0";
         try
         {
             gv = lstImageView.View as GridView;
-            lv = lstImageView.Style;
+            listViewStyle = lstImageView.Style;
             lstImageView.SetValue(ListView.StyleProperty, this.Resources["thumbnailStyle"] as Style);
-            BDJDataCollection.ImageList imgTemp = imageItems;
             gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
-            foreach (BDJDataCollection.ImageItem instance in imgTemp)
+            foreach (BDJDataCollection.ImageItem instance in imageItems)
             {
             	instance.SpecialFeatures = BDJDataCollection.SpecialFeatures.SF_THUMBNAIL;
             }
@@ -1630,11 +1629,10 @@ dontImportTwice = "0";
         try
         {
             gv = lstImageView.View as GridView;
-            lv = lstImageView.Style;
+            listViewStyle = lstImageView.Style;
             lstImageView.SetValue(ListView.StyleProperty, null);
-            BDJDataCollection.ImageList imgTemp = imageItems;
             gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
-            foreach (BDJDataCollection.ImageItem instance in imgTemp)
+            foreach (BDJDataCollection.ImageItem instance in imageItems)
             {
                 instance.SpecialFeatures = BDJDataCollection.SpecialFeatures.SF_LIST;
             }
@@ -1676,9 +1674,8 @@ dontImportTwice = "0";
         {
             gv = lstImageView.View as GridView;
             lstImageView.SetValue(ListView.StyleProperty, null);
-            BDJDataCollection.ImageList imgTemp = imageItems;
             gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
-            foreach (BDJDataCollection.ImageItem instance in imgTemp)
+            foreach (BDJDataCollection.ImageItem instance in imageItems)
             {
                 instance.SpecialFeatures = BDJDataCollection.SpecialFeatures.SF_DETAIL;
             }
@@ -1696,14 +1693,13 @@ dontImportTwice = "0";
     {
         if (isWaitingView)
         {
-            BDJDataCollection.ImageList imageItems = ImageItems;
             imageItems.Clear();
             BDJDataCollection.ImageItem wImage = new BDJDataCollection.ImageItem();
             wImage.Title = stringLoader.GetString(messageId);
             wImage.CurrentIndex = 0;
             wImage.SpecialFeatures = BDJDataCollection.SpecialFeatures.SF_READING;
             ImageItems.Add(wImage);
-            lv = lstImageView.Style;
+            listViewStyle = lstImageView.Style;
             gv = lstImageView.View as GridView;
             gv.SetValue(GridView.ColumnHeaderContainerStyleProperty, this.FindResource("DetailModeHeaderStyle") as Style);
             foreach (BDJDataCollection.ImageItem instance in imageItems)
@@ -1721,7 +1717,6 @@ dontImportTwice = "0";
 
     private void btnSelectAllContent_Click(object sender, RoutedEventArgs e)
     {
-        BDJDataCollection.ImageList imageItems = ImageItems;
         foreach (BDJDataCollection.ImageItem instance in imageItems)
         {
             instance.Status = true;
@@ -1731,7 +1726,6 @@ dontImportTwice = "0";
 
     private void btnSelectNoneContent_Click(object sender, RoutedEventArgs e)
     {
-        BDJDataCollection.ImageList imageItems = ImageItems;
         foreach (BDJDataCollection.ImageItem instance in imageItems)
         {
             instance.Status = false;
@@ -1795,7 +1789,6 @@ dontImportTwice = "0";
             ArrayList titleList = new ArrayList();
 
             List<BDJDataCollection.Content> contentList = new List<BDJDataCollection.Content>();
-            BDJDataCollection.ImageList imageItems = ImageItems;
 
             // On BDJ discs selected play units are expanded into their file indexes through the
             // parser, so titleList stays empty in that case.
@@ -1973,14 +1966,14 @@ dontImportTwice = "0";
                         m_PreviewPos = 0;
                         discImporter.SetCurrentFile(m_CurrentPreviewIndex);
 
-                        String strProgMlType =	(lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
-                        if (string.IsNullOrEmpty(strProgMlType) || strProgMlType == "")
+                        String inTimesText =	(lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
+                        if (string.IsNullOrEmpty(inTimesText) || inTimesText == "")
                         {
                             inTimes = 0;
                         }
                         else
                         {
-                            inTimes = long.Parse(strProgMlType);
+                            inTimes = long.Parse(inTimesText);
                         }
                         discImporter.SetPreviewPos(m_PreviewPos + inTimes);
                         discImporter.SetAudioVolume(0);
@@ -2077,14 +2070,14 @@ dontImportTwice = "0";
                             aTimer.Start();
                             m_PreviewPos = 0;
 
-                            String strProgMlType = (lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
-                            if (string.IsNullOrEmpty(strProgMlType) || strProgMlType == "")
+                            String inTimesText = (lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
+                            if (string.IsNullOrEmpty(inTimesText) || inTimesText == "")
                             {
                                 inTimes = 0;
                             }
                             else
                             {
-                                inTimes = long.Parse(strProgMlType);
+                                inTimes = long.Parse(inTimesText);
                             }
 
                             playDispatcher.SetCurrentFile(m_CurrentPreviewIndex);
@@ -2113,8 +2106,7 @@ dontImportTwice = "0";
                     else
                     {
                         sourceDrives.Clear();
-                        BDJDataCollection.ImageList imageItems1 = this.imageItems;
-                        imageItems1.Clear();
+                        imageItems.Clear();
                         txtDiscType.Text = string.Empty;
                         imgPausedStatus.Visibility = Visibility.Collapsed;
                         imgPlayingStatus.Visibility = Visibility.Collapsed;
@@ -2127,10 +2119,10 @@ dontImportTwice = "0";
                         borderNoneWindow.Visibility = Visibility.Visible;
                         borderPlayWindow.Visibility = Visibility.Collapsed;
                         txtPlayTimeInfo.Visibility = Visibility.Collapsed;
-                        string diskSpace1 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
-                        string diskSpace2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
-                        string diskSpace3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate((double)0);
-                        txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), diskSpace3, diskSpace2, diskSpace1);
+                        string photoSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                        string movieSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                        string allSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                        txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), allSizeText, movieSizeText, photoSizeText);
 
                         UpdateSelectItemsInfo();
                         LoadedDrives();
@@ -2158,9 +2150,8 @@ dontImportTwice = "0";
         long importedPhotoFileSize = 0; 
         long freeDiskSize = 0; 
         long importFileSize = 0;
-        string destDrive = destFolder;
         discImporter.GetPhotoInfo(ref totalPhotoFileCount, ref totalPhotoFileSize, ref importedPhotoFileSize);
-        freeDiskSize = (long)DiskInfoGetter.GetDiskAvailableFreeByte(destDrive);
+        freeDiskSize = (long)DiskInfoGetter.GetDiskAvailableFreeByte(destFolder);
         
         if (chkImportAllPictures.IsChecked == true)
         {
@@ -2224,7 +2215,7 @@ dontImportTwice = "0";
     /// </summary>
     private bool CheckDestinationFolder(string destFolder)
     {
-        bool tlFlag = false;
+        bool succeeded = false;
         String destDrive = destFolder;
 
         try
@@ -2241,7 +2232,7 @@ dontImportTwice = "0";
                     Util.WriteExceptionInfo("MES-21");
                     OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_WRITE, MessageBoxManager.MES_TITLE, 
                         MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                    return tlFlag;
+                    return succeeded;
                 }
             }
             else
@@ -2254,7 +2245,7 @@ dontImportTwice = "0";
                 //取り込み先フォルダ作成しない選択した場合、保存先未確認
                 if (result == MessageBoxResult.No)
                 {
-                    return tlFlag;
+                    return succeeded;
                 }
 
                 //取りこみ先フォルダ作成処理
@@ -2269,7 +2260,7 @@ dontImportTwice = "0";
                         Util.WriteExceptionInfo("MES-22");
                         OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_CREATE_FOLDER, MessageBoxManager.MES_TITLE,
                             MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                        return tlFlag;
+                        return succeeded;
                     }
                 }
                 catch //作成失敗。
@@ -2278,17 +2269,17 @@ dontImportTwice = "0";
                     Util.WriteExceptionInfo("MES-22");
                     OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_CREATE_FOLDER, MessageBoxManager.MES_TITLE,
                         MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                    return tlFlag;
+                    return succeeded;
                 }
             }
-            tlFlag = true;
+            succeeded = true;
         }
         catch
         {
-            return tlFlag;
+            return succeeded;
         }
 
-        return tlFlag;
+        return succeeded;
     }
 
     /// <summary>
@@ -2298,7 +2289,7 @@ dontImportTwice = "0";
     /// </summary>
     private bool CreateNewFolder(string destFolder, string newFolder)
     {
-        bool tlFlag = false;
+        bool succeeded = false;
         String destDrive = destFolder;
         String newDestFolder = newFolder;
         // The length is measured with one separator added, even if the destination already ends in
@@ -2312,7 +2303,7 @@ dontImportTwice = "0";
                 Util.WriteExceptionInfo("MES-24");
                 OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_INPUT_FOLDER_NAME, MessageBoxManager.MES_TITLE,
                     MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return tlFlag;
+                return succeeded;
             }
 
             //チェックフォルダ名は248文字以上時
@@ -2321,7 +2312,7 @@ dontImportTwice = "0";
                 Util.WriteExceptionInfo("MES-30");
                 OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_TOO_LONG_FILE_NAME, MessageBoxManager.MES_TITLE,
                     MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return tlFlag;
+                return succeeded;
             }
 
             //チェック特殊文字
@@ -2330,7 +2321,7 @@ dontImportTwice = "0";
                 Util.WriteExceptionInfo("MES-23");
                 OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_USE_CHARACTER, MessageBoxManager.MES_TITLE,
                     MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return tlFlag;
+                return succeeded;
             }
 
             ResultInfo result = FolderCreator.CreateFolder(destDrive, newDestFolder);
@@ -2338,21 +2329,21 @@ dontImportTwice = "0";
             {
                 Util.WriteExceptionInfo("MES-21");
                 OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_WRITE, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return tlFlag;
+                return succeeded;
             }
             else if (result == ResultInfo.UNKNOW)
             {
                 Util.WriteExceptionInfo("MES-22");
                 OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_CREATE_DESTINATION_FOLDER, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return tlFlag;
+                return succeeded;
             }
-            tlFlag = true;
+            succeeded = true;
         }
         catch
         {
-            return tlFlag;
+            return succeeded;
         }
-        return tlFlag;
+        return succeeded;
     }
     //プレビュー　再生ボタンを押したら
     private void btnPlay_Click(object sender, RoutedEventArgs e)
@@ -2797,14 +2788,14 @@ dontImportTwice = "0";
             m_PreviewPos = 0;
             playDispatcher.SelectbyIndex();
 
-            String strProgMlType = (lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
-            if (string.IsNullOrEmpty(strProgMlType) || strProgMlType == "")
+            String inTimesText = (lstImageView.SelectedItem as BDJDataCollection.ImageItem).InTimes;
+            if (string.IsNullOrEmpty(inTimesText) || inTimesText == "")
             {
                 inTimes = 0;
             }
             else
             {
-                inTimes = long.Parse(strProgMlType);
+                inTimes = long.Parse(inTimesText);
             }
 
             // A duration of -1 means it was not known when the item was listed, so it is fetched
@@ -3044,7 +3035,7 @@ dontImportTwice = "0";
         {
             if (this.DiscHDDType == OnimushaModule.Disc)
             {
-                sonyTempPath = Path.GetTempPath() + sonyTempFolderName + "DVD";
+                sonyTempPath = Path.GetTempPath() + sonyTempFolderName + Disc;
                 if (OnimushaUICommon.DiskInfoManager.PathExists(sonyTempPath))
                 {
                     Directory.Delete(sonyTempPath, true);
@@ -3053,7 +3044,7 @@ dontImportTwice = "0";
 
             if (this.DiscHDDType == OnimushaModule.HDD)
             {
-                sonyTempPath = Path.GetTempPath() + sonyTempFolderName + "HDD";
+                sonyTempPath = Path.GetTempPath() + sonyTempFolderName + HDD;
                 if (OnimushaUICommon.DiskInfoManager.PathExists(sonyTempPath))
                 {
                     Directory.Delete(sonyTempPath, true);
@@ -3149,16 +3140,13 @@ if (ImportXmlParser.Parser == null)
     public void Update(discEventCode eventCode, String fileName,String ThumbName, int currentNo, int TotalNum, 
                        int progress, int totalProgress, int remainTime, String desFileName, CopyFileInfo copyFileInfo)
     {
-    	int iProgress;
-        discEventCode eCode = eventCode;
-        iProgress = progress;
-        switch (eCode)
+        switch (eventCode)
         {
             case discEventCode.UPDATE_PREVIEW_INFO:
-                LoadImageInfo(fileName, iProgress);
+                LoadImageInfo(fileName, progress);
                 break;
             case discEventCode.RELOAD_VIDEO_IMAGE:
-            	UpdateVideoImage(iProgress);
+            	UpdateVideoImage(progress);
                 break;
             case discEventCode.PREVIEW_FILE_CORRUPTED:		//プレビュー動画が開けない場合
                 // A preview file that cannot be opened is skipped by moving to the next file.
@@ -3172,7 +3160,7 @@ if (ImportXmlParser.Parser == null)
                 }
                 else
                 {
-                    LoadImageInfo(GET_LIST_COMPLETE,iProgress);
+                    LoadImageInfo(GET_LIST_COMPLETE,progress);
                 }
                 break;
              case discEventCode.DEVICE_QUERYSUSPEND:
@@ -3246,12 +3234,12 @@ if (ImportXmlParser.Parser == null)
     private delegate void UpdateImageListIndex();
 
     /// <summary>
-    /// The thread sleeps 100 ms (the value of MAX_VOLUME_VALUE) before the list totals are applied
+    /// The thread sleeps 100 ms before the list totals are applied
     /// on the UI thread.
     /// </summary>
     private void SelectImageListIndex()
     {
-        Thread.Sleep(MAX_VOLUME_VALUE);
+        Thread.Sleep(100);
         Dispatcher.BeginInvoke(DispatcherPriority.Send, new UpdateImageListIndex(cllSelectImageListIndex));
     }
     /// <summary>
@@ -3268,19 +3256,18 @@ if (ImportXmlParser.Parser == null)
         discImporter.GetPhotoInfo(ref totalPhotoFileCount, ref totalPhotoFileSize, ref importedPhotoFileSize);
         totalPhotoFileSizeStr = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalPhotoFileSize);
 
-        BDJDataCollection.ImageList imageItems1 = imageItems;
-        int tempItemCount = imageItems1.Count;
+        int tempItemCount = imageItems.Count;
         long totalMovieSize = 0;
-        string totalSelectText = null;
+        string movieSizeText = null;
         for (int currentImageItem = 0; currentImageItem < tempItemCount; currentImageItem++)
         {
-            totalMovieSize += imageItems1[currentImageItem].Size;
+            totalMovieSize += imageItems[currentImageItem].Size;
         }
 
         m_TotalItemsSize = totalMovieSize;
-        totalSelectText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalMovieSize);
-        string DiskSpaceString3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalMovieSize + totalPhotoFileSize);
-        txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), DiskSpaceString3, totalSelectText, totalPhotoFileSizeStr);
+        movieSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalMovieSize);
+        string allSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalMovieSize + totalPhotoFileSize);
+        txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), allSizeText, movieSizeText, totalPhotoFileSizeStr);
         isGetListComplete = true;
         // isGetListComplete must be true before this point, otherwise
         // lstImageView_SelectionChanged clears the selection again.
@@ -3323,14 +3310,12 @@ if (ImportXmlParser.Parser == null)
     /// Device callbacks are queued here as {fileName, index} pairs. Each call starts a worker that
     /// handles at most one entry, and the mutex makes those workers run one at a time.
     /// </summary>
-    private void LoadImageInfo(String fileName, int iProgress)
+    private void LoadImageInfo(String fileName, int itemIndex)
     {
-    	object[] fileNameList;
-    	object[] fileNameInstance = {fileName, iProgress};
-    	fileNameList = fileNameInstance;
+    	object[] fileNameInstance = {fileName, itemIndex};
         lock (m_FileNameList)
         {
-            m_FileNameList.Add(fileNameList);
+            m_FileNameList.Add(fileNameInstance);
         }
         UpdateImageInfoThread();
     }
@@ -3399,27 +3384,27 @@ if (ImportXmlParser.Parser == null)
         }
     }
     
-    private delegate bool DlgtThreadUpdateImageInfo(string fileName, int iProgress);
+    private delegate bool DlgtThreadUpdateImageInfo(string fileName, int itemIndex);
     
-	private void ThreadUpdateImageInfo(string fileName, int iProgress)
+	private void ThreadUpdateImageInfo(string fileName, int itemIndex)
 	{
 	    Dispatcher.Invoke(DispatcherPriority.Send, 
 	    	                                             new DlgtThreadUpdateImageInfo(UpdateLoadedImageInfo), 
-	    	                                             fileName, iProgress);
+	    	                                             fileName, itemIndex);
     }
     
     /// <summary>
     /// This runs on the UI thread. Results for a drive that is no longer selected are dropped,
     /// which stops a late callback from the previous drive from filling the list.
     /// </summary>
-    private bool UpdateLoadedImageInfo(string fileName, int iProgress)
+    private bool UpdateLoadedImageInfo(string fileName, int itemIndex)
     {
     	if (cboSourceDrive.SelectedItem == null)
             return false;
-    	string destDriveChar = (cboSourceDrive.SelectedItem as SourceDrive).Drive;
+    	string selectedDrive = (cboSourceDrive.SelectedItem as SourceDrive).Drive;
     	if (bdType == DiscType.BDJava)
     	{
-    		if (!fileName.Equals(destDriveChar))
+    		if (!fileName.Equals(selectedDrive))
                 return false;
     		
     	}
@@ -3427,7 +3412,7 @@ if (ImportXmlParser.Parser == null)
     	{
     		// m_FileName is the shared field set by the worker, not the fileName parameter. A
     		// later worker can replace it before this runs.
-    		if (!m_FileName.Equals(destDriveChar))
+    		if (!m_FileName.Equals(selectedDrive))
                 return false;
     	}
         
@@ -3454,33 +3439,33 @@ if (ImportXmlParser.Parser == null)
 				String titleSetNumStr = String.Empty;
 				String programNumStr = String.Empty;
              	
-                discImporter.GetContentsStringValue(ref titleStr, SubTitle, iProgress);
-                newContent.EssentialListIndex = iProgress;
+                discImporter.GetContentsStringValue(ref titleStr, SubTitle, itemIndex);
+                newContent.EssentialListIndex = itemIndex;
              	
-                discImporter.GetContentsStringValue(ref titleSetNumStr, DvdVideoTitle, iProgress);
+                discImporter.GetContentsStringValue(ref titleSetNumStr, DvdVideoTitle, itemIndex);
                 UInt32 uiNumber = 0;
                 bool status = UInt32.TryParse(titleSetNumStr, out uiNumber);
                 newContent.Title = uiNumber;
                 
-                discImporter.GetContentsStringValue(ref programNumStr, DvdVideoChapter, iProgress);
+                discImporter.GetContentsStringValue(ref programNumStr, DvdVideoChapter, itemIndex);
                 status &= UInt32.TryParse(programNumStr, out uiNumber);
                 newContent.Chapter = uiNumber;
              	
                 long tempSize = 0;
 
-                discImporter.GetContentsStringValue(ref sizeStr, Size, iProgress);
+                discImporter.GetContentsStringValue(ref sizeStr, Size, itemIndex);
                 
                 status &= long.TryParse(sizeStr, out tempSize);
                 newContent.Size = tempSize;
                 
-                discImporter.GetContentsStringValue(ref durationStr, Duration, iProgress);
+                discImporter.GetContentsStringValue(ref durationStr, Duration, itemIndex);
                 status &= long.TryParse(durationStr, out tempSize);
                 newContent.Duration = tempSize;
                 
-	            discImporter.GetContentsStringValue(ref inTimesStr, ContentInTimes, iProgress); //for LFIO
+	            discImporter.GetContentsStringValue(ref inTimesStr, ContentInTimes, itemIndex); //for LFIO
                 newContent.InTimes = inTimesStr;
                 
-				discImporter.GetContentsStringValue(ref coverStr, CoverArt, iProgress);
+				discImporter.GetContentsStringValue(ref coverStr, CoverArt, itemIndex);
 				newContent.ImagePath = coverStr;
 				
 		        BDJDataCollection.ImageItem instance =  bdjparser.UpdateAllList(newContent, imgMode);
@@ -3605,24 +3590,23 @@ if (ImportXmlParser.Parser == null)
     #endregion  
 
     #region update image
-    delegate void UpdateImage(int iProgress);
-    private void UpdateVideoImage(int iProgress)
+    delegate void UpdateImage(int itemIndex);
+    private void UpdateVideoImage(int itemIndex)
     {
-        Dispatcher.BeginInvoke(DispatcherPriority.Send, new UpdateImage(cllUpdateVideoImage), iProgress);
+        Dispatcher.BeginInvoke(DispatcherPriority.Send, new UpdateImage(cllUpdateVideoImage), itemIndex);
     }
     /// <summary>
-    /// This replaces the cover image of the item whose device index is iProgress. Merged or
+    /// This replaces the cover image of the item whose device index is itemIndex. Merged or
     /// skipped items leave gaps, so the number is not used as a list position.
     /// </summary>
-    private void cllUpdateVideoImage(int iProgress)
+    private void cllUpdateVideoImage(int itemIndex)
     {
         try
         {
         	
             string coverimg = null;
 
-            discImporter.GetContentsStringValue(ref coverimg, CoverArt, iProgress);
-            BDJDataCollection.ImageList imageItems1 = ImageItems;
+            discImporter.GetContentsStringValue(ref coverimg, CoverArt, itemIndex);
             BitmapImage images = new BitmapImage();
             images.BeginInit();
             if (!string.IsNullOrEmpty(coverimg) && coverimg != "")
@@ -3631,9 +3615,9 @@ if (ImportXmlParser.Parser == null)
 
             }
             images.EndInit();
-            foreach (BDJDataCollection.ImageItem item in imageItems1)
+            foreach (BDJDataCollection.ImageItem item in imageItems)
             {
-                if (item.CurrentIndex == iProgress)
+                if (item.CurrentIndex == itemIndex)
                     item.Images = images;
             }
         }
@@ -3645,8 +3629,7 @@ if (ImportXmlParser.Parser == null)
 
     public void UpdateDeviceInfo(deviceEvent devent, String drive, String driveWithLabel)
     {
-        deviceEvent eventType = devent;
-        switch (eventType)
+        switch (devent)
         {
             case deviceEvent.DEVICE_ARRIVAL:
                 OccurDeviceArrival(drive, driveWithLabel);
@@ -3835,10 +3818,10 @@ if (ImportXmlParser.Parser == null)
                     borderPlayWindow.Visibility = Visibility.Collapsed;
                     txtPlayTimeInfo.Visibility = Visibility.Collapsed;
                     m_TotalItemsSize = 0;
-                    string diskSpace1 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                    string diskSpace2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                    string diskSpace3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
-                    txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), diskSpace3, diskSpace2, diskSpace1);
+                    string photoSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                    string movieSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                    string allSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(0);
+                    txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), allSizeText, movieSizeText, photoSizeText);
                     imageItems.Clear();
                     UpdateSelectItemsInfo();
                 }
@@ -3870,7 +3853,7 @@ if (ImportXmlParser.Parser == null)
 			}
     #endregion
 
-    private void chkThumbnail_Click(object seneder, RoutedEventArgs e)
+    private void chkThumbnail_Click(object sender, RoutedEventArgs e)
     {
         UpdateSelectItemsInfo();
     }
@@ -3892,7 +3875,6 @@ if (ImportXmlParser.Parser == null)
     /// </summary>
     private void UpdateSelectItemsInfo()
     {
-        BDJDataCollection.ImageList imageItems = this.imageItems;
         m_TotalItemsSum = imageItems.Count;
         m_SelectItemsSum = 0;
         m_SelectItemsSize = 0.0f;
@@ -3992,10 +3974,10 @@ if (ImportXmlParser.Parser == null)
         }
         else
         {
-            string diskSpace2 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalPhotoFileSize);
-            string diskSpace3 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(m_TotalItemsSize);
-            string diskSpace4 = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(m_TotalItemsSize + totalPhotoFileSize);
-            txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), diskSpace4, diskSpace3, diskSpace2);
+            string photoSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(totalPhotoFileSize);
+            string movieSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(m_TotalItemsSize);
+            string allSizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(m_TotalItemsSize + totalPhotoFileSize);
+            txtAllFileSize.Text = string.Format(stringLoader.GetString(ALL_FILE_SIZE), allSizeText, movieSizeText, photoSizeText);
         }
 
     }

@@ -156,15 +156,14 @@ namespace Importer
                             imageName = GetMovieName(imageName, 330);
                             txtCurrentImageName.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_12), imageName);
                             // 現在コピー中のイメージのコピー進行状況（パーセンテージ）
-                            txtCurrentImageProgress.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_4), (int)0);
+                            txtCurrentImageProgress.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_4), 0);
                             pbarCurrentImageProgress.Minimum = 0;
-                            pbarCurrentImageProgress.Maximum = 100;
+                            pbarCurrentImageProgress.Maximum = MAX_PROGRESS;
                             pbarCurrentImageProgress.Value = 0;
                             // コピー予定のイメージ数
-                            int intempFrame = (int)dlnaImportInfo.importList.Count;
-                            txtFrameNum.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_9), 1, intempFrame);
+                            txtFrameNum.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_9), 1, dlnaImportInfo.importList.Count);
                             pbarImportingProgress.Minimum = 0;
-                            pbarImportingProgress.Maximum = 100;
+                            pbarImportingProgress.Maximum = MAX_PROGRESS;
                             pbarImportingProgress.Value = 0;
 
                             BitmapImage bitmap = new BitmapImage();
@@ -349,12 +348,12 @@ namespace Importer
             charWidth = GetCharWidth(str.Substring(0, (str.Length / 2) + 1));
             if (charWidth > maxLength)
             {
-                for (int wcount = (str.Length / 2); wcount > 0; wcount--)
+                for (int length = (str.Length / 2); length > 0; length--)
                 {
-                    int cnt = GetCharWidth(str.Substring(0, wcount));
-                    if (cnt < maxLength)
+                    int width = GetCharWidth(str.Substring(0, length));
+                    if (width < maxLength)
                     {
-                        return str.Substring(0, wcount) + "...";
+                        return str.Substring(0, length) + "...";
                     }
                 }
             }
@@ -362,14 +361,14 @@ namespace Importer
             {
                 if (charWidth < maxLength)
                 {
-                    for (int wcount = (str.Length / 2) + 2; wcount <= str.Length; wcount++)
+                    for (int length = (str.Length / 2) + 2; length <= str.Length; length++)
                     {
-                        int cnt = GetCharWidth(str.Substring(0, wcount));
-                        if (cnt > maxLength)
+                        int width = GetCharWidth(str.Substring(0, length));
+                        if (width > maxLength)
                         {
                             // The longest prefix that still fits gets "..." added. The width of
                             // "..." itself is not counted against maxLength.
-                            return str.Substring(0, wcount - 1) + "...";
+                            return str.Substring(0, length - 1) + "...";
                         }
                     }
                     return str;
@@ -886,22 +885,22 @@ namespace Importer
 
                 case discEventCode.DISC_NTY_REQUIRE_NEXT_FILE:
                     {
-                        bool isTrue = false;
+                        bool nextFileQueued = false;
                         // For BD-J discs currentNo indexes contentList directly. For other discs
                         // it indexes importList, which holds indices into totalImageList.
                         if (discImportInfo.isBDJDisc)
                         {
                             BDJDataCollection.Content contentItem = discImportInfo.contentList[currentNo];
-                            isTrue = discImporter.ImportNextFile((int)contentItem.Title, (int)contentItem.Chapter);
+                            nextFileQueued = discImporter.ImportNextFile((int)contentItem.Title, (int)contentItem.Chapter);
                         }
                         else
                         {
                             ImageItem imageItem = discImportInfo.totalImageList[(int)discImportInfo.importList[currentNo]];
-                            isTrue = discImporter.ImportNextFile(imageItem.VideoTitle, imageItem.VideoChapter);
+                            nextFileQueued = discImporter.ImportNextFile(imageItem.VideoTitle, imageItem.VideoChapter);
                         }
                         // A failure to queue the next file is reported as a copy error only while
                         // the device is still connected. Removal has its own message.
-                        if ((isTrue == false) && (bDeviceDisConnect == false))
+                        if ((nextFileQueued == false) && (bDeviceDisConnect == false))
                         {
                             DiskDoCopyError();
                         }
@@ -961,17 +960,17 @@ namespace Importer
         }
         private void CallNotifyDestName(int currentNo, string desFileName, CopyFileInfo copyFileInfo)
         {
-            int vt = 0;
-            int vc = 0;
+            int videoTitle = 0;
+            int videoChapter = 0;
             string title = "";
             try
             {
-                // GetTitleAndChapter treats currentNo as 1-based. If it fails, vt stays -1 and
+                // GetTitleAndChapter treats currentNo as 1-based. If it fails, videoTitle stays -1 and
                 // "-1" is recorded as the title.
                 if (!discImportInfo.isBDJDisc)
                 {
-                    GetTitleAndChapter(currentNo, out vt, out vc);
-                    title = vt.ToString();
+                    GetTitleAndChapter(currentNo, out videoTitle, out videoChapter);
+                    title = videoTitle.ToString();
                 }
                 else
                 {
@@ -987,7 +986,7 @@ namespace Importer
                     {
                         if (!discImportInfo.isBDJDisc)
                         {
-                            ImportXmlParser.Parser.AddItemList(copyFileInfo.destPath, vt.ToString());
+                            ImportXmlParser.Parser.AddItemList(copyFileInfo.destPath, videoTitle.ToString());
                         }
                         else
                         {
@@ -999,7 +998,7 @@ namespace Importer
                     {
                         if (!discImportInfo.isBDJDisc)
                         {
-                            ImportXmlParser.Parser.AddItemList(desFileName, vt.ToString());
+                            ImportXmlParser.Parser.AddItemList(desFileName, videoTitle.ToString());
                         }
                         else
                         {
@@ -1435,11 +1434,11 @@ namespace Importer
                 if (this.discImportInfo.importList != null
                     && this.discImportInfo.importList.Count > index)
                 {
-                    int kk = (int)this.discImportInfo.importList[index];
+                    int imageIndex = (int)this.discImportInfo.importList[index];
                     if (this.discImportInfo.totalImageList != null
-                        && this.discImportInfo.totalImageList.Count > kk)
+                        && this.discImportInfo.totalImageList.Count > imageIndex)
                     {
-                        ImageItem item = this.discImportInfo.totalImageList[kk];
+                        ImageItem item = this.discImportInfo.totalImageList[imageIndex];
                         videoTitle = item.VideoTitle;
                         videoChapter = item.VideoChapter;
                         res = true;
@@ -1458,8 +1457,8 @@ namespace Importer
             if (this.discImportInfo.importList != null
                 && this.discImportInfo.importList.Count > index)
             {
-                int kk = (int)this.discImportInfo.importList[index];
-                vItem = this.discImportInfo.bdjparser.GetImageItemByEssentialInex(kk);
+                int imageIndex = (int)this.discImportInfo.importList[index];
+                vItem = this.discImportInfo.bdjparser.GetImageItemByEssentialInex(imageIndex);
             }
             return vItem;
         }
@@ -1674,13 +1673,13 @@ namespace Importer
                     // コピー中の動画のコピー進行状況（パーセンテージ）
                     txtCurrentImageProgress.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_4), progress);
                     pbarCurrentImageProgress.Minimum = 0;
-                    pbarCurrentImageProgress.Maximum = 100;
+                    pbarCurrentImageProgress.Maximum = MAX_PROGRESS;
                     pbarCurrentImageProgress.Value = progress;
 
                     // コピー動画数
                     txtFrameNum.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_9), currentNo, TotalNum);
                     pbarImportingProgress.Minimum = 0;
-                    pbarImportingProgress.Maximum = 100;
+                    pbarImportingProgress.Maximum = MAX_PROGRESS;
 
                     // 全体のコピー進行状況
                     if (totalProgress > 0)
@@ -1693,7 +1692,7 @@ namespace Importer
 
                 // コピーの残り時間
                 long tmptime = 0;
-                bool isTrue = false;
+                bool showRemainTime = false;
                 if (discType == OnimushaModule.HDD)
                 {
                     tmptime = HDDCamRemainTime(remainTime);
@@ -1701,11 +1700,11 @@ namespace Importer
                     // HDDCamRemainTime keeps the previous text.
                     if (tmptime == 0 && remainTime == 0)
                     {
-                        isTrue = true;
+                        showRemainTime = true;
                     }
                     else if (tmptime > 0)
                     {
-                        isTrue = true;
+                        showRemainTime = true;
                     }
                 }
                 else
@@ -1713,10 +1712,10 @@ namespace Importer
                     tmptime = remainTime;
                     if (remainTime > 0 || totalProgress > 0)
                     {
-                        isTrue = true;
+                        showRemainTime = true;
                     }
                 }
-                if (isTrue)
+                if (showRemainTime)
                 {
                     long mintue = tmptime / 60;
                     tmptime = tmptime - (mintue * 60);
@@ -2003,7 +2002,7 @@ namespace Importer
         {
             this.Dispatcher.BeginInvoke(DispatcherPriority.Send,
                                         new UpdateCopyFile(cllDLNAStartCopyFile),
-                                        (object)num,
+                                        num,
                                         new object[] {percent, remainTime, totalpercent});
         }
 
@@ -2013,12 +2012,12 @@ namespace Importer
             try
             {
                 // num is 1-based; num 0 gives index -1, which throws and returns false.
-                int imgCount = (int)num - 1;
+                int imageIndex = (int)num - 1;
                 // 現在保存を実施しているイメージ名を取得する型を文字列に変更する。
-                string currentFileName = dlnaImportInfo.imageNameList[imgCount].ToString();
+                string currentFileName = dlnaImportInfo.imageNameList[imageIndex].ToString();
 
                 // 現在コピー中のイメージ名
-                string qq = currentFileName;
+                string fullFileName = currentFileName;
                 currentFileName = GetMovieName(currentFileName, 330);
 
                 txtCurrentImageName.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_12), currentFileName);
@@ -2026,7 +2025,7 @@ namespace Importer
                 // 現在コピー中の動画のコピー進行状況（パーセンテージ）
                 txtCurrentImageProgress.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_4), percent);
                 pbarCurrentImageProgress.Minimum = 0;
-                pbarCurrentImageProgress.Maximum = 100;
+                pbarCurrentImageProgress.Maximum = MAX_PROGRESS;
                 pbarCurrentImageProgress.Value = percent;
 
                 // With zero-byte files the overall bar uses a file-count scale set in
@@ -2038,15 +2037,15 @@ namespace Importer
                     txtFrameNum.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_9), num, importFileCount);
 
                     pbarImportingProgress.Minimum = 0;
-                    pbarImportingProgress.Maximum = 100;
+                    pbarImportingProgress.Maximum = MAX_PROGRESS;
                     pbarImportingProgress.Value = totalpercent;
                 }
 
                 BitmapImage bitmap = new BitmapImage();
 
                 // 初期化
-                if (dlnaImportInfo.imagePathList[imgCount] == null
-                    || dlnaImportInfo.imagePathList[imgCount].ToString() == "")
+                if (dlnaImportInfo.imagePathList[imageIndex] == null
+                    || dlnaImportInfo.imagePathList[imageIndex].ToString() == "")
                 {
                     imgCurrentThumbnailImage.Height = 20;
                     imgCurrentThumbnailImage.Width = 20;
@@ -2078,7 +2077,7 @@ namespace Importer
                     bitmap.BeginInit();
                     imgCurrentThumbnailImage.Visibility = Visibility.Visible;
                     imgFailedThumbnailImage.Visibility = Visibility.Collapsed;
-                    bitmap.UriSource = new System.Uri(dlnaImportInfo.imagePathList[imgCount].ToString());
+                    bitmap.UriSource = new System.Uri(dlnaImportInfo.imagePathList[imageIndex].ToString());
                     bitmap.EndInit();
                     imgCurrentThumbnailImage.Source = bitmap;
                 }
@@ -2099,9 +2098,9 @@ namespace Importer
 
                 if (ImportXmlParser.Parser != null)
                 {
-                    // The destination path is built from the unshortened name kept in qq, not from
+                    // The destination path is built from the unshortened name kept in fullFileName, not from
                     // the display text.
-                    string destFullFileName = dlnaImportInfo.destPath + "\\" + qq;
+                    string destFullFileName = dlnaImportInfo.destPath + "\\" + fullFileName;
                     ImportXmlParser.Parser.AddItemList(destFullFileName);
                 }
                 
@@ -2117,7 +2116,7 @@ namespace Importer
         {
             this.Dispatcher.BeginInvoke(DispatcherPriority.Send,
                                         new DLNAUpdateCopyImage(cllDLNAStartUpdateImage),
-                                        (object)num,
+                                        num,
                                         new object[] { percent });
         }
 
@@ -2127,7 +2126,7 @@ namespace Importer
             try
             {
                 // 現在コピー中の動画のコピー進行状況（パーセンテージ）
-                pbarCurrentImageProgress.Value = 100;
+                pbarCurrentImageProgress.Value = MAX_PROGRESS;
                 txtCurrentImageProgress.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_4), MAX_PROGRESS);
 
                 // ０バイトファイルを含まないときは終了
@@ -2138,9 +2137,9 @@ namespace Importer
 
                 int importFileCount = dlnaImportInfo.importList.Count;
 
-                int imgCount = (int)num - 1;
+                int imageIndex = (int)num - 1;
                 // 現在保存を実施しているイメージ名を取得する型を文字列に変更する。
-                string currentFileName = dlnaImportInfo.imageNameList[imgCount].ToString();
+                string currentFileName = dlnaImportInfo.imageNameList[imageIndex].ToString();
                 currentFileName = GetMovieName(currentFileName, 330);
                 txtCurrentImageName.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_12), currentFileName);
                 txtFrameNum.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_9), num, importFileCount);
@@ -2151,7 +2150,7 @@ namespace Importer
                 pbarImportingProgress.Value = num;
 
                 BitmapImage bitmap = new BitmapImage();
-                if (string.IsNullOrEmpty(dlnaImportInfo.imagePathList[imgCount].ToString()))
+                if (string.IsNullOrEmpty(dlnaImportInfo.imagePathList[imageIndex].ToString()))
                 {
                     imgCurrentThumbnailImage.Height = 20;
                     imgCurrentThumbnailImage.Width = 20;
@@ -2180,7 +2179,7 @@ namespace Importer
                     bitmap.BeginInit();
                     imgCurrentThumbnailImage.Visibility = Visibility.Visible;
                     imgFailedThumbnailImage.Visibility = Visibility.Collapsed;
-                    bitmap.UriSource = new System.Uri(dlnaImportInfo.imagePathList[imgCount].ToString());
+                    bitmap.UriSource = new System.Uri(dlnaImportInfo.imagePathList[imageIndex].ToString());
                     bitmap.EndInit();
                     imgCurrentThumbnailImage.Source = bitmap;
                 }
@@ -2210,8 +2209,8 @@ namespace Importer
                 // DoProgressCancel replays it if the user declines.
                 if (isBtnCancelEvent == false)
                 {
-                    pbarImportingProgress.Value = 100;
-                    txtRetainedTime.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_10_2), (int)0);
+                    pbarImportingProgress.Value = MAX_PROGRESS;
+                    txtRetainedTime.Text = string.Format(stringLoader.GetString(IMP_DI_02_RES_10_2), 0);
                     Activate();
 
                     Util.FinishImporter();
