@@ -548,7 +548,7 @@ namespace Importer
 
                 uint volumn = 0;
 
-                if (this.m_Muting == 1)
+                if (this.m_Muting == (int)WHETHER.MUTING)
                 {
                     this.iLinkImporter.SetPreviewVolume(MIN_VOLUME_VALUE);
                 }
@@ -1450,7 +1450,7 @@ namespace Importer
                 // Not stepped below 1. Text that does not parse is ignored and the window is
                 // reactivated.
                 int currentTime = int.Parse(this.txtSetCapturingTime.Text) - 1;
-                if (currentTime < 1)
+                if (currentTime < MIN_CAPTURE_TIME)
                 {
                     return;
                 }
@@ -1665,7 +1665,7 @@ namespace Importer
                 else
                 {
                     uint videoKind = this.iLinkImporter.GetVideoDeviceCapabilities();
-                    if (OnimushaUICommon.ImporterStartupor.ImporterOperator == ImporterStarupOperator.PMB && videoKind == 0x42)
+                    if (OnimushaUICommon.ImporterStartupor.ImporterOperator == ImporterStarupOperator.PMB && videoKind == MMV_MODE)
                     {
                         this.Activate();
                         MessageBoxResult result = OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_MICROMV_DONT_REGIST_PMB, MessageBoxManager.MES_TITLE, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
@@ -2788,13 +2788,13 @@ namespace Importer
                             // MMV_MODE and gets the reduced MMV set. The value 0x32 is HDV_MODE.
                             // Anything else is treated as plain DV.
                             cameraProduct = iLinkImporter.GetVideoDeviceCapabilities();
-                            if (cameraProduct == (uint)0x42)
+                            if (cameraProduct == MMV_MODE)
                             {
                                 this.MMVState();
                                 this.isMMV = true;
                                 this.isHDV = false;
                             }
-                            else if (cameraProduct == (uint)0x32)
+                            else if (cameraProduct == HDV_MODE)
                             {
                                 this.DVorHDVState();
                                 this.isHDV = true;
@@ -3053,7 +3053,7 @@ namespace Importer
                                         this.StopState();
                                     }
                                     cameraProduct = iLinkImporter.GetVideoDeviceCapabilities();
-                                    if (cameraProduct == (uint)0x32)
+                                    if (cameraProduct == HDV_MODE)
                                     {
                                         this.isHDV = true;
                                     }
@@ -3068,7 +3068,7 @@ namespace Importer
 
                         // Stop state during capture only records isStopState. The device-changed
                         // handler later reads it to decide whether to show a message.
-                        case 3: //eRTS9000_MEDIA_STATE_STOP
+                        case videoDeviceStateStop: //eRTS9000_MEDIA_STATE_STOP
                             this.isPlay = false;
                             this.isStop = true;
                             this.isStepEnable = false;
@@ -3088,7 +3088,7 @@ namespace Importer
                             }
                             break;
 
-                        case 1: //eRTS9000_MEDIA_STATE_PLAY
+                        case videoDeviceStatePlay: //eRTS9000_MEDIA_STATE_PLAY
                             this.isPlay = true;
                             this.isStop = false;
                             this.isStepEnable = false;
@@ -3106,7 +3106,7 @@ namespace Importer
                             }
                             break;
 
-                        case 2: //eRTS9000_MEDIA_STATE_PAUSE
+                        case videoDeviceStatePause: //eRTS9000_MEDIA_STATE_PAUSE
                             this.isStepEnable = true;
                             this.isStop = false;
                             if (this.isHDVAutoMode)
@@ -3121,7 +3121,7 @@ namespace Importer
                             }                            
                             break;
 
-                        case 9: //eRTS9000_MEDIA_STATE_SLOW_FORWARD_NORMAL
+                        case videoDeviceStatePlaySlowestForward: //eRTS9000_MEDIA_STATE_SLOW_FORWARD_NORMAL
                             this.isSlowestForward = true;
                             if (this.isHDVAutoMode)
                             {
@@ -3134,14 +3134,14 @@ namespace Importer
                             }
                             break;
 
-                        case 11: //eRTS9000_MEDIA_STATE_SLOW_REVERSE_NORMAL
+                        case videoDeviceStatePlaySlowestReverse: //eRTS9000_MEDIA_STATE_SLOW_REVERSE_NORMAL
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 12: //eRTS9000_MEDIA_STATE_STEP_FORWARD
+                        case videoDeviceStateStepForward: //eRTS9000_MEDIA_STATE_STEP_FORWARD
                             this.isStop = false;
                             if (this.isHDVAutoMode)
                             {
@@ -3154,7 +3154,7 @@ namespace Importer
                             }
                             break;
 
-                        case 13: //eRTS9000_MEDIA_STATE_STEP_REVERSE
+                        case videoDeviceStateStepReverse: //eRTS9000_MEDIA_STATE_STEP_REVERSE
                             this.isStop = false;
                             if (this.isHDVAutoMode)
                             {
@@ -3162,14 +3162,14 @@ namespace Importer
                             }
                             break;
 
-                        case 7:
+                        case videoDeviceStateFastForward:
                             this.isStop = false;
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
-                        case 6: //eRTS9000_MEDIA_STATE_FAST_REVERSE
+                        case videoDeviceStateFastReverse: //eRTS9000_MEDIA_STATE_FAST_REVERSE
                             this.isStop = false;
                             if (this.isHDVAutoMode)
                             {
@@ -3177,56 +3177,56 @@ namespace Importer
                             }
                             break;
 
-                        case 4: //eRTS9000_MEDIA_STATE_RECORD
+                        case videoDeviceStateRecord: //eRTS9000_MEDIA_STATE_RECORD
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 5: //eRTS9000_MEDIA_STATE_RECORD_PAUSE
+                        case videoDeviceStateRecordPause: //eRTS9000_MEDIA_STATE_RECORD_PAUSE
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 15: //SOF_MEDIA_AVI_REVERSE_NORMAL
+                        case videoDeviceStatePlayReverse: //SOF_MEDIA_AVI_REVERSE_NORMAL
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 14: //SOF_MEDIA_AVI_FOWARD_NORMAL
+                        case videoDeviceStatePlayForward: //SOF_MEDIA_AVI_FOWARD_NORMAL
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 16: //SOF_MEDIA_AVI_FAST_FOWARD
+                        case videoDeviceStatePlayFastForward: //SOF_MEDIA_AVI_FAST_FOWARD
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 17: //SOF_MEDIA_AVI_FAST_REVERSE
+                        case videoDeviceStatePlayFastReverse: //SOF_MEDIA_AVI_FAST_REVERSE
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 8: //SOF_MEDIA_AVI_FAST_FOWARD_NORMAL
+                        case videoDeviceStatePlayFastestForward: //SOF_MEDIA_AVI_FAST_FOWARD_NORMAL
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 10: //SOF_MEDIA_AVI_FAST_REVERSE_NORMAL
+                        case videoDeviceStatePlayFastestReverse: //SOF_MEDIA_AVI_FAST_REVERSE_NORMAL
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
@@ -3784,11 +3784,11 @@ namespace Importer
 
             if (volume > MAX_VOLUME_VALUE)
             {
-                volumeValue = 100;
+                volumeValue = MAX_VOLUME_VALUE;
             }
-            else if (volume < 0)
+            else if (volume < MIN_VOLUME_VALUE)
             {
-                volumeValue = 0;
+                volumeValue = MIN_VOLUME_VALUE;
             }
 
             this.sliderVolumeSize.Value = volumeValue;
