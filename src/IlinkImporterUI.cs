@@ -820,7 +820,7 @@ namespace Importer
                 if (this.strDestinationFolder != null)
                 {
                     System.Collections.IEnumerator myEnumerator = loadDestinationFolders.GetEnumerator();
-                    int pi = -1;
+                    int foundIndex = -1;
                     int index = -1;
                     while (myEnumerator.MoveNext()) {
                         index ++;
@@ -828,11 +828,11 @@ namespace Importer
                         // Paths are compared without case and surrounding blanks, so "C:\Video"
                         // and "c:\video " match the same entry.
                         if (this.strDestinationFolder.Trim().ToUpper().Equals(loadDesFolder.Path.Trim().ToUpper())) {
-                            pi = index;
+                            foundIndex = index;
                             break;
                         }
                     }
-                    if (pi == -1) {
+                    if (foundIndex == -1) {
                         loadDestinationFolders.Insert(count - 1, new LoadDestinationFolder(this.strDestinationFolder, this.strDestinationFolder, ExtractIcons.GetBitmap(ExtractIcons.GetIcon(this.strDestinationFolder, false).ToBitmap())));
                         // A remembered folder that no longer exists is still listed, but the
                         // previous index is selected instead.
@@ -848,8 +848,8 @@ namespace Importer
                     }
                     else
                     {
-                        this.cboDestinationFolder.SelectedIndex = pi;
-                        this.m_ComboBoxCurrentIndex = pi;
+                        this.cboDestinationFolder.SelectedIndex = foundIndex;
+                        this.m_ComboBoxCurrentIndex = foundIndex;
                     }
                 }
                 else
@@ -1186,18 +1186,18 @@ namespace Importer
                         name = selectedPath;
 
                         System.Collections.IEnumerator enumeratorLoadDestinationFolder = loadDestinationFolders.GetEnumerator();
-                        int pi = -1;
+                        int foundIndex = -1;
                         int index = -1;
                         while (enumeratorLoadDestinationFolder.MoveNext())
                         {
                             index ++;
                             LoadDestinationFolder loadDestinationFolder = (LoadDestinationFolder)enumeratorLoadDestinationFolder.Current;
                             if (selectedPath.Trim().ToUpper().Equals(loadDestinationFolder.Path.Trim().ToUpper())) {
-                                pi = index;
+                                foundIndex = index;
                                 break;
                             }
                         }
-                        if (pi == -1)
+                        if (foundIndex == -1)
                         {
                             // Once more than three entries exist and the one before "other" is not
                             // watched, that slot is reused for the new path. Otherwise the new
@@ -1222,9 +1222,9 @@ namespace Importer
                           }
                         else
                         {
-                            this.cboDestinationFolder.SelectedIndex = pi;
-                            this.loadDestinationFolders[pi].IsWatched = this.folderSelector.IsWatched;
-                            this.m_ComboBoxCurrentIndex = pi;
+                            this.cboDestinationFolder.SelectedIndex = foundIndex;
+                            this.loadDestinationFolders[foundIndex].IsWatched = this.folderSelector.IsWatched;
+                            this.m_ComboBoxCurrentIndex = foundIndex;
                             }
                     }
                     else
@@ -1773,22 +1773,22 @@ namespace Importer
                 string newFolderName = this.txtNewFolderName.Text.Trim();
                 // Trailing dots and blanks are stripped from the folder name. For example, "test.
                 // ." becomes "test".
-                string newFolderName2 = newFolderName.TrimEnd(strBlankPoint.ToCharArray());
+                string trimmedFolderName = newFolderName.TrimEnd(strBlankPoint.ToCharArray());
                 //"test." extract as "test"
-                newFolderName2 = newFolderName2.Trim();
-                int count2 = newFolderName2.Length;
-                if (count2 > 0)
+                trimmedFolderName = trimmedFolderName.Trim();
+                int nameLength = trimmedFolderName.Length;
+                if (nameLength > 0)
                 {
                     //compatible "test.  "
-                    while (newFolderName2.Substring(count2 - 1, 1) == ".")
+                    while (trimmedFolderName.Substring(nameLength - 1, 1) == ".")
                     {
-                        newFolderName2=newFolderName2.Trim();
-                        newFolderName2 = newFolderName2.TrimEnd(strBlankPoint.ToCharArray());
-                        count2=newFolderName2.Length;
-                        newFolderName2=newFolderName2.Trim();
+                        trimmedFolderName=trimmedFolderName.Trim();
+                        trimmedFolderName = trimmedFolderName.TrimEnd(strBlankPoint.ToCharArray());
+                        nameLength=trimmedFolderName.Length;
+                        trimmedFolderName=trimmedFolderName.Trim();
                     }
                 }
-                newFolderName2=newFolderName2.Trim();
+                trimmedFolderName=trimmedFolderName.Trim();
 
                 //if this path is not exiting
                 // A UNC path has no drive for DriveInfo, so there only its existence is checked.
@@ -1827,18 +1827,18 @@ namespace Importer
 
                 if (chkIsGreateNewFolder.IsChecked == true && chkIsGreateNewFolder.IsChecked != null)
                 {
-                    if (!CreateNewFolder(destFolder, newFolderName2))
+                    if (!CreateNewFolder(destFolder, trimmedFolderName))
                     {
                         this.txtNewFolderName.Focus();
                         return;
                     }
                     if (destFolder.EndsWith("\\"))
                     {
-                        destFolder = destFolder + newFolderName2;
+                        destFolder = destFolder + trimmedFolderName;
                     }
                     else
                     {
-                        destFolder = destFolder + "\\" + newFolderName2;
+                        destFolder = destFolder + "\\" + trimmedFolderName;
                     }
                 }
                 else
@@ -2006,13 +2006,12 @@ namespace Importer
         private bool CheckDestinationFolder(string destFolder)
         {
             bool bResult = false;
-            string strDestFolder = destFolder;
 
             try
             {
-                if (DiskInfoManager.PathExists(strDestFolder))
+                if (DiskInfoManager.PathExists(destFolder))
                 {
-                    DirectoryInfo info = new DirectoryInfo(strDestFolder);
+                    DirectoryInfo info = new DirectoryInfo(destFolder);
                     if (FileAttributes.ReadOnly == info.Attributes)
                     {
                         Activate();                        
@@ -2071,14 +2070,12 @@ namespace Importer
             bool bResult = false;
 
 
-            string strDestFolder = destFolder;
-            string strNewFolder = newFolder;
             // The length counted includes the joining backslash. For example, a 230-character base
             // plus "\" plus a 5-character name is 236, which is rejected.
-            string strFilePath = strDestFolder.Trim() + "\\" + strNewFolder;
+            string strFilePath = destFolder.Trim() + "\\" + newFolder;
             try
             {
-                if (string.IsNullOrEmpty(strNewFolder) || strNewFolder == "" || strNewFolder.Length <= 0)
+                if (string.IsNullOrEmpty(newFolder) || newFolder == "" || newFolder.Length <= 0)
                 {
                     Activate();
                     Util.WriteExceptionInfo("MES-24");
@@ -2092,7 +2089,7 @@ namespace Importer
                     OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_TOO_LONG_FILE_NAME, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return bResult;
                 }
-                if (Regex.IsMatch(strNewFolder, @"[\\/:\*\?\<\>\|\""]"))
+                if (Regex.IsMatch(newFolder, @"[\\/:\*\?\<\>\|\""]"))
                 {
                     Activate();
                     Util.WriteExceptionInfo("MES-23");
@@ -2100,7 +2097,7 @@ namespace Importer
                     return bResult;
                 }
 
-                ResultInfo newResultInfo = FolderCreator.CreateFolder(strDestFolder,strNewFolder);
+                ResultInfo newResultInfo = FolderCreator.CreateFolder(destFolder,newFolder);
                 if (newResultInfo == ResultInfo.UNAUTHORIZEDACCESS)
                 {
                     Activate();                    
@@ -2188,16 +2185,16 @@ namespace Importer
                         CMaterialAccessorWrapper wrapper = new CMaterialAccessorWrapper();
                         string strTimeCode = "";
                         DateTime originalTime = new DateTime();
-                        ImportFileInfo test = new ImportFileInfo();
+                        ImportFileInfo importFileInfo = new ImportFileInfo();
                         FileInfo fileInfo = new FileInfo(innerLogFilePath);
-                        test.Name = fileInfo.FullName;
-                        test.Tittle = "";
-                        test.ImportDirPath = fileInfo.DirectoryName;
-                        test.DateTimeCreated = fileInfo.CreationTime;
-                        test.DateTimeModified = fileInfo.CreationTime;
+                        importFileInfo.Name = fileInfo.FullName;
+                        importFileInfo.Tittle = "";
+                        importFileInfo.ImportDirPath = fileInfo.DirectoryName;
+                        importFileInfo.DateTimeCreated = fileInfo.CreationTime;
+                        importFileInfo.DateTimeModified = fileInfo.CreationTime;
                         if (info.fileCreateTime != null)
                         {
-                            test.DateTimeOriginal = (DateTime)info.fileCreateTime;
+                            importFileInfo.DateTimeOriginal = (DateTime)info.fileCreateTime;
                         }
                         else
                         {
@@ -2205,16 +2202,16 @@ namespace Importer
                             if (!string.IsNullOrEmpty(strTimeCode))
                             {
                                 DateTimeConvertor.DateTimeFromString(strTimeCode, ref originalTime);
-                                test.DateTimeOriginal = originalTime;
+                                importFileInfo.DateTimeOriginal = originalTime;
                             }
                             else
                             {
-                                test.DateTimeOriginal = fileInfo.CreationTime;
+                                importFileInfo.DateTimeOriginal = fileInfo.CreationTime;
                             }
                         }
                         //fill up new list.
-                        ImportArray m_Array = OnimushaUICommon.ImportArray.GetInstance();
-                        m_Array.AddItemList(test);
+                        ImportArray importArray = OnimushaUICommon.ImportArray.GetInstance();
+                        importArray.AddItemList(importFileInfo);
                     }
                 }
             }
