@@ -166,7 +166,7 @@ namespace Importer
         
         #region private field
 
-        private System.Timers.Timer myTimer;
+        private System.Timers.Timer captureTimer;
         private System.Timers.Timer timeCodeTimer;
         private StringLoader stringLoader;
         private const int PMB_FOLDER_MIN_LEBEL = 3;
@@ -188,7 +188,7 @@ namespace Importer
         private FolderSelectorProxy folderSelector;
         private LoadDestinationFolders loadDestinationFolders;
 
-        private int m_TimeMinute;
+        private int m_ElapsedSeconds;
         private uint iCapturingTime;
         // video file info variables
         private int splitFileCount = 0;
@@ -333,9 +333,9 @@ namespace Importer
         /// </summary>
         private void IlinkImporterUI_Loaded(object sender, RoutedEventArgs e)
         {
-            myTimer = new System.Timers.Timer();
-            myTimer.Elapsed += new ElapsedEventHandler(OnTimedEvent);
-            myTimer.Interval = 1000; // elapses every second
+            captureTimer = new System.Timers.Timer();
+            captureTimer.Elapsed += new ElapsedEventHandler(OnTimedEvent);
+            captureTimer.Interval = 1000; // elapses every second
 
             timeCodeTimer = new System.Timers.Timer();
             timeCodeTimer.Elapsed += new ElapsedEventHandler(OnTimeCodeEvent);
@@ -1572,16 +1572,16 @@ namespace Importer
         private delegate void dlgtNotifyTimeFinish();
 
         /// <summary>
-        /// Despite its name, m_TimeMinute counts one-second timer ticks. The limit is minutes times
+        /// m_ElapsedSeconds counts one-second timer ticks. The limit is minutes times
         /// 60, so 5 minutes stops on tick 300. It is reset to 0 wherever the timer is stopped.
         /// </summary>
         private void callNotifyTimeFinish()
         {
-            m_TimeMinute++;
-            if (m_TimeMinute == iCapturingTime * 60)
+            m_ElapsedSeconds++;
+            if (m_ElapsedSeconds == iCapturingTime * 60)
             {
-                this.myTimer.Stop();
-                m_TimeMinute = 0;
+                this.captureTimer.Stop();
+                m_ElapsedSeconds = 0;
                 this.StopCapturing();
                 this.isDeviceCaptruring = false;
                 this.isDeviceCaptruringForPower = false;                
@@ -1658,8 +1658,8 @@ namespace Importer
                 this.capturingMode = this.iLinkImporter.GetCamcorderMode();
                 if (this.isClickedBtnStartImporter)
                 {
-                    myTimer.Stop();
-                    m_TimeMinute = 0;
+                    captureTimer.Stop();
+                    m_ElapsedSeconds = 0;
                     this.StopCapturing();
                 }
                 else
@@ -1884,8 +1884,8 @@ namespace Importer
                         // Tape devices receive the minute count through StartBatchCapturing.
                         if (this.isCamera)
                         {
-                            myTimer.Start();
-                            m_TimeMinute = 0;
+                            captureTimer.Start();
+                            m_ElapsedSeconds = 0;
                             this.iLinkImporter.SetCapturingFolder(destFolder);
                             this.iLinkImporter.StartCapturing();
 
@@ -2506,8 +2506,8 @@ namespace Importer
 
                     case DEVICE_STATE_OFF:
                     case ERROR_DEVICE_REMOVED:
-                        this.myTimer.Stop();
-                        m_TimeMinute = 0;
+                        this.captureTimer.Stop();
+                        m_ElapsedSeconds = 0;
                         this.iLinkImporter.Stop();
                         this.txtNonePlayerWindow.Text = this.stringLoader.GetString(IMP_IC_01_RES_36_1);
                         this.gridNonePlayerWindow.Visibility = Visibility.Visible;
@@ -2604,8 +2604,8 @@ namespace Importer
                         break;
 
                     case ERROR_DEVICE_CHANGED:
-                        this.myTimer.Stop();
-                        m_TimeMinute = 0;
+                        this.captureTimer.Stop();
+                        m_ElapsedSeconds = 0;
                         this.StopCapturingState();
                         if (this.rdoIsHandCapture.IsChecked == true)
                         {
@@ -2661,8 +2661,8 @@ namespace Importer
                         break;
 
                     case ERROR_DISK_FULL:
-                        this.myTimer.Stop();
-                        m_TimeMinute = 0;
+                        this.captureTimer.Stop();
+                        m_ElapsedSeconds = 0;
                         this.isDeviceCaptruring = false;
                         this.isDeviceCaptruringForPower = false;
                         if (!this.isCamera)
@@ -2691,8 +2691,8 @@ namespace Importer
                         break;
 
                     case ERROR_UNKNOWN:
-                        this.myTimer.Stop();
-                        m_TimeMinute = 0;
+                        this.captureTimer.Stop();
+                        m_ElapsedSeconds = 0;
                         this.isDeviceCaptruring = false;
                         this.isDeviceCaptruringForPower = false;
                         if (!this.isCamera)
