@@ -285,14 +285,14 @@ namespace Importer
             {
                 analogDeviceImporter.InitializeAnalogDevice(this);
 
-                int hh = (int)borderPlayerWindow.ActualHeight;
-                int ww = (int)borderPlayerWindow.ActualWidth;
+                int height = (int)borderPlayerWindow.ActualHeight;
+                int width = (int)borderPlayerWindow.ActualWidth;
 
                 // The native preview window is placed at the border's offset within the parent
                 // element and sized to the border's current size.
-                Point p = borderPlayerWindow.TranslatePoint(new Point(0, 0), (UIElement)this.Parent);
+                Point point = borderPlayerWindow.TranslatePoint(new Point(0, 0), (UIElement)this.Parent);
 
-                host = new CPreviewHwndHost((int)p.X, (int)p.Y, ww, hh);
+                host = new CPreviewHwndHost((int)point.X, (int)point.Y, width, height);
                 borderPlayerWindow.Child = host;
                 host.SetManagedClass(analogDeviceImporter);
                 host.SetWindowToHandler();
@@ -377,11 +377,11 @@ namespace Importer
                 // If it is not added into inputTerminals, new an InputTerminal object and add to inputTerminals.
                 if (!isAdded)
                 {
-                    InputTerminal inputTerminal1 = new InputTerminal();
-                    inputTerminal1.Name = inputTerminalName;
+                    InputTerminal inputTerminal = new InputTerminal();
+                    inputTerminal.Name = inputTerminalName;
                     // index is just used for add res id to real name
-                    inputTerminal1.Index = input.iIndex;                                                      
-                    inputTerminals.Add(inputTerminal1);
+                    inputTerminal.Index = input.iIndex;                                                      
+                    inputTerminals.Add(inputTerminal);
 
                 }
             }
@@ -493,7 +493,7 @@ namespace Importer
         private void InitPrivateVariable()
         {
             string tempIsSetCapturingTime = null;
-            string tempCaighqturingTime = null;
+            string tempCapturingTime = null;
             string tempIsCreateFolder = null;
             string tempDestinationFolder = null;            
             string tempMuting = null;
@@ -503,7 +503,7 @@ namespace Importer
             string tempEncodingQuality = null;
 
             tempIsSetCapturingTime = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Analog, AnalogRegisterItems.SetCapturingTime.ToString());
-            tempCaighqturingTime = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Analog, AnalogRegisterItems.CapturingTime.ToString());
+            tempCapturingTime = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Analog, AnalogRegisterItems.CapturingTime.ToString());
             tempIsCreateFolder = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Analog, AnalogRegisterItems.CreateFolder.ToString());
             tempDestinationFolder = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Analog, AnalogRegisterItems.DestinationFolder.ToString());
             tempMuting = RegisterEditor.Read(OnimushaType.IMPORTER, OnimushaModule.Common, AnalogRegisterItems.Muting.ToString());
@@ -545,7 +545,7 @@ namespace Importer
 
                 if (!string.IsNullOrEmpty(xmlParser.ImportDuration))
                 {
-                    tempCaighqturingTime = xmlParser.ImportDuration;
+                    tempCapturingTime = xmlParser.ImportDuration;
                 }
             }
 
@@ -555,9 +555,9 @@ namespace Importer
                 // it.
                 this.m_IsSetCapturingTime = int.Parse(tempIsSetCapturingTime);
             }
-            if (tempCaighqturingTime != null)
+            if (tempCapturingTime != null)
             {
-                this.m_CapturingTime = int.Parse(tempCaighqturingTime);
+                this.m_CapturingTime = int.Parse(tempCapturingTime);
             }
             if (tempIsCreateFolder != null)
             {
@@ -984,15 +984,15 @@ namespace Importer
                 }
 
                 string selectedPath = (cboDestinationFolder.SelectedItem as LoadDestinationFolder).Path;
-                string stringLoaderItemAvailabeSpace = DiskInfoGetter.GetDiskAvailableFreeSpaceEx(selectedPath);
-                double stringLoaderItemTotalBytes = DiskInfoGetter.GetDiskTotalByte(selectedPath);
-                double stringLoaderItemAvailabeBytes = DiskInfoGetter.GetDiskAvailableFreeByte(selectedPath);
-                pbarDiskSpace.Maximum = stringLoaderItemTotalBytes;
+                string availableSpace = DiskInfoGetter.GetDiskAvailableFreeSpaceEx(selectedPath);
+                double totalBytes = DiskInfoGetter.GetDiskTotalByte(selectedPath);
+                double availableBytes = DiskInfoGetter.GetDiskAvailableFreeByte(selectedPath);
+                pbarDiskSpace.Maximum = totalBytes;
                 pbarDiskSpace.Minimum = 0;
                 // The bar shows used bytes against the total size of the selected drive.
-                pbarDiskSpace.Value = stringLoaderItemTotalBytes - stringLoaderItemAvailabeBytes;
+                pbarDiskSpace.Value = totalBytes - availableBytes;
 
-                lblDiskSpace.Content = string.Format(stringLoader.GetString(DISK_FREE_SPACE), stringLoaderItemAvailabeSpace);
+                lblDiskSpace.Content = string.Format(stringLoader.GetString(DISK_FREE_SPACE), availableSpace);
 
                 // The default new-folder name is rebuilt from the selected path on every change
                 // and replaces whatever was typed.
@@ -1212,41 +1212,40 @@ namespace Importer
             // get new folder name
             string newFolderName = this.txtNewFolderName.Text.Trim();
 
-            string temp = newFolderName;
             // strBlankPoint supplies the characters '.' and ' '. Together with Trim, this strips
             // trailing dots and spaces from the folder name.
-            string newTemp = temp.TrimEnd(strBlankPoint.ToCharArray());
-            newTemp = newTemp.Trim();
+            string trimmedName = newFolderName.TrimEnd(strBlankPoint.ToCharArray());
+            trimmedName = trimmedName.Trim();
 
-            if (newTemp.Length > 0)
+            if (trimmedName.Length > 0)
             {
-                int a2, b2;
-                b2 = newTemp.Length;
-                string tttt2;
+                int lastIndex, nameLength;
+                nameLength = trimmedName.Length;
+                string lastChar;
                 // Trims again while the name still ends in a dot. For example, "clip . ." becomes
                 // "clip". The loop exits as soon as the last character is not a dot.
                 for(int i = 0;; ++i)
                 {
-                    a2 = b2 - 1;
-                    tttt2 = newTemp.Substring(a2, 1);
-                    if (tttt2 != "." )
+                    lastIndex = nameLength - 1;
+                    lastChar = trimmedName.Substring(lastIndex, 1);
+                    if (lastChar != "." )
                     {
                         break;
                     }
-                    newTemp = newTemp.Trim();
-                    newTemp = newTemp.TrimEnd(strBlankPoint.ToCharArray());
-                    b2 = newTemp.Length;
-                    newTemp = newTemp.Trim();
+                    trimmedName = trimmedName.Trim();
+                    trimmedName = trimmedName.TrimEnd(strBlankPoint.ToCharArray());
+                    nameLength = trimmedName.Length;
+                    trimmedName = trimmedName.Trim();
                 }
                 
             }
-            newTemp = newTemp.Trim();
-            newFolderName = newTemp;
+            trimmedName = trimmedName.Trim();
+            newFolderName = trimmedName;
 
             if (!OnimushaUICommon.DiskInfoManager.IsUNCPath(destFolder))
             {
-                DriveInfo cInfo = new DriveInfo(destFolder);
-                if (!cInfo.IsReady)
+                DriveInfo driveInfo = new DriveInfo(destFolder);
+                if (!driveInfo.IsReady)
                 {
                     this.Activate();
                     OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_CREATE_FOLDER, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -1345,15 +1344,15 @@ namespace Importer
             // start capture
             try
             {   
-                int hh = (int)borderPlayerWindow.ActualHeight;
-                int ww = (int)borderPlayerWindow.ActualWidth;
+                int height = (int)borderPlayerWindow.ActualHeight;
+                int width = (int)borderPlayerWindow.ActualWidth;
 
-                Point p = borderPlayerWindow.TranslatePoint(new Point(0, 0), (UIElement)this.Parent);
+                Point point = borderPlayerWindow.TranslatePoint(new Point(0, 0), (UIElement)this.Parent);
 
                 // A fresh preview host replaces the previous one for each capture. The previous
                 // one is disposed, and the new one takes the volume callback and the current
                 // volume and mute.
-                CPreviewHwndHost previewHost = new CPreviewHwndHost((int)p.X, (int)p.Y, ww, hh);
+                CPreviewHwndHost previewHost = new CPreviewHwndHost((int)point.X, (int)point.Y, width, height);
                 borderPlayerWindow.Child = previewHost;
                 previewHost.SetManagedClass(analogDeviceImporter);
                 previewHost.SetWindowToHandler();
@@ -1419,12 +1418,11 @@ namespace Importer
         private bool CheckDestinationFolder(string destFolder)
         {
             bool returnValue = false;
-            var temp = destFolder;
             try
             {
-                if (OnimushaUICommon.DiskInfoManager.PathExists(temp))
+                if (OnimushaUICommon.DiskInfoManager.PathExists(destFolder))
                 {
-                    DirectoryInfo di = new DirectoryInfo(temp);
+                    DirectoryInfo di = new DirectoryInfo(destFolder);
                     // Only a directory whose attributes are exactly ReadOnly matches this test.
                     // Any other flag set alongside it makes the comparison fail.
                     if ((FileAttributes.ReadOnly) == di.Attributes)
@@ -1441,10 +1439,10 @@ namespace Importer
                     // Exception Output
                     this.Activate();
                     Util.WriteExceptionInfo("MES-25");
-                    MessageBoxResult msg = OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_NOT_EXIST_FOLDER, MessageBoxManager.MES_TITLE, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+                    MessageBoxResult result = OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_NOT_EXIST_FOLDER, MessageBoxManager.MES_TITLE, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
                     // "No" leaves the missing folder alone and aborts the start. "Yes" tries to
                     // create it.
-                    if (msg == MessageBoxResult.No)
+                    if (result == MessageBoxResult.No)
                     {
                         return returnValue;
                     }
@@ -1496,10 +1494,9 @@ namespace Importer
         private bool CreateNewFolder(string destFolder, string newFolder)
         {
             bool returnValue = false;
-            var temp = destFolder;
             // The path is built from the trimmed destination plus a backslash. It is used only for
             // the length check. FolderCreator gets the parts separately.
-            string creatDestFolder = temp.Trim() + "\\" + newFolder;
+            string creatDestFolder = destFolder.Trim() + "\\" + newFolder;
 
             try
             {
@@ -1533,7 +1530,7 @@ namespace Importer
                     OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_CANNOT_USE_CHARACTER, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return returnValue;
                 }
-                ResultInfo info = FolderCreator.CreateFolder(temp, newFolder);
+                ResultInfo info = FolderCreator.CreateFolder(destFolder, newFolder);
                 if (info == ResultInfo.UNAUTHORIZEDACCESS)
                 {
                     // Exception Output
