@@ -2335,32 +2335,32 @@ namespace Importer
             switch (method)
             {
                 case stopProgram.stopProgram_Current: // current
-                    DiscUpdatePowerCurrent();
+                    AnalogUpdatePowerCurrent();
                     break;
                 case stopProgram.stopProgram_All: // all
-                    DiscUpdatePowerProgram();
+                    AnalogUpdatePowerProgram();
                     break;
             }
         }
 
-        private void DiscUpdatePowerCurrent()
+        private void AnalogUpdatePowerCurrent()
         {
-            Dispatcher.Invoke(DispatcherPriority.Send, new UpdatePowerCurrent(cllDiscUpdatePowerCurrent));
+            Dispatcher.Invoke(DispatcherPriority.Send, new UpdatePowerCurrent(cllAnalogUpdatePowerCurrent));
         }
 
-        private void cllDiscUpdatePowerCurrent()
+        private void cllAnalogUpdatePowerCurrent()
         {
             analogDeviceImporter.StopCapturing();
             StopCaptureState();
             isCanStartCapture = true;
         }
 
-        private void DiscUpdatePowerProgram()
+        private void AnalogUpdatePowerProgram()
         {
-            Dispatcher.Invoke(DispatcherPriority.Send, new UpdatePowerCurrent(cllDiscUpdatePowerProgram));
+            Dispatcher.Invoke(DispatcherPriority.Send, new UpdatePowerCurrent(cllAnalogUpdatePowerProgram));
         }
 
-        private void cllDiscUpdatePowerProgram()
+        private void cllAnalogUpdatePowerProgram()
         {
             analogDeviceImporter.StopCapturing();
             // StopCaptureState clears isCapturing before Close, so OnClosing does not cancel this
