@@ -638,7 +638,7 @@ namespace Importer
                     imageSpeaker.Visibility = Visibility.Collapsed;
                     if (isCapturing)
                     {
-                        analogDeviceImporter.PutVolume(0);
+                        analogDeviceImporter.PutVolume(MIN_VOLUME_VALUE);
                     }
                 }
                 else
@@ -653,10 +653,10 @@ namespace Importer
                 }
 
                 // Initialize slider
-                sliderVolumeSize.Minimum = (double)MIN_VOLUME_VALUE;
-                sliderVolumeSize.Maximum = (double)MAX_VOLUME_VALUE;
-                sliderVolumeSize.SmallChange = (double)SLIDER_SMALL_CHANGE;
-                sliderVolumeSize.LargeChange = (double)SLIDER_LARGE_CHANGE;
+                sliderVolumeSize.Minimum = MIN_VOLUME_VALUE;
+                sliderVolumeSize.Maximum = MAX_VOLUME_VALUE;
+                sliderVolumeSize.SmallChange = SLIDER_SMALL_CHANGE;
+                sliderVolumeSize.LargeChange = SLIDER_LARGE_CHANGE;
                 sliderVolumeSize.Value = m_Volume; 
 
                 txtSetCapturingTime.Text = m_CapturingTime.ToString();
@@ -841,7 +841,7 @@ namespace Importer
                 // either way.
                 if (isCapturing)
                 {
-                    analogDeviceImporter.PutVolume(0);
+                    analogDeviceImporter.PutVolume(MIN_VOLUME_VALUE);
                 }
                 host.pVolumeControl.SetMute(true);
             }
@@ -967,7 +967,7 @@ namespace Importer
                         else
                         {
                             cboDestinationFolder.SelectedIndex = result;
-                            (loadDestinationFolders[result] as LoadDestinationFolder).IsWatched = folderSelector.IsWatched;
+                            loadDestinationFolders[result].IsWatched = folderSelector.IsWatched;
                             m_ComboBoxCurrentIndex = result;
                         }
                     }
@@ -1171,7 +1171,7 @@ namespace Importer
             // the work of capturings operation
 
             // get capturing time
-            uint capturingTime = (uint)MAX_CAPTURE_TIME;
+            uint capturingTime = MAX_CAPTURE_TIME;
             // When no duration is set, the capture is requested with the maximum of 720 instead,
             // so QueryCanCapturing always gets a nonzero length.
             if ((bool)chkIsSetImportTime.IsChecked)
@@ -1389,7 +1389,7 @@ namespace Importer
                     imageSpeaker.Visibility = Visibility.Collapsed;
                     if (isCapturing)
                     {
-                        analogDeviceImporter.PutVolume(0);
+                        analogDeviceImporter.PutVolume(MIN_VOLUME_VALUE);
                     }
                 }
                 else
@@ -2533,7 +2533,7 @@ namespace Importer
 
                 if (isCapturing)
                 {
-                    analogDeviceImporter.PutVolume(0);
+                    analogDeviceImporter.PutVolume(MIN_VOLUME_VALUE);
                 }
             }
             else
@@ -2578,11 +2578,11 @@ namespace Importer
             {
                 volumeValue = MAX_VOLUME_VALUE;
             }
-            else if (volumeValue < 0)
+            else if (volumeValue < MIN_VOLUME_VALUE)
             {
-                volumeValue = 0;
+                volumeValue = MIN_VOLUME_VALUE;
             }
-            sliderVolumeSize.Value = (double)volumeValue;
+            sliderVolumeSize.Value = volumeValue;
             m_Volume = volumeValue;
         }
         #endregion Implement IVolumeCallback
