@@ -166,7 +166,7 @@ namespace Importer
         
         #region private field
 
-        private System.Timers.Timer myTimer;
+        private System.Timers.Timer captureTimer;
         private System.Timers.Timer timeCodeTimer;
         private StringLoader stringLoader;
         private const int PMB_FOLDER_MIN_LEBEL = 3;
@@ -188,7 +188,7 @@ namespace Importer
         private FolderSelectorProxy folderSelector;
         private LoadDestinationFolders loadDestinationFolders;
 
-        private int m_TimeMinute;
+        private int m_ElapsedSeconds;
         private uint iCapturingTime;
         // video file info variables
         private int splitFileCount = 0;
@@ -333,9 +333,9 @@ namespace Importer
         /// </summary>
         private void IlinkImporterUI_Loaded(object sender, RoutedEventArgs e)
         {
-            myTimer = new System.Timers.Timer();
-            myTimer.Elapsed += new ElapsedEventHandler(OnTimedEvent);
-            myTimer.Interval = 1000; // elapses every second
+            captureTimer = new System.Timers.Timer();
+            captureTimer.Elapsed += new ElapsedEventHandler(OnTimedEvent);
+            captureTimer.Interval = 1000; // elapses every second
 
             timeCodeTimer = new System.Timers.Timer();
             timeCodeTimer.Elapsed += new ElapsedEventHandler(OnTimeCodeEvent);
@@ -548,7 +548,7 @@ namespace Importer
 
                 uint volumn = 0;
 
-                if (this.m_Muting == 1)
+                if (this.m_Muting == (int)WHETHER.MUTING)
                 {
                     this.iLinkImporter.SetPreviewVolume(MIN_VOLUME_VALUE);
                 }
@@ -820,7 +820,7 @@ namespace Importer
                 if (this.strDestinationFolder != null)
                 {
                     System.Collections.IEnumerator myEnumerator = loadDestinationFolders.GetEnumerator();
-                    int pi = -1;
+                    int foundIndex = -1;
                     int index = -1;
                     while (myEnumerator.MoveNext()) {
                         index ++;
@@ -828,11 +828,11 @@ namespace Importer
                         // Paths are compared without case and surrounding blanks, so "C:\Video"
                         // and "c:\video " match the same entry.
                         if (this.strDestinationFolder.Trim().ToUpper().Equals(loadDesFolder.Path.Trim().ToUpper())) {
-                            pi = index;
+                            foundIndex = index;
                             break;
                         }
                     }
-                    if (pi == -1) {
+                    if (foundIndex == -1) {
                         loadDestinationFolders.Insert(count - 1, new LoadDestinationFolder(this.strDestinationFolder, this.strDestinationFolder, ExtractIcons.GetBitmap(ExtractIcons.GetIcon(this.strDestinationFolder, false).ToBitmap())));
                         // A remembered folder that no longer exists is still listed, but the
                         // previous index is selected instead.
@@ -848,8 +848,8 @@ namespace Importer
                     }
                     else
                     {
-                        this.cboDestinationFolder.SelectedIndex = pi;
-                        this.m_ComboBoxCurrentIndex = pi;
+                        this.cboDestinationFolder.SelectedIndex = foundIndex;
+                        this.m_ComboBoxCurrentIndex = foundIndex;
                     }
                 }
                 else
@@ -1186,18 +1186,18 @@ namespace Importer
                         name = selectedPath;
 
                         System.Collections.IEnumerator enumeratorLoadDestinationFolder = loadDestinationFolders.GetEnumerator();
-                        int pi = -1;
+                        int foundIndex = -1;
                         int index = -1;
                         while (enumeratorLoadDestinationFolder.MoveNext())
                         {
                             index ++;
                             LoadDestinationFolder loadDestinationFolder = (LoadDestinationFolder)enumeratorLoadDestinationFolder.Current;
                             if (selectedPath.Trim().ToUpper().Equals(loadDestinationFolder.Path.Trim().ToUpper())) {
-                                pi = index;
+                                foundIndex = index;
                                 break;
                             }
                         }
-                        if (pi == -1)
+                        if (foundIndex == -1)
                         {
                             // Once more than three entries exist and the one before "other" is not
                             // watched, that slot is reused for the new path. Otherwise the new
@@ -1222,9 +1222,9 @@ namespace Importer
                           }
                         else
                         {
-                            this.cboDestinationFolder.SelectedIndex = pi;
-                            this.loadDestinationFolders[pi].IsWatched = this.folderSelector.IsWatched;
-                            this.m_ComboBoxCurrentIndex = pi;
+                            this.cboDestinationFolder.SelectedIndex = foundIndex;
+                            this.loadDestinationFolders[foundIndex].IsWatched = this.folderSelector.IsWatched;
+                            this.m_ComboBoxCurrentIndex = foundIndex;
                             }
                     }
                     else
@@ -1450,7 +1450,7 @@ namespace Importer
                 // Not stepped below 1. Text that does not parse is ignored and the window is
                 // reactivated.
                 int currentTime = int.Parse(this.txtSetCapturingTime.Text) - 1;
-                if (currentTime < 1)
+                if (currentTime < MIN_CAPTURE_TIME)
                 {
                     return;
                 }
@@ -1572,16 +1572,16 @@ namespace Importer
         private delegate void dlgtNotifyTimeFinish();
 
         /// <summary>
-        /// Despite its name, m_TimeMinute counts one-second timer ticks. The limit is minutes times
+        /// m_ElapsedSeconds counts one-second timer ticks. The limit is minutes times
         /// 60, so 5 minutes stops on tick 300. It is reset to 0 wherever the timer is stopped.
         /// </summary>
         private void callNotifyTimeFinish()
         {
-            m_TimeMinute++;
-            if (m_TimeMinute == iCapturingTime * 60)
+            m_ElapsedSeconds++;
+            if (m_ElapsedSeconds == iCapturingTime * 60)
             {
-                this.myTimer.Stop();
-                m_TimeMinute = 0;
+                this.captureTimer.Stop();
+                m_ElapsedSeconds = 0;
                 this.StopCapturing();
                 this.isDeviceCaptruring = false;
                 this.isDeviceCaptruringForPower = false;                
@@ -1658,14 +1658,14 @@ namespace Importer
                 this.capturingMode = this.iLinkImporter.GetCamcorderMode();
                 if (this.isClickedBtnStartImporter)
                 {
-                    myTimer.Stop();
-                    m_TimeMinute = 0;
+                    captureTimer.Stop();
+                    m_ElapsedSeconds = 0;
                     this.StopCapturing();
                 }
                 else
                 {
                     uint videoKind = this.iLinkImporter.GetVideoDeviceCapabilities();
-                    if (OnimushaUICommon.ImporterStartupor.ImporterOperator == ImporterStarupOperator.PMB && videoKind == 0x42)
+                    if (OnimushaUICommon.ImporterStartupor.ImporterOperator == ImporterStarupOperator.PMB && videoKind == MMV_MODE)
                     {
                         this.Activate();
                         MessageBoxResult result = OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_MICROMV_DONT_REGIST_PMB, MessageBoxManager.MES_TITLE, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
@@ -1773,22 +1773,22 @@ namespace Importer
                 string newFolderName = this.txtNewFolderName.Text.Trim();
                 // Trailing dots and blanks are stripped from the folder name. For example, "test.
                 // ." becomes "test".
-                string newFolderName2 = newFolderName.TrimEnd(strBlankPoint.ToCharArray());
+                string trimmedFolderName = newFolderName.TrimEnd(strBlankPoint.ToCharArray());
                 //"test." extract as "test"
-                newFolderName2 = newFolderName2.Trim();
-                int count2 = newFolderName2.Length;
-                if (count2 > 0)
+                trimmedFolderName = trimmedFolderName.Trim();
+                int nameLength = trimmedFolderName.Length;
+                if (nameLength > 0)
                 {
                     //compatible "test.  "
-                    while (newFolderName2.Substring(count2 - 1, 1) == ".")
+                    while (trimmedFolderName.Substring(nameLength - 1, 1) == ".")
                     {
-                        newFolderName2=newFolderName2.Trim();
-                        newFolderName2 = newFolderName2.TrimEnd(strBlankPoint.ToCharArray());
-                        count2=newFolderName2.Length;
-                        newFolderName2=newFolderName2.Trim();
+                        trimmedFolderName=trimmedFolderName.Trim();
+                        trimmedFolderName = trimmedFolderName.TrimEnd(strBlankPoint.ToCharArray());
+                        nameLength=trimmedFolderName.Length;
+                        trimmedFolderName=trimmedFolderName.Trim();
                     }
                 }
-                newFolderName2=newFolderName2.Trim();
+                trimmedFolderName=trimmedFolderName.Trim();
 
                 //if this path is not exiting
                 // A UNC path has no drive for DriveInfo, so there only its existence is checked.
@@ -1827,18 +1827,18 @@ namespace Importer
 
                 if (chkIsGreateNewFolder.IsChecked == true && chkIsGreateNewFolder.IsChecked != null)
                 {
-                    if (!CreateNewFolder(destFolder, newFolderName2))
+                    if (!CreateNewFolder(destFolder, trimmedFolderName))
                     {
                         this.txtNewFolderName.Focus();
                         return;
                     }
                     if (destFolder.EndsWith("\\"))
                     {
-                        destFolder = destFolder + newFolderName2;
+                        destFolder = destFolder + trimmedFolderName;
                     }
                     else
                     {
-                        destFolder = destFolder + "\\" + newFolderName2;
+                        destFolder = destFolder + "\\" + trimmedFolderName;
                     }
                 }
                 else
@@ -1884,8 +1884,8 @@ namespace Importer
                         // Tape devices receive the minute count through StartBatchCapturing.
                         if (this.isCamera)
                         {
-                            myTimer.Start();
-                            m_TimeMinute = 0;
+                            captureTimer.Start();
+                            m_ElapsedSeconds = 0;
                             this.iLinkImporter.SetCapturingFolder(destFolder);
                             this.iLinkImporter.StartCapturing();
 
@@ -2006,13 +2006,12 @@ namespace Importer
         private bool CheckDestinationFolder(string destFolder)
         {
             bool bResult = false;
-            string strDestFolder = destFolder;
 
             try
             {
-                if (DiskInfoManager.PathExists(strDestFolder))
+                if (DiskInfoManager.PathExists(destFolder))
                 {
-                    DirectoryInfo info = new DirectoryInfo(strDestFolder);
+                    DirectoryInfo info = new DirectoryInfo(destFolder);
                     if (FileAttributes.ReadOnly == info.Attributes)
                     {
                         Activate();                        
@@ -2071,14 +2070,12 @@ namespace Importer
             bool bResult = false;
 
 
-            string strDestFolder = destFolder;
-            string strNewFolder = newFolder;
             // The length counted includes the joining backslash. For example, a 230-character base
             // plus "\" plus a 5-character name is 236, which is rejected.
-            string strFilePath = strDestFolder.Trim() + "\\" + strNewFolder;
+            string strFilePath = destFolder.Trim() + "\\" + newFolder;
             try
             {
-                if (string.IsNullOrEmpty(strNewFolder) || strNewFolder == "" || strNewFolder.Length <= 0)
+                if (string.IsNullOrEmpty(newFolder) || newFolder == "" || newFolder.Length <= 0)
                 {
                     Activate();
                     Util.WriteExceptionInfo("MES-24");
@@ -2092,7 +2089,7 @@ namespace Importer
                     OnimushaUICommon.MessageBox.Show(MessageBoxManager.IMP_MES_TOO_LONG_FILE_NAME, MessageBoxManager.MES_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return bResult;
                 }
-                if (Regex.IsMatch(strNewFolder, @"[\\/:\*\?\<\>\|\""]"))
+                if (Regex.IsMatch(newFolder, @"[\\/:\*\?\<\>\|\""]"))
                 {
                     Activate();
                     Util.WriteExceptionInfo("MES-23");
@@ -2100,7 +2097,7 @@ namespace Importer
                     return bResult;
                 }
 
-                ResultInfo newResultInfo = FolderCreator.CreateFolder(strDestFolder,strNewFolder);
+                ResultInfo newResultInfo = FolderCreator.CreateFolder(destFolder,newFolder);
                 if (newResultInfo == ResultInfo.UNAUTHORIZEDACCESS)
                 {
                     Activate();                    
@@ -2188,16 +2185,16 @@ namespace Importer
                         CMaterialAccessorWrapper wrapper = new CMaterialAccessorWrapper();
                         string strTimeCode = "";
                         DateTime originalTime = new DateTime();
-                        ImportFileInfo test = new ImportFileInfo();
+                        ImportFileInfo importFileInfo = new ImportFileInfo();
                         FileInfo fileInfo = new FileInfo(innerLogFilePath);
-                        test.Name = fileInfo.FullName;
-                        test.Tittle = "";
-                        test.ImportDirPath = fileInfo.DirectoryName;
-                        test.DateTimeCreated = fileInfo.CreationTime;
-                        test.DateTimeModified = fileInfo.CreationTime;
+                        importFileInfo.Name = fileInfo.FullName;
+                        importFileInfo.Tittle = "";
+                        importFileInfo.ImportDirPath = fileInfo.DirectoryName;
+                        importFileInfo.DateTimeCreated = fileInfo.CreationTime;
+                        importFileInfo.DateTimeModified = fileInfo.CreationTime;
                         if (info.fileCreateTime != null)
                         {
-                            test.DateTimeOriginal = (DateTime)info.fileCreateTime;
+                            importFileInfo.DateTimeOriginal = (DateTime)info.fileCreateTime;
                         }
                         else
                         {
@@ -2205,16 +2202,16 @@ namespace Importer
                             if (!string.IsNullOrEmpty(strTimeCode))
                             {
                                 DateTimeConvertor.DateTimeFromString(strTimeCode, ref originalTime);
-                                test.DateTimeOriginal = originalTime;
+                                importFileInfo.DateTimeOriginal = originalTime;
                             }
                             else
                             {
-                                test.DateTimeOriginal = fileInfo.CreationTime;
+                                importFileInfo.DateTimeOriginal = fileInfo.CreationTime;
                             }
                         }
                         //fill up new list.
-                        ImportArray m_Array = OnimushaUICommon.ImportArray.GetInstance();
-                        m_Array.AddItemList(test);
+                        ImportArray importArray = OnimushaUICommon.ImportArray.GetInstance();
+                        importArray.AddItemList(importFileInfo);
                     }
                 }
             }
@@ -2509,8 +2506,8 @@ namespace Importer
 
                     case DEVICE_STATE_OFF:
                     case ERROR_DEVICE_REMOVED:
-                        this.myTimer.Stop();
-                        m_TimeMinute = 0;
+                        this.captureTimer.Stop();
+                        m_ElapsedSeconds = 0;
                         this.iLinkImporter.Stop();
                         this.txtNonePlayerWindow.Text = this.stringLoader.GetString(IMP_IC_01_RES_36_1);
                         this.gridNonePlayerWindow.Visibility = Visibility.Visible;
@@ -2607,8 +2604,8 @@ namespace Importer
                         break;
 
                     case ERROR_DEVICE_CHANGED:
-                        this.myTimer.Stop();
-                        m_TimeMinute = 0;
+                        this.captureTimer.Stop();
+                        m_ElapsedSeconds = 0;
                         this.StopCapturingState();
                         if (this.rdoIsHandCapture.IsChecked == true)
                         {
@@ -2664,8 +2661,8 @@ namespace Importer
                         break;
 
                     case ERROR_DISK_FULL:
-                        this.myTimer.Stop();
-                        m_TimeMinute = 0;
+                        this.captureTimer.Stop();
+                        m_ElapsedSeconds = 0;
                         this.isDeviceCaptruring = false;
                         this.isDeviceCaptruringForPower = false;
                         if (!this.isCamera)
@@ -2694,8 +2691,8 @@ namespace Importer
                         break;
 
                     case ERROR_UNKNOWN:
-                        this.myTimer.Stop();
-                        m_TimeMinute = 0;
+                        this.captureTimer.Stop();
+                        m_ElapsedSeconds = 0;
                         this.isDeviceCaptruring = false;
                         this.isDeviceCaptruringForPower = false;
                         if (!this.isCamera)
@@ -2788,13 +2785,13 @@ namespace Importer
                             // MMV_MODE and gets the reduced MMV set. The value 0x32 is HDV_MODE.
                             // Anything else is treated as plain DV.
                             cameraProduct = iLinkImporter.GetVideoDeviceCapabilities();
-                            if (cameraProduct == (uint)0x42)
+                            if (cameraProduct == MMV_MODE)
                             {
                                 this.MMVState();
                                 this.isMMV = true;
                                 this.isHDV = false;
                             }
-                            else if (cameraProduct == (uint)0x32)
+                            else if (cameraProduct == HDV_MODE)
                             {
                                 this.DVorHDVState();
                                 this.isHDV = true;
@@ -3053,7 +3050,7 @@ namespace Importer
                                         this.StopState();
                                     }
                                     cameraProduct = iLinkImporter.GetVideoDeviceCapabilities();
-                                    if (cameraProduct == (uint)0x32)
+                                    if (cameraProduct == HDV_MODE)
                                     {
                                         this.isHDV = true;
                                     }
@@ -3068,7 +3065,7 @@ namespace Importer
 
                         // Stop state during capture only records isStopState. The device-changed
                         // handler later reads it to decide whether to show a message.
-                        case 3: //eRTS9000_MEDIA_STATE_STOP
+                        case videoDeviceStateStop: //eRTS9000_MEDIA_STATE_STOP
                             this.isPlay = false;
                             this.isStop = true;
                             this.isStepEnable = false;
@@ -3088,7 +3085,7 @@ namespace Importer
                             }
                             break;
 
-                        case 1: //eRTS9000_MEDIA_STATE_PLAY
+                        case videoDeviceStatePlay: //eRTS9000_MEDIA_STATE_PLAY
                             this.isPlay = true;
                             this.isStop = false;
                             this.isStepEnable = false;
@@ -3106,7 +3103,7 @@ namespace Importer
                             }
                             break;
 
-                        case 2: //eRTS9000_MEDIA_STATE_PAUSE
+                        case videoDeviceStatePause: //eRTS9000_MEDIA_STATE_PAUSE
                             this.isStepEnable = true;
                             this.isStop = false;
                             if (this.isHDVAutoMode)
@@ -3121,7 +3118,7 @@ namespace Importer
                             }                            
                             break;
 
-                        case 9: //eRTS9000_MEDIA_STATE_SLOW_FORWARD_NORMAL
+                        case videoDeviceStatePlaySlowestForward: //eRTS9000_MEDIA_STATE_SLOW_FORWARD_NORMAL
                             this.isSlowestForward = true;
                             if (this.isHDVAutoMode)
                             {
@@ -3134,14 +3131,14 @@ namespace Importer
                             }
                             break;
 
-                        case 11: //eRTS9000_MEDIA_STATE_SLOW_REVERSE_NORMAL
+                        case videoDeviceStatePlaySlowestReverse: //eRTS9000_MEDIA_STATE_SLOW_REVERSE_NORMAL
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 12: //eRTS9000_MEDIA_STATE_STEP_FORWARD
+                        case videoDeviceStateStepForward: //eRTS9000_MEDIA_STATE_STEP_FORWARD
                             this.isStop = false;
                             if (this.isHDVAutoMode)
                             {
@@ -3154,7 +3151,7 @@ namespace Importer
                             }
                             break;
 
-                        case 13: //eRTS9000_MEDIA_STATE_STEP_REVERSE
+                        case videoDeviceStateStepReverse: //eRTS9000_MEDIA_STATE_STEP_REVERSE
                             this.isStop = false;
                             if (this.isHDVAutoMode)
                             {
@@ -3162,14 +3159,14 @@ namespace Importer
                             }
                             break;
 
-                        case 7:
+                        case videoDeviceStateFastForward:
                             this.isStop = false;
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
-                        case 6: //eRTS9000_MEDIA_STATE_FAST_REVERSE
+                        case videoDeviceStateFastReverse: //eRTS9000_MEDIA_STATE_FAST_REVERSE
                             this.isStop = false;
                             if (this.isHDVAutoMode)
                             {
@@ -3177,56 +3174,56 @@ namespace Importer
                             }
                             break;
 
-                        case 4: //eRTS9000_MEDIA_STATE_RECORD
+                        case videoDeviceStateRecord: //eRTS9000_MEDIA_STATE_RECORD
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 5: //eRTS9000_MEDIA_STATE_RECORD_PAUSE
+                        case videoDeviceStateRecordPause: //eRTS9000_MEDIA_STATE_RECORD_PAUSE
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 15: //SOF_MEDIA_AVI_REVERSE_NORMAL
+                        case videoDeviceStatePlayReverse: //SOF_MEDIA_AVI_REVERSE_NORMAL
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 14: //SOF_MEDIA_AVI_FOWARD_NORMAL
+                        case videoDeviceStatePlayForward: //SOF_MEDIA_AVI_FOWARD_NORMAL
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 16: //SOF_MEDIA_AVI_FAST_FOWARD
+                        case videoDeviceStatePlayFastForward: //SOF_MEDIA_AVI_FAST_FOWARD
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 17: //SOF_MEDIA_AVI_FAST_REVERSE
+                        case videoDeviceStatePlayFastReverse: //SOF_MEDIA_AVI_FAST_REVERSE
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 8: //SOF_MEDIA_AVI_FAST_FOWARD_NORMAL
+                        case videoDeviceStatePlayFastestForward: //SOF_MEDIA_AVI_FAST_FOWARD_NORMAL
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
                             }
                             break;
 
-                        case 10: //SOF_MEDIA_AVI_FAST_REVERSE_NORMAL
+                        case videoDeviceStatePlayFastestReverse: //SOF_MEDIA_AVI_FAST_REVERSE_NORMAL
                             if (this.isHDVAutoMode)
                             {
                                 this.iLinkImporter.Stop();
@@ -3784,11 +3781,11 @@ namespace Importer
 
             if (volume > MAX_VOLUME_VALUE)
             {
-                volumeValue = 100;
+                volumeValue = MAX_VOLUME_VALUE;
             }
-            else if (volume < 0)
+            else if (volume < MIN_VOLUME_VALUE)
             {
-                volumeValue = 0;
+                volumeValue = MIN_VOLUME_VALUE;
             }
 
             this.sliderVolumeSize.Value = volumeValue;
