@@ -72,7 +72,7 @@ namespace Importer
         }
 
         /// <summary>
-        /// The backing field is named frameNum, but FrameNum raises notification under "FrameNum".
+        /// The backing field of FrameNum, which raises notification under "FrameNum".
         /// </summary>
         private string frameNum = string.Empty;
         public string FrameNum
