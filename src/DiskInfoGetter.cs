@@ -17,7 +17,7 @@ namespace Importer
 
     public static string GetDiskTotalSize(string path)
     {
-      double dByte1 = 0.0;
+      double byteCount = 0.0;
       string sizeText = null;
       try
       {
@@ -30,7 +30,7 @@ namespace Importer
           // formats as the zero KB text.
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.TotalSize;
+            byteCount = driveInfo.TotalSize;
           }
         }
         else
@@ -42,9 +42,9 @@ namespace Importer
           // than null.
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) TotalNumberOfBytes;
+          byteCount = TotalNumberOfBytes;
         }
-        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(dByte1);
+        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(byteCount);
       }
       catch
       {
@@ -54,7 +54,7 @@ namespace Importer
 
     public static string GetDiskTotalFreeSpace(string path)
     {
-      double dByte1 = 0.0;
+      double byteCount = 0.0;
       string sizeText = null;
       try
       {
@@ -63,7 +63,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.TotalFreeSpace;
+            byteCount = driveInfo.TotalFreeSpace;
           }
         }
         else
@@ -73,9 +73,9 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) TotalNumberOfFreeBytes;
+          byteCount = TotalNumberOfFreeBytes;
         }
-        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(dByte1);
+        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(byteCount);
       }
       catch
       {
@@ -89,7 +89,7 @@ namespace Importer
     /// </summary>
     public static string GetDiskAvailableFreeSpace(string path)
     {
-      double dByte1 = 0.0;
+      double byteCount = 0.0;
       string sizeText = null;
       try
       {
@@ -98,7 +98,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.AvailableFreeSpace;
+            byteCount = driveInfo.AvailableFreeSpace;
           }
         }
         else
@@ -108,9 +108,9 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) FreeBytesAvailable;
+          byteCount = FreeBytesAvailable;
         }
-        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(dByte1);
+        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_Truncate(byteCount);
       }
       catch
       {
@@ -123,7 +123,7 @@ namespace Importer
     /// </summary>
     public static string GetDiskAvailableFreeSpaceEx(string path)
     {
-      double dByte1 = 0.0;
+      double byteCount = 0.0;
       string sizeText = null;
       try
       {
@@ -132,7 +132,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.AvailableFreeSpace;
+            byteCount = driveInfo.AvailableFreeSpace;
           }
         }
         else
@@ -142,9 +142,9 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) FreeBytesAvailable;
+          byteCount = FreeBytesAvailable;
         }
-        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_TruncateEx(dByte1);
+        sizeText = DiskInfoGetter.DiskSpaceFormatConvert_TruncateEx(byteCount);
       }
       catch
       {
@@ -302,8 +302,8 @@ namespace Importer
     /// </summary>
     public static double MGetDiskTotalSize(string path)
     {
-      double dByte1 = 0.0;
-      double num = 0.0;
+      double byteCount = 0.0;
+      double size = 0.0;
       try
       {
         if (!OnimushaUICommon.DiskInfoManager.IsUNCPath(path))
@@ -311,7 +311,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.TotalSize;
+            byteCount = driveInfo.TotalSize;
           }
         }
         else
@@ -321,20 +321,20 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) TotalNumberOfBytes;
+          byteCount = TotalNumberOfBytes;
         }
-        num = DiskInfoGetter.MDiskSpaceFormatConvert(dByte1);
+        size = DiskInfoGetter.MDiskSpaceFormatConvert(byteCount);
       }
       catch
       {
       }
-      return num;
+      return size;
     }
 
     public static double MGetDiskTotalFreeSpace(string path)
     {
-      double dByte1 = 0.0;
-      double num = 0.0;
+      double byteCount = 0.0;
+      double size = 0.0;
       try
       {
         if (!OnimushaUICommon.DiskInfoManager.IsUNCPath(path))
@@ -342,7 +342,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.TotalFreeSpace;
+            byteCount = driveInfo.TotalFreeSpace;
           }
         }
         else
@@ -352,20 +352,20 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) TotalNumberOfFreeBytes;
+          byteCount = TotalNumberOfFreeBytes;
         }
-        num = DiskInfoGetter.MDiskSpaceFormatConvert(dByte1);
+        size = DiskInfoGetter.MDiskSpaceFormatConvert(byteCount);
       }
       catch
       {
       }
-      return num;
+      return size;
     }
 
     public static double MGetDiskAvailableFreeSpace(string path)
     {
-      double dByte1 = 0.0;
-      double num = 0.0;
+      double byteCount = 0.0;
+      double size = 0.0;
       try
       {
         if (!OnimushaUICommon.DiskInfoManager.IsUNCPath(path))
@@ -373,7 +373,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.AvailableFreeSpace;
+            byteCount = driveInfo.AvailableFreeSpace;
           }
         }
         else
@@ -383,14 +383,14 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) FreeBytesAvailable;
+          byteCount = FreeBytesAvailable;
         }
-        num = DiskInfoGetter.MDiskSpaceFormatConvert(dByte1);
+        size = DiskInfoGetter.MDiskSpaceFormatConvert(byteCount);
       }
       catch
       {
       }
-      return num;
+      return size;
     }
 
     /// <summary>
@@ -465,8 +465,7 @@ namespace Importer
     /// </summary>
     public static double GetDiskTotalByte(string path)
     {
-      double dByte1 = 0.0;
-      double num = 0.0;
+      double byteCount = 0.0;
       try
       {
         if (!OnimushaUICommon.DiskInfoManager.IsUNCPath(path))
@@ -474,7 +473,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.TotalSize;
+            byteCount = driveInfo.TotalSize;
           }
         }
         else
@@ -484,20 +483,18 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) TotalNumberOfBytes;
+          byteCount = TotalNumberOfBytes;
         }
-        num = dByte1;
       }
       catch
       {
       }
-      return num;
+      return byteCount;
     }
 
     public static double GetDiskTotalFreeByte(string path)
     {
-      double dByte1 = 0.0;
-      double num = 0.0;
+      double byteCount = 0.0;
       try
       {
         if (!OnimushaUICommon.DiskInfoManager.IsUNCPath(path))
@@ -505,7 +502,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.TotalFreeSpace;
+            byteCount = driveInfo.TotalFreeSpace;
           }
         }
         else
@@ -515,20 +512,18 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) TotalNumberOfFreeBytes;
+          byteCount = TotalNumberOfFreeBytes;
         }
-        num = dByte1;
       }
       catch
       {
       }
-      return num;
+      return byteCount;
     }
 
     public static double GetDiskAvailableFreeByte(string path)
     {
-      double dByte1 = 0.0;
-      double num = 0.0;
+      double byteCount = 0.0;
       try
       {
         if (!OnimushaUICommon.DiskInfoManager.IsUNCPath(path))
@@ -536,7 +531,7 @@ namespace Importer
           DriveInfo driveInfo = new DriveInfo(path);
           if (driveInfo.IsReady)
           {
-            dByte1 = (double) driveInfo.AvailableFreeSpace;
+            byteCount = driveInfo.AvailableFreeSpace;
           }
         }
         else
@@ -546,14 +541,13 @@ namespace Importer
           long TotalNumberOfFreeBytes = 0L;
           if (OnimushaUICommon.DiskInfoManager.PathExists(path))
             OnimushaUICommon.DiskInfoManager.GetDiskFreeSpaceEx(path, out FreeBytesAvailable, out TotalNumberOfBytes, out TotalNumberOfFreeBytes);
-          dByte1 = (double) FreeBytesAvailable;
+          byteCount = FreeBytesAvailable;
         }
-        num = dByte1;
       }
       catch
       {
       }
-      return num;
+      return byteCount;
     }
   }
 }

@@ -95,7 +95,6 @@ namespace Importer
 					if(!string.IsNullOrEmpty(path))
 					{
 						// フォルダを生成
-						string work = path.Trim(new char[] { '\\' });
 						DirectoryInfo info;
 						try
 						{
