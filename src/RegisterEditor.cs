@@ -58,22 +58,22 @@ namespace Importer
         if (!RegisterEditor.IsRegeditExist(subkey))
           RegisterEditor.Create(subkey);
         RegistryKey currentUser = Registry.CurrentUser;
-        RegistryKey subKey1 = currentUser.OpenSubKey("Software", true);
-        RegistryKey subKey2 = subKey1.OpenSubKey("Sony Corporation", true);
-        RegistryKey subKey3 = subKey2.OpenSubKey("PELVOVAN VP Utilities", true);
-        RegistryKey subKey4 = subKey3.OpenSubKey("1.0", true);
+        RegistryKey softwareKey = currentUser.OpenSubKey("Software", true);
+        RegistryKey makerKey = softwareKey.OpenSubKey("Sony Corporation", true);
+        RegistryKey productKey = makerKey.OpenSubKey("PELVOVAN VP Utilities", true);
+        RegistryKey versionKey = productKey.OpenSubKey("1.0", true);
         // For any other type, nothing is written but the method still returns true.
         if (type == OnimushaType.IMPORTER)
         {
-          RegistryKey subKey5 = subKey4.OpenSubKey("Importer", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
-          subKey6.SetValue(name, tovalue);
+          RegistryKey programKey = versionKey.OpenSubKey("Importer", true);
+          RegistryKey moduleKey = programKey.OpenSubKey(onimushaModule.ToString(), true);
+          moduleKey.SetValue(name, tovalue);
         }
         else if (type == OnimushaType.EXPORTER)
         {
-          RegistryKey subKey5 = subKey4.OpenSubKey("Exporter", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
-          subKey6.SetValue(name, tovalue);
+          RegistryKey programKey = versionKey.OpenSubKey("Exporter", true);
+          RegistryKey moduleKey = programKey.OpenSubKey(onimushaModule.ToString(), true);
+          moduleKey.SetValue(name, tovalue);
         }
         return true;
       }
@@ -98,21 +98,21 @@ namespace Importer
         if (!RegisterEditor.IsRegeditExist(subkey))
           RegisterEditor.Create(subkey);
         RegistryKey currentUser = Registry.CurrentUser;
-        RegistryKey subKey1 = currentUser.OpenSubKey("Software", true);
-        RegistryKey subKey2 = subKey1.OpenSubKey("Sony Corporation", true);
-        RegistryKey subKey3 = subKey2.OpenSubKey("PELVOVAN VP Utilities", true);
-        RegistryKey subKey4 = subKey3.OpenSubKey("1.0", true);
+        RegistryKey softwareKey = currentUser.OpenSubKey("Software", true);
+        RegistryKey makerKey = softwareKey.OpenSubKey("Sony Corporation", true);
+        RegistryKey productKey = makerKey.OpenSubKey("PELVOVAN VP Utilities", true);
+        RegistryKey versionKey = productKey.OpenSubKey("1.0", true);
         if (type == OnimushaType.IMPORTER)
         {
-          RegistryKey subKey5 = subKey4.OpenSubKey("Importer", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
-          subKey6.SetValue(name, tovalue);
+          RegistryKey programKey = versionKey.OpenSubKey("Importer", true);
+          RegistryKey moduleKey = programKey.OpenSubKey(onimushaModule.ToString(), true);
+          moduleKey.SetValue(name, tovalue);
         }
         else if (type == OnimushaType.EXPORTER)
         {
-          RegistryKey subKey5 = subKey4.OpenSubKey("Exporter", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
-          subKey6.SetValue(name, tovalue);
+          RegistryKey programKey = versionKey.OpenSubKey("Exporter", true);
+          RegistryKey moduleKey = programKey.OpenSubKey(onimushaModule.ToString(), true);
+          moduleKey.SetValue(name, tovalue);
         }
         return true;
       }
@@ -137,21 +137,21 @@ namespace Importer
         if (!RegisterEditor.IsRegeditExist(subkey))
           RegisterEditor.Create(subkey);
         RegistryKey currentUser = Registry.CurrentUser;
-        RegistryKey subKey1 = currentUser.OpenSubKey("Software", true);
-        RegistryKey subKey2 = subKey1.OpenSubKey("Sony Corporation", true);
-        RegistryKey subKey3 = subKey2.OpenSubKey("PELVOVAN VP Utilities", true);
-        RegistryKey subKey4 = subKey3.OpenSubKey("1.0", true);
+        RegistryKey softwareKey = currentUser.OpenSubKey("Software", true);
+        RegistryKey makerKey = softwareKey.OpenSubKey("Sony Corporation", true);
+        RegistryKey productKey = makerKey.OpenSubKey("PELVOVAN VP Utilities", true);
+        RegistryKey versionKey = productKey.OpenSubKey("1.0", true);
         if (type == OnimushaType.IMPORTER)
         {
-          RegistryKey subKey5 = subKey4.OpenSubKey("Importer", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
-          subKey6.SetValue(name, tovalue);
+          RegistryKey programKey = versionKey.OpenSubKey("Importer", true);
+          RegistryKey moduleKey = programKey.OpenSubKey(onimushaModule.ToString(), true);
+          moduleKey.SetValue(name, tovalue);
         }
         else if (type == OnimushaType.EXPORTER)
         {
-          RegistryKey subKey5 = subKey4.OpenSubKey("Exporter", true);
-          RegistryKey subKey6 = subKey5.OpenSubKey(onimushaModule.ToString(), true);
-          subKey6.SetValue(name, tovalue);
+          RegistryKey programKey = versionKey.OpenSubKey("Exporter", true);
+          RegistryKey moduleKey = programKey.OpenSubKey(onimushaModule.ToString(), true);
+          moduleKey.SetValue(name, tovalue);
         }
         return true;
       }
